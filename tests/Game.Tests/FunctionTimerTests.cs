@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class FunctionTimerTests : GameTest
+{
+    public FunctionTimerTests()
+    {
+        Start("Empty");
+        FunctionTimer.Init_Static();
+        FunctionUpdater.Init_Static();
+    }
+
+    [Fact]
+    public void TimerFiresAfterItsDelayAndNotBefore()
+    {
+        int fired = 0;
+        FunctionTimer.NewFunc(() => fired++, 1f);
+        Frames(29);
+        Assert.Equal(0, fired);
+        Frames(2);
+        Assert.Equal(1, fired);
+        Frames(30);
+        Assert.Equal(1, fired);
+    }
+
+    [Fact]
+    public void UnscaledTimerFiresWhileTimeIsStopped()
+    {
+        int scaled = 0, unscaled = 0;
+        Time.timeScale = 0f;
+        FunctionTimer.NewFunc(() => scaled++, 0.5f);
+        FunctionTimer.NewFunc(() => unscaled++, 0.5f, "pause", true);
+        Frames(20);
+        Assert.Equal(1, unscaled);
+        Assert.Equal(0, scaled);
+    }
+
+    [Fact]
+    public void UpdaterStopsOnceItsFunctionReturnsTrue()
+    {
+        int calls = 0;
+        FunctionUpdater.NewFunc(() => ++calls == 3);
+        Frames(10);
+        Assert.Equal(3, calls);
+    }
+
+    [Fact]
+    public void TimerIsGoneAfterTheSceneIsSwitched()
+    {
+        int fired = 0;
+        FunctionTimer.NewFunc(() => fired++, 1f);
+        SceneManager.LoadScene("Empty");
+        Frames(60);
+        Assert.Equal(0, fired);
+        Assert.True(FunctionTimer.TimerList.TrueForAll(t => t == null));
+    }
+}

@@ -40,7 +40,7 @@ public class ArmyCombined_ArmyHolder : IArmyHolder {
     }
 
     public bool IsPlayer() {
-        return army.IsPlayer();
+        return armyCombined.ContainsArmy(GameState.playerInfo.army);
     }
 
     public bool IsDead() {

@@ -27,7 +27,7 @@ public class FunctionTimer : MonoBehaviour
 
     public static void NewFunc(Callback callback, float _timer) { NewTimer(callback, _timer, string.Empty, false, false); }
     public static void NewFunc(Callback callback, float _timer, string _name) { NewTimer(callback, _timer, _name, false, false); }
-    public static void NewFunc(Callback callback, float _timer, string _name, bool useUnscaledDeltaTime) { NewTimer(callback, _timer, _name, useUnscaledDeltaTime, false); }
+    public static void NewFunc(Callback callback, float _timer, string _name, bool isUnscaledTime) { NewTimer(callback, _timer, _name, isUnscaledTime, false); }
     public static void NewFunc(Callback callback, float _timer, string _name, bool useUnscaledDeltaTime, bool stopAllWithSameName) { NewTimer(callback, _timer, _name, useUnscaledDeltaTime, stopAllWithSameName); }
 
     public static void NewTimer(Callback callback, float _timer) { NewTimer(callback, _timer, string.Empty, false, false); }

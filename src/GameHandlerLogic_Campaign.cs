@@ -28,7 +28,7 @@ public class GameHandlerLogic_Campaign : IGameHandlerLogic {
 		switch (trigger) {
 		case Event_Trigger.UnitDied_ByPlayer:
 			MapResults.Trigger(MapResults.Type.PlayerKill);
-			GameState_Stats.AddStats(GameState_Stats.Type.Kills);
+			GameState_Stats.AddStats(GameState_Stats.Type.PlayerUnitsKilled);
 			break;
 		case Event_Trigger.CapturePointTaken:
 			switch (overmapNode.type) {

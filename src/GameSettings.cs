@@ -804,7 +804,7 @@ public static class GameSettings {
 		foreach (Workshop_IndividualSprite workshopIndividualSprite in Workshop_IndividualSprite.GetAllIndividualSprites_Type(Workshop_IndividualSprite.Type.Weapon)) {
 			// Only assets whose name starts with '_' are taken. Unlike RecheckWorkshop there is no
 			// clear first, so calling this twice adds the same assets twice.
-			if (workshopIndividualSprite.name[0] == '_') {
+			if (workshopIndividualSprite.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopIndividualSprite));
 			}
 		}
@@ -812,7 +812,7 @@ public static class GameSettings {
 
 		spriteStructList = new List<SpriteStruct>(global_secondarySpriteArr);
 		foreach (Workshop_IndividualSprite workshopIndividualSprite in Workshop_IndividualSprite.GetAllIndividualSprites_Type(Workshop_IndividualSprite.Type.Secondary)) {
-			if (workshopIndividualSprite.name[0] == '_') {
+			if (workshopIndividualSprite.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopIndividualSprite));
 			}
 		}
@@ -820,7 +820,7 @@ public static class GameSettings {
 
 		spriteStructList = new List<SpriteStruct>(global_helmetSpriteArr);
 		foreach (Workshop_IndividualSprite workshopIndividualSprite in Workshop_IndividualSprite.GetAllIndividualSprites_Type(Workshop_IndividualSprite.Type.Helmet)) {
-			if (workshopIndividualSprite.name[0] == '_') {
+			if (workshopIndividualSprite.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopIndividualSprite));
 			}
 		}
@@ -828,7 +828,7 @@ public static class GameSettings {
 
 		spriteStructList = new List<SpriteStruct>(global_bodySpriteArr);
 		foreach (Workshop_IndividualSprite workshopIndividualSprite in Workshop_IndividualSprite.GetAllIndividualSprites_Type(Workshop_IndividualSprite.Type.Armor)) {
-			if (workshopIndividualSprite.name[0] == '_') {
+			if (workshopIndividualSprite.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopIndividualSprite));
 			}
 		}
@@ -836,7 +836,7 @@ public static class GameSettings {
 
 		spriteStructList = new List<SpriteStruct>(global_fullKnightSpriteArr);
 		foreach (Workshop_Knight workshopKnight in Workshop_Knight.GetAllList()) {
-			if (workshopKnight.name[0] == '_') {
+			if (workshopKnight.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopKnight));
 			}
 		}

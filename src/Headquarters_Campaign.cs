@@ -837,10 +837,10 @@ public class Headquarters_Campaign : IHeadquarters {
         }
     }
 
-    public void RefreshSquadUnits(int unitxMax) {
+    public void RefreshSquadUnits(int unitsMax) {
         if(!IsEnemy()) {
-            // The divisor is at least 1, so an empty squad list does not divide by zero. The field
-            // unitsMax is used here, not the parameter.
+            // The divisor is at least 1, so an empty squad list does not divide by zero. The
+            // parameter unitsMax is used here, not the field.
             int num = Mathf.Max(1, squadList.Count);
             int unitsMaxSquad = unitsMax / num;
             SetMaxUnitsPerSquad(unitsMaxSquad, unitsMax - num * unitsMaxSquad);

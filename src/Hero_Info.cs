@@ -22,6 +22,7 @@ public class Hero_Info {
         SteamFriends,
         Twitch,
         FullKnight,
+        RegularSkeleton,
     }
 
     /// <summary>

@@ -21,6 +21,7 @@ public static class Multiplayer {
 		_2,
 		_4,
 	}
+	public enum NetworkType { GameData_FlyingDeadBody = 80, GameData_SimpleAction = 81, GameData_ObjectArrowSpawn = 82, GameData_ObjectStunRockSpawn = 83 }
 
 	public delegate void DelOnCreateMatch(bool success, NetworkError networkError);
 	public delegate void DelOnConnectToMatch(bool success, NetworkError networkError);
@@ -304,8 +305,8 @@ public static class Multiplayer {
 					Multiplayer_Both.Type.Server,
 					socketId,
 					connectionId,
-					smallSizeChannel,
-					bytesDataChannel
+					bytesDataChannel,
+					smallSizeChannel
 				);
 			}
 			onCreateMatch(true, networkError);
@@ -397,8 +398,8 @@ public static class Multiplayer {
 					Multiplayer_Both.Type.Client,
 					socketId,
 					connectionId,
-					smallSizeChannel,
-					bytesDataChannel
+					bytesDataChannel,
+					smallSizeChannel
 				);
 			}
 			onConnectToMatch(true, networkError);

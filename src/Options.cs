@@ -221,13 +221,13 @@ public static class Options {
     /// </summary>
     public static string GetMultiplayerSkeleton() {
         if (MultiplayerSkeleton == string.Empty) {
-            MultiplayerSkeleton = new Skeleton().SaveSkeleton(Skeleton.SaveType.SpriteName);
+            MultiplayerSkeleton = new Skeleton().SaveSkeleton(Skeleton.SaveType.SpriteName, Skeleton.SeparatorType.SingleCharacter);
             PlayerPrefs.SetString("MultiplayerSkeleton", MultiplayerSkeleton);
         }
         return MultiplayerSkeleton;
     }
     public static void SaveMultiplayerSkeleton(ISkeleton skeleton) {
-        MultiplayerSkeleton = skeleton.SaveSkeleton(Skeleton.SaveType.SpriteName);
+        MultiplayerSkeleton = skeleton.SaveSkeleton(Skeleton.SaveType.SpriteName, Skeleton.SeparatorType.SingleCharacter);
         PlayerPrefs.SetString("MultiplayerSkeleton", MultiplayerSkeleton);
     }
 

@@ -727,10 +727,10 @@ public class OvermapHandler : MonoBehaviour {
                     // Create a new overmapBattle
                     leftArmyList = new List<Army>() { GameState.playerInfo.army };
                     rightArmyList = new List<Army>() { interactableUnit.GetArmy() };
-                    // Convoys get a convoy node. Roamers, heroes and buildings get a wilderness
-                    // node.
+                    // Convoys get a convoy node, buildings a building node. Roamers and heroes get a
+                    // wilderness node.
                     if (interactableUnit is Overmap_Roamer || interactableUnit is Overmap_Hero || interactableUnit is Overmap_Building) {
-                        global_OvermapNode = Overmap.GenerateWildernessNode((IOvermapUnit)interactableUnit);
+                        global_OvermapNode = interactableUnit is Overmap_Building ? Overmap.GenerateOvermapBuildingNode((Overmap_Building)interactableUnit) : Overmap.GenerateWildernessNode((IOvermapUnit)interactableUnit);
                     } else {
                         global_OvermapNode = Overmap.GenerateConvoyNode((IOvermapUnit)interactableUnit);
                     }

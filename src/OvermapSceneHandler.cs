@@ -115,7 +115,7 @@ public class OvermapSceneHandler : MonoBehaviour {
 		
 	private void Start() {
 		if (SteamManager.Initialized) {
-			string steamName = myNameSpace.SteamManager.GetPersonaName();
+			string steamName = SteamManager.GetPersonaName();
 			window_SteamFailed.Hide();
 		}
 

@@ -280,9 +280,6 @@ public class Window_Map : MonoBehaviour
         {
             friendlyReinforcementsText.text = string.Empty;
         }
-
-        enemyReinforcementsText.text = string.Empty;
-        friendlyReinforcementsText.text = string.Empty;
     }
 
     /// <summary>

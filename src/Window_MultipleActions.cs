@@ -196,11 +196,11 @@ public class Window_MultipleActions : MonoBehaviour {
 						tempList = new List<Army>(); tempList.Add( unitClosure.GetArmy() ); enemyArmyList = tempList;
 
 						// A fresh battle needs a node: roamers and heroes get a wilderness node,
-						// convoys and enemy buildings a convoy node.
+						// enemy buildings a building node and convoys a convoy node.
 						if( unitClosure is Overmap_Roamer || unitClosure is Overmap_Hero ) {
 							battleNode = Overmap.GenerateWildernessNode( unitClosure as IOvermapUnit );
 						} else {
-							battleNode = Overmap.GenerateConvoyNode( unitClosure as IOvermapUnit );
+							battleNode = unitClosure is Overmap_Building ? Overmap.GenerateOvermapBuildingNode( unitClosure as Overmap_Building ) : Overmap.GenerateConvoyNode( unitClosure as IOvermapUnit );
 						}
 					}
 

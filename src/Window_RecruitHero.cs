@@ -302,7 +302,7 @@ public class Window_RecruitHero : MonoBehaviour {
             int skillInd = 0;
             foreach(Hero_ActionInfo info in playerHeroInfo.heroInfo.actionInfoList) {
                 // Normal actions are skipped, so only special skills are listed, 20 units apart.
-                if(info.type == HeroAction.Type.Normal) {
+                if(info.type == Hero_ActionInfo.Type.CombatAction) {
                     continue;
                 }
                 Transform skillsItem = Instantiate(pfWindow_RecruitHero_SkillsItem);

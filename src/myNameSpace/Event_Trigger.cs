@@ -85,5 +85,7 @@ namespace myNameSpace{
 		Window_HeroOrders_OrderingHero,
 
 		HasIncomingReinforcements,
+		Everytime,
+		GenericNone,
 	}
 }

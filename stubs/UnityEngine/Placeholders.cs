@@ -45,15 +45,25 @@ namespace UnityEngine
                     object blank = MakeFor(ft, f.Name, mb.transform);
                     if (blank != null) f.SetValue(mb, blank);
                 }
-                else if (current == null && ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                else if (current == null && ft.IsArray && IsSerializable(ft.GetElementType()))
                 {
+                    // Unity never leaves a serialized array unset: it has the inspector's length (empty here).
                     int length;
                     ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out length);
-                    Array array = Array.CreateInstance(ft.GetElementType(), length);
-                    for (int i = 0; i < length; i++) array.SetValue(MakeFor(ft.GetElementType(), f.Name + "_" + i, mb.transform), i);
+                    Type element = ft.GetElementType();
+                    Array array = Array.CreateInstance(element, length);
+                    for (int i = 0; i < length; i++) array.SetValue(typeof(Object).IsAssignableFrom(element) ? MakeFor(element, f.Name + "_" + i, mb.transform) : Activator.CreateInstance(element), i);
                     f.SetValue(mb, array);
                 }
-                else if (current == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(ft.GetGenericArguments()[0]))
+                else if (current == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(ft.GetGenericArguments()[0]))
+                {
+                    f.SetValue(mb, Activator.CreateInstance(ft));
+                }
+                else if (current == null && ft == typeof(string))
+                {
+                    f.SetValue(mb, "");
+                }
+                else if (current == null && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
                 {
                     f.SetValue(mb, Activator.CreateInstance(ft));
                 }
@@ -80,6 +90,7 @@ namespace UnityEngine
         {
             Object blank;
             if (type == typeof(Texture2D) || type == typeof(Texture)) blank = new Texture2D(2048, 2048);
+            else if (type == typeof(RenderTexture)) blank = new RenderTexture(2048, 2048, 24);
             else if (type == typeof(Sprite)) blank = Sprite.Create(new Texture2D(2048, 2048), new Rect(0f, 0f, 2048f, 2048f), new Vector2(0.5f, 0.5f));
             else blank = (Object)Activator.CreateInstance(type, true);
             blank.name = name;

@@ -106,6 +106,7 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
+        public Font font;
         public Color color = Color.white;
         public int fontSize;
         public float characterSize = 1f;

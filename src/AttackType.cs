@@ -1,0 +1,6 @@
+/// <summary>
+/// Where a typed Damage_Info comes from.
+/// </summary>
+public enum AttackType {
+    Combo,
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/*
+ * Custom AI for a unit spawned with Unit.BehaviourType.CustomBehaviour
+ * The plain one is used as is; the challenges derive their own
+**/
+public class BehaviourUnit {
+
+    public void SetUnit(Unit unit) {
+        throw new System.NotImplementedException();
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/*
+ * How much a hit takes from each kind of target
+ * Built with six amounts: player, minion, shielder, arrow, hero, building
+**/
+public class Damage_Info {
+
+    public int player;
+    public int minion;
+    public int shielder;
+    public int arrow;
+    public int hero;
+    public int building;
+
+    // Set only by the typed constructor (Combo_Bolt)
+    public DamageType damageType;
+    public ActionType actionType;
+    public ITargetable attacker;
+    public AttackType attackType;
+
+    public Damage_Info(int player, int minion, int shielder, int arrow, int hero, int building) {
+        this.player = player;
+        this.minion = minion;
+        this.shielder = shielder;
+        this.arrow = arrow;
+        this.hero = hero;
+        this.building = building;
+    }
+
+    /// <summary>
+    /// The minion amount given as a named value (Object_Twitch_MeteorShower_Rock).
+    /// </summary>
+    public Damage_Info(int player, Damage_Value minion, int shielder, int arrow, int hero, int building)
+        : this(player, (int)minion, shielder, arrow, hero, building) {
+    }
+
+    /// <summary>
+    /// A typed hit (Combo_Bolt): only the hero and building amounts are given as numbers.
+    /// </summary>
+    public Damage_Info(DamageType damageType, ActionType actionType, ITargetable attacker, AttackType attackType, int hero, int building) {
+        this.damageType = damageType;
+        this.actionType = actionType;
+        this.attacker = attacker;
+        this.attackType = attackType;
+        this.hero = hero;
+        this.building = building;
+    }
+
+    public string Save() {
+        throw new System.NotImplementedException();
+    }
+
+    public static Damage_Info Load(string save) {
+        throw new System.NotImplementedException();
+    }
+
+    public byte[] Save_Byte() {
+        throw new System.NotImplementedException();
+    }
+
+    public static Damage_Info Load_Byte(byte[] byteArr) {
+        throw new System.NotImplementedException();
+    }
+}

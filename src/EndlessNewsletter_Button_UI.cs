@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A clickable element of the newsletter form (EndlessNewsletter).
+/// </summary>
+public class EndlessNewsletter_Button_UI : MonoBehaviour {
+
+    public MyUtils.DelVoid ClickFunc;
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A capture point beside the regular ones; each destroyed one broadcasts
+/// ExtraCapturePoint_Destroyed.
+/// </summary>
+public class ExtraCapturePoint {
+
+    public static List<ExtraCapturePoint> instanceList;
+
+    public class Info {
+    }
+
+    public static void Init_Static() {
+        instanceList = new List<ExtraCapturePoint>();
+    }
+
+    public bool IsDead() {
+        throw new System.NotImplementedException();
+    }
+}

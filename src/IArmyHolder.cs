@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// Whatever owns an Army: heroes, roamers, convoys, buildings, node garrisons and the combined army.
+public interface IArmyHolder {
+
+    bool IsEnemy();
+    bool IsPlayer();
+    int GetSoldierAmountMax();
+}

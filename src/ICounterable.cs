@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An enemy projectile the player can parry; the live ones are kept in GameHandler.counterList.
+/// </summary>
+public interface ICounterable {
+}

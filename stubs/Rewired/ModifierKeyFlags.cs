@@ -1,0 +1,9 @@
+// Stand-in for Rewired's ModifierKeyFlags: the modifier keys a keyboard row needs (none here).
+namespace Rewired
+{
+    [System.Flags]
+    public enum ModifierKeyFlags
+    {
+        None = 0,
+    }
+}

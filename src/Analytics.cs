@@ -1,15 +1,23 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Records named game events, some with extra data.
 /// </summary>
 public static class Analytics {
 
+    // There is no analytics service: the event is logged.
     public static void CustomEvent(string eventName) {
-        throw new System.NotImplementedException();
+        Debug.Log("Analytics.CustomEvent: " + eventName);
     }
 
     public static void CustomEvent(string eventName, Dictionary<string, object> eventData) {
-        throw new System.NotImplementedException();
+        string text = "Analytics.CustomEvent: " + eventName;
+        if (eventData != null) {
+            foreach (KeyValuePair<string, object> pair in eventData) {
+                text += "; " + pair.Key + ": " + pair.Value;
+            }
+        }
+        Debug.Log(text);
     }
 }

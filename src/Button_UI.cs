@@ -1,16 +1,32 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A clickable UI element: ClickFunc runs on click, MouseOverOnceFunc and MouseOutOnceFunc once
 /// each time the pointer enters or leaves.
 /// </summary>
-public class Button_UI : MonoBehaviour {
+public class Button_UI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
 
     public MyUtils.DelVoid ClickFunc;
     public MyUtils.DelVoid MouseOverOnceFunc;
     public MyUtils.DelVoid MouseOutOnceFunc;
 
-    public virtual void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData) {
-        throw new System.NotImplementedException();
+    // Whether the pointer is over the element, so each enter and leave is reported once.
+    private bool mouseOver;
+
+    public virtual void OnPointerClick(PointerEventData eventData) {
+        if (ClickFunc != null) ClickFunc();
+    }
+
+    public void OnPointerEnter(PointerEventData eventData) {
+        if (mouseOver) return;
+        mouseOver = true;
+        if (MouseOverOnceFunc != null) MouseOverOnceFunc();
+    }
+
+    public void OnPointerExit(PointerEventData eventData) {
+        if (!mouseOver) return;
+        mouseOver = false;
+        if (MouseOutOnceFunc != null) MouseOutOnceFunc();
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A clickable element of the newsletter form (EndlessNewsletter).
@@ -6,4 +7,8 @@ using UnityEngine;
 public class EndlessNewsletter_Button_UI : MonoBehaviour {
 
     public MyUtils.DelVoid ClickFunc;
+
+    public void OnPointerClick(PointerEventData eventData) {
+        if (ClickFunc != null) ClickFunc();
+    }
 }

@@ -1,17 +1,61 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Plays a frame animation on a UI Image.
 /// </summary>
 public class ImageAnimator : MonoBehaviour {
 
-    // Plays from the first frame.
+    // The animation's frames in order and the seconds each shows (0: one a frame), as set in the
+    // inspector.
+    public Sprite[] frameArray;
+    public float timePerFrame;
+
+    private int frameIndex;
+    private float timer;
+    private bool isPlaying;
+
+    // Plays from the first frame, once, and stays on the last.
     public void PlayStart() {
-        throw new System.NotImplementedException();
+        frameIndex = 0;
+        timer = timePerFrame;
+        isPlaying = FrameCount() > 1;
+        ShowFrame();
     }
 
     // Jumps to the last frame and stops there.
     public void StopAtLastFrame() {
-        throw new System.NotImplementedException();
+        isPlaying = false;
+        frameIndex = FrameCount() - 1;
+        ShowFrame();
+    }
+
+    // Real time (unscaled), so the flashes keep their pace while the game is slowed.
+    private void Update() {
+        if (!isPlaying) return;
+        if (timePerFrame <= 0f) {
+            frameIndex++;
+        } else {
+            timer -= Time.unscaledDeltaTime;
+            while (timer <= 0f && frameIndex < FrameCount() - 1) {
+                timer += timePerFrame;
+                frameIndex++;
+            }
+        }
+        if (frameIndex >= FrameCount() - 1) {
+            frameIndex = FrameCount() - 1;
+            isPlaying = false;
+        }
+        ShowFrame();
+    }
+
+    // No frames when the array is unset (an animator added by code).
+    private int FrameCount() {
+        return frameArray == null ? 0 : frameArray.Length;
+    }
+
+    private void ShowFrame() {
+        if (frameIndex < 0 || frameIndex >= FrameCount()) return;
+        GetComponent<Image>().sprite = frameArray[frameIndex];
     }
 }

@@ -100,6 +100,7 @@ public static class InputHandler {
         // Guards against subscribing to the connect event and the update hooks twice, which would
         // run Update twice per frame.
         if (InputHandler.isInit) return;
+        InputHandler.isInit = true;
 
         InputHandler.player = ReInput.players.GetPlayer(InputHandler.playerId);
         InputHandler.lastActiveController = null;

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Every text the game shows goes through here: GetString picks the active language's string for
@@ -407,34 +409,101 @@ public static class Localization {
 
     public static MyUtils.DelVoid onChangeLanguage;
 
+    // One font per language, made the first time it is asked for. The fonts are art that is not
+    // here, so each is a blank Font named after its language.
+    private static Dictionary<Language, Font> fontDic = new Dictionary<Language, Font>();
+
+    // The font is the new language's; every onChangeLanguage subscriber then refreshes its texts.
     public static void ChangeLanguage(Language language) {
-        throw new System.NotImplementedException();
+        activeLanguage = language;
+        if (onChangeLanguage != null) onChangeLanguage();
     }
 
+    // The language's name as the language list shows it.
     public static string GetLanguageString(Language language) {
-        throw new System.NotImplementedException();
+        return language.ToString();
     }
 
-    // args fill the key's parameters in order.
+    // There are no string tables: a text is its key's name, with args after it, e.g.
+    // "PersonalBest 120".
     public static string GetString(Key key, params string[] args) {
-        throw new System.NotImplementedException();
+        string text = key.ToString();
+        if (args != null) {
+            foreach (string arg in args) {
+                text += " " + arg;
+            }
+        }
+        return text;
     }
 
     // Text for the bitmap-font labels (BitmapFontLabel), which only hold a limited character set.
     public static string GetStringBitmap(Key key) {
-        throw new System.NotImplementedException();
+        return GetString(key);
     }
 
     public static Font GetFont() {
-        throw new System.NotImplementedException();
+        Font font;
+        if (!fontDic.TryGetValue(activeLanguage, out font)) {
+            font = new Font();
+            font.name = activeLanguage + " Font";
+            fontDic[activeLanguage] = font;
+        }
+        return font;
     }
 
+    // The font key's text is shown in: the active language's.
     public static Font GetFont(Key key) {
-        throw new System.NotImplementedException();
+        return GetFont();
     }
 
-    // Moves icon to where it sits inside text's laid-out string.
+    // Moves icon to where it sits inside text's laid-out string: the first gap (space) of the
+    // string, or just after its end when it has none. The layout is the text measurement of
+    // TextGenerator with the text's own settings; isTextCentered: the lines are centred in the
+    // text's rect (otherwise they start at its top left).
     public static void LocateTransformInTextPosition(Transform text, Transform icon, bool isTextCentered) {
-        throw new System.NotImplementedException();
+        Text uiText = text.GetComponent<Text>();
+        RectTransform textRectTransform = text.GetComponent<RectTransform>();
+        Rect rect = textRectTransform.rect;
+        string str = uiText.text;
+
+        TextGenerator textGenerator = new TextGenerator(str.Length);
+        textGenerator.Populate(str, uiText.GetGenerationSettings(rect.size));
+        IList<UIVertex> verts = textGenerator.verts;
+
+        // Centre of the gap, relative to the top left of the laid-out text (y grows upward);
+        // character i's corners are verts i * 4 (top left) to i * 4 + 2 (bottom right).
+        Vector2 gapCenter;
+        int gapIndex = str.IndexOf(' ');
+        int lineCharIndex = gapIndex >= 0 ? gapIndex : str.Length - 1;
+        if (gapIndex >= 0) {
+            gapCenter = (verts[gapIndex * 4].position + verts[gapIndex * 4 + 2].position) / 2f;
+        } else if (str.Length > 0) {
+            // Half a line height past the last character.
+            Vector3 topRight = verts[lineCharIndex * 4 + 1].position;
+            Vector3 bottomRight = verts[lineCharIndex * 4 + 2].position;
+            float lineHeight = topRight.y - bottomRight.y;
+            gapCenter = new Vector2(topRight.x + lineHeight / 2f, topRight.y - lineHeight / 2f);
+        } else {
+            gapCenter = new Vector2(0f, -uiText.fontSize / 2f);
+        }
+
+        Vector2 localPosition;
+        if (isTextCentered) {
+            // Each line is centred across the rect and the block of lines down it.
+            float lineWidth = 0f;
+            float textHeight = 0f;
+            for (int i = 0; i < str.Length; i++) {
+                if (verts[i * 4].position.y == verts[lineCharIndex * 4].position.y) {
+                    lineWidth = Mathf.Max(lineWidth, verts[i * 4 + 1].position.x);
+                }
+                textHeight = Mathf.Max(textHeight, -verts[i * 4 + 2].position.y);
+            }
+            localPosition = new Vector2(rect.center.x - lineWidth / 2f + gapCenter.x, rect.center.y + textHeight / 2f + gapCenter.y);
+        } else {
+            localPosition = new Vector2(rect.xMin + gapCenter.x, rect.yMax + gapCenter.y);
+        }
+
+        Vector3 worldPosition = text.TransformPoint(localPosition);
+        icon.position = new Vector3(worldPosition.x, worldPosition.y, icon.position.z);
     }
 }

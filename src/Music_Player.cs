@@ -10,7 +10,26 @@ public static class Music_Player {
         PirateAction,
     }
 
+    // The looping source lives across scenes; the track it plays is kept in music.
+    private static AudioSource audioSource;
+    private static Music music;
+
+    // The track already playing goes on without a restart; another one replaces it. The tracks
+    // are art that is not here, so the source has no clip and plays nothing.
     public static void Play(Music music) {
-        throw new System.NotImplementedException();
+        // Unity's null check: the source is made again after a fresh start destroyed it.
+        if (audioSource == null) {
+            GameObject musicGameObject = new GameObject("Music_Player", typeof(AudioSource));
+            Object.DontDestroyOnLoad(musicGameObject);
+            audioSource = musicGameObject.GetComponent<AudioSource>();
+            audioSource.loop = true;
+            audioSource.spatialBlend = 0f;
+        } else if (Music_Player.music == music) {
+            audioSource.volume = Options.GetAudio(Options.AudioType.Music);
+            return;
+        }
+        Music_Player.music = music;
+        audioSource.volume = Options.GetAudio(Options.AudioType.Music);
+        audioSource.Play();
     }
 }

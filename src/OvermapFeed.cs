@@ -5,12 +5,17 @@ using UnityEngine;
 // Shown by Window_OvermapFeed.
 public static class OvermapFeed {
 
+    // What happened, oldest first; null until Init after a ResetInit (a new or loaded game).
+    private static List<string> eventList;
+
     public static void ResetInit() {
-        throw new System.NotImplementedException();
+        eventList = null;
     }
 
+    // Every entry to the overmap calls this; only the first after ResetInit starts an empty feed.
     public static void Init() {
-        throw new System.NotImplementedException();
+        if (eventList != null) return;
+        eventList = new List<string>();
     }
 
     public static void AddEvent_NodeRepaired(OvermapNode overmapNode) {

@@ -5,11 +5,12 @@ using UnityEngine;
 /// </summary>
 public static class Resource_Loader {
 
+    // The prefab's root; null when there is nothing at path.
     public static Transform Load(string path) {
-        throw new System.NotImplementedException();
+        return Resources.Load<Transform>(path);
     }
 
     public static Sprite LoadSprite(string path) {
-        throw new System.NotImplementedException();
+        return Resources.Load<Sprite>(path);
     }
 }

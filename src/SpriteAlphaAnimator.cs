@@ -5,8 +5,29 @@ using UnityEngine;
 /// </summary>
 public class SpriteAlphaAnimator : MonoBehaviour {
 
+    private SpriteRenderer spriteRenderer;
+    private Color color;
+    private float period;
+    private float timer;
+
     // Pulses spriteRenderer between transparent and color over period seconds.
     public void Setup(SpriteRenderer spriteRenderer, Color color, float period) {
-        throw new System.NotImplementedException();
+        this.spriteRenderer = spriteRenderer;
+        this.color = color;
+        this.period = period;
+        timer = 0f;
+        Refresh();
+    }
+
+    private void Update() {
+        if (spriteRenderer == null) return;
+        timer += Time.deltaTime;
+        Refresh();
+    }
+
+    // Transparent at the start of each period, full color half way through.
+    private void Refresh() {
+        float pulse = period > 0f ? .5f - .5f * Mathf.Cos(timer / period * 2f * Mathf.PI) : 1f;
+        spriteRenderer.color = new Color(color.r, color.g, color.b, color.a * pulse);
     }
 }

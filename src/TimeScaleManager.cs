@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -20,24 +21,60 @@ public static class TimeScaleManager {
         Hero_Intro,
     }
 
+    // Game time while an effect that slows it is on: a tenth of real time. Several slowing
+    // effects do not slow it further.
+    private const float SLOW_TIME_SCALE = .1f;
+
+    // The active effects; true for those that slow Time.timeScale.
+    private static Dictionary<Effect, bool> activeEffectDic = new Dictionary<Effect, bool>();
+
     public static void AddEffect(Effect effect) {
-        throw new System.NotImplementedException();
+        AddEffect(effect, true);
     }
 
-    // setTimeScale: whether Time.timeScale changes at once.
+    // setTimeScale: whether Time.timeScale changes at once. An effect added without it is kept
+    // (and removed) like the others but leaves game time as it is.
     public static void AddEffect(Effect effect, bool setTimeScale) {
-        throw new System.NotImplementedException();
+        activeEffectDic[effect] = setTimeScale;
+        Refresh();
     }
 
     public static void RemoveEffect(Effect effect) {
-        throw new System.NotImplementedException();
+        activeEffectDic.Remove(effect);
+        Refresh();
     }
 
+    // No effect is left and game time runs at normal speed.
     public static void ResetEffects() {
-        throw new System.NotImplementedException();
+        activeEffectDic.Clear();
+        Refresh();
     }
 
+    private static void Refresh() {
+        Time.timeScale = GetTimeScale(null);
+    }
+
+    // The time scale of the slowing effects, leaving out ignoreEffect.
+    private static float GetTimeScale(Effect? ignoreEffect) {
+        foreach (KeyValuePair<Effect, bool> pair in activeEffectDic) {
+            if (pair.Value && pair.Key != ignoreEffect) {
+                return SLOW_TIME_SCALE;
+            }
+        }
+        return 1f;
+    }
+
+    // A timer counts in real time slowed by every active effect except the one it belongs to, so
+    // the Super Self timer runs on through the Super Self effect, the Refresh combo's timer
+    // through the combo slowdown, and the knight intro's timer through the intro's own slowdown.
     public static float GetDeltaTime(TimeType timeType) {
-        throw new System.NotImplementedException();
+        Effect ownEffect;
+        switch (timeType) {
+            default:
+            case TimeType.Combo_SuperSelfTimer: ownEffect = Effect.Combo_SuperSelf; break;
+            case TimeType.Combo_RefreshTimer:   ownEffect = Effect.Combo_Slowdown; break;
+            case TimeType.Hero_Intro:           ownEffect = Effect.Hero_Intro; break;
+        }
+        return Time.unscaledDeltaTime * GetTimeScale(ownEffect);
     }
 }

@@ -843,6 +843,7 @@ public static class Workshop {
 		TryUploadFailure = failure;
 		
 		SteamAPICall_t handle = SteamUGC.CreateItem((AppId_t)STEAM_APP_ID, EWorkshopFileType.k_EWorkshopFileTypeCommunity);
+		if (handle == SteamAPICall_t.Invalid) { failure("Steam is not running"); return; }
 		OnCreateItemResultCallResult.Set(handle);
 	}
 	
@@ -1128,5 +1129,9 @@ public static class Workshop {
         
         Debug.Log( "Making sure defaultPreview.jpg exists");
 
+        Directory.CreateDirectory(WORKSHOP_LOC);
+        if (!File.Exists(WORKSHOP_LOC + "defaultPreview.jpg")) {
+            File.WriteAllBytes(WORKSHOP_LOC + "defaultPreview.jpg", new Texture2D(256, 256).EncodeToJPG());
+        }
     }
 }

@@ -8,11 +8,15 @@ public class Workshop_Knight : Workshop_Base {
 
     public string knightName;
 
+    // Reads the .ini and the sheet; throws on a missing file or a sheet of the wrong size.
     public Workshop_Knight(string parent, string name) : base(parent, name) {
-        throw new System.NotImplementedException();
+        Dictionary<string, string> keyValues = LoadIni();
+        // Without a Name line the file name stands in, as in the pack description.
+        knightName = keyValues.ContainsKey("Name") ? keyValues["Name"] : name;
+        LoadTexture(1024, 1024);
     }
 
     public static List<Workshop_Knight> GetAllList() {
-        throw new System.NotImplementedException();
+        return Workshop.workshopKnights;
     }
 }

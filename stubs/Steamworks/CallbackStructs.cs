@@ -95,4 +95,22 @@ namespace Steamworks
         public float m_flScore;
         public uint m_unNumChildren;
     }
+
+    public struct LeaderboardFindResult_t
+    {
+        public const int k_iCallback = 1104;
+        public SteamLeaderboard_t m_hSteamLeaderboard;
+        public byte m_bLeaderboardFound;
+    }
+
+    public struct LeaderboardScoreUploaded_t
+    {
+        public const int k_iCallback = 1106;
+        public byte m_bSuccess;
+        public SteamLeaderboard_t m_hSteamLeaderboard;
+        public int m_nScore;
+        public byte m_bScoreChanged;
+        public int m_nGlobalRankNew;
+        public int m_nGlobalRankPrevious;
+    }
 }

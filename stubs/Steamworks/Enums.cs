@@ -28,4 +28,11 @@ namespace Steamworks
     {
         k_EWorkshopFileTypeCommunity = 0,
     }
+
+    public enum ELeaderboardUploadScoreMethod
+    {
+        k_ELeaderboardUploadScoreMethodNone = 0,
+        k_ELeaderboardUploadScoreMethodKeepBest = 1,
+        k_ELeaderboardUploadScoreMethodForceUpdate = 2,
+    }
 }

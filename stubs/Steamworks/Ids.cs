@@ -67,6 +67,26 @@ namespace Steamworks
         {
             m_SteamAPICall = value;
         }
+
+        public static bool operator ==(SteamAPICall_t x, SteamAPICall_t y)
+        {
+            return x.m_SteamAPICall == y.m_SteamAPICall;
+        }
+
+        public static bool operator !=(SteamAPICall_t x, SteamAPICall_t y)
+        {
+            return !(x == y);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is SteamAPICall_t && this == (SteamAPICall_t)other;
+        }
+
+        public override int GetHashCode()
+        {
+            return m_SteamAPICall.GetHashCode();
+        }
     }
 
     public struct UGCUpdateHandle_t
@@ -99,6 +119,16 @@ namespace Steamworks
         public override string ToString()
         {
             return m_UGCHandle.ToString();
+        }
+    }
+
+    public struct SteamLeaderboard_t
+    {
+        public ulong m_SteamLeaderboard;
+
+        public override string ToString()
+        {
+            return m_SteamLeaderboard.ToString();
         }
     }
 }

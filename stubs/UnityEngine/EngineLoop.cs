@@ -13,12 +13,15 @@ namespace UnityEngine
         private static readonly List<Component> components = new List<Component>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        private static List<MonoBehaviour> sceneLoading;
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         // Builds the named scene's objects; set by the host. Answers false for a scene it does not know.
         public static Func<string, bool> SceneBuilder;
         public static string ActiveSceneName = "";
         public static string RequestedScene;
+        // An async scene load waiting for its activation.
+        public static AsyncOperation PendingLoad;
         public static bool QuitRequested;
 
         // ---- frame ----
@@ -36,14 +39,15 @@ namespace UnityEngine
                 IEnumerator routine = result as IEnumerator;
                 if (routine != null) mb.StartCoroutine(routine);
             }
-            foreach (MonoBehaviour mb in LiveBehaviours())
+            // As in Unity, a script enabled while a phase runs joins that phase from the next frame on.
+            foreach (MonoBehaviour mb in Running())
             {
-                if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "Update");
+                if (!mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "Update");
             }
             StepCoroutines();
-            foreach (MonoBehaviour mb in LiveBehaviours())
+            foreach (MonoBehaviour mb in Running())
             {
-                if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
+                if (!mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
             }
             foreach (Event e in Input.TakeGuiEvents())
             {
@@ -57,11 +61,19 @@ namespace UnityEngine
 
             ProcessDestroys();
             Input.EndFrame();
+            AsyncOperation loading = null;
+            if (RequestedScene == null && PendingLoad != null && PendingLoad.allowSceneActivation)
+            {
+                loading = PendingLoad;
+                PendingLoad = null;
+                RequestedScene = loading.m_SceneName;
+            }
             if (RequestedScene != null)
             {
                 string scene = RequestedScene;
                 RequestedScene = null;
                 SwitchScene(scene);
+                if (loading != null) loading.m_IsDone = true;
             }
         }
 
@@ -80,11 +92,23 @@ namespace UnityEngine
             }
         }
 
-        // One object of the scene, named after its script; it stands for scene data that is not here.
-        public static Component CreateSceneObject(Type script)
+        // Builds a scene's root objects, one per script and named after it; they stand for scene data that is not here.
+        // As in Unity, every object of the scene exists before the first Awake runs, so inspector references can
+        // point at the scene's objects.
+        public static void BuildScene(Type[] scripts)
         {
-            GameObject go = new GameObject(script.Name, false, true);
-            return go.AddComponent(script);
+            List<MonoBehaviour> loaded = new List<MonoBehaviour>();
+            sceneLoading = loaded;
+            foreach (Type script in scripts)
+            {
+                GameObject go = new GameObject(script.Name, false, true);
+                go.AddComponent(script);
+            }
+            sceneLoading = null;
+            foreach (MonoBehaviour mb in loaded)
+            {
+                if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Wake(mb, true);
+            }
         }
 
         // Destroys every object, kept ones too, and forgets pending work: a fresh start.
@@ -99,6 +123,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             RequestedScene = null;
+            PendingLoad = null;
             QuitRequested = false;
             ActiveSceneName = "";
         }
@@ -109,6 +134,13 @@ namespace UnityEngine
             {
                 if (!go.m_Destroyed) yield return go;
             }
+        }
+
+        private static List<MonoBehaviour> Running()
+        {
+            List<MonoBehaviour> list = LiveBehaviours();
+            list.RemoveAll(mb => !mb.m_Started || !mb.isActiveAndEnabled);
+            return list;
         }
 
         private static List<MonoBehaviour> LiveBehaviours()
@@ -198,14 +230,15 @@ namespace UnityEngine
             if (component.m_GameObject.m_IsAsset) return;
             components.Add(component);
             MonoBehaviour mb = component as MonoBehaviour;
-            if (mb != null && mb.m_GameObject.activeInHierarchy) Wake(mb);
+            if (mb != null && sceneLoading != null) sceneLoading.Add(mb);
+            else if (mb != null && mb.m_GameObject.activeInHierarchy) Wake(mb, false);
         }
 
-        private static void Wake(MonoBehaviour mb)
+        private static void Wake(MonoBehaviour mb, bool inScene)
         {
             if (mb.m_Awoken) return;
             mb.m_Awoken = true;
-            if (mb.m_GameObject.m_IsPlaceholder) Placeholders.FillFields(mb);
+            if (mb.m_GameObject.m_IsPlaceholder) Placeholders.FillFields(mb, inScene);
             Send(mb, "Awake");
             if (!mb.m_Destroyed && mb.m_Enabled && mb.m_GameObject.activeInHierarchy && !mb.m_OnEnableSent)
             {
@@ -227,7 +260,7 @@ namespace UnityEngine
                     if (isActive)
                     {
                         if (!node.activeInHierarchy) break;
-                        if (!mb.m_Awoken) Wake(mb);
+                        if (!mb.m_Awoken) Wake(mb, false);
                         else if (mb.m_Enabled && !mb.m_OnEnableSent)
                         {
                             mb.m_OnEnableSent = true;

@@ -63,9 +63,9 @@ namespace UnityEngine
     {
         internal bool m_IsDone;
         internal float m_Progress;
-        public bool isDone { get { return CheckDone(); } }
-        public float progress { get { return isDone ? 1f : m_Progress; } }
-        internal virtual bool CheckDone() { return m_IsDone; }
+        internal string m_SceneName;
+        public bool isDone { get { return m_IsDone; } }
+        public float progress { get { return m_IsDone ? 1f : m_Progress; } }
         public bool allowSceneActivation = true;
     }
 }

@@ -30,7 +30,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void FillFields(MonoBehaviour mb)
+        // inScene: the script is part of a scene being loaded, so a reference to a script type points at the scene's
+        // object of that type where there is one (a prefab cannot point into a scene, so clones never do).
+        internal static void FillFields(MonoBehaviour mb, bool inScene)
         {
             Type type = mb.GetType();
             if (IsEngineType(type)) return;
@@ -42,7 +44,8 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
                     if ((Object)current != null) continue;
-                    object blank = MakeFor(ft, f.Name, mb.transform);
+                    object blank = inScene ? SceneObject(ft) : null;
+                    if (blank == null) blank = MakeFor(ft, f.Name, mb.transform);
                     if (blank != null) f.SetValue(mb, blank);
                 }
                 else if (current == null && ft.IsArray && IsSerializable(ft.GetElementType()))
@@ -68,6 +71,19 @@ namespace UnityEngine
                     f.SetValue(mb, Activator.CreateInstance(ft));
                 }
             }
+        }
+
+        private static Object SceneObject(Type type)
+        {
+            if (!typeof(MonoBehaviour).IsAssignableFrom(type) || IsEngineType(type)) return null;
+            foreach (GameObject go in EngineLoop.LiveObjects())
+            {
+                foreach (Component c in go.m_Components)
+                {
+                    if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+                }
+            }
+            return null;
         }
 
         // A blank stand-in for an asset, a prefab or a scene reference of the given type.

@@ -1,4 +1,5 @@
-// Stand-in for Unity's SceneManager: a load hands the scene name to the host, which switches at the end of the frame.
+// Stand-in for Unity's SceneManager: a load hands the scene name to the host, which switches at the end of the frame
+// (an async load once its activation is allowed).
 namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
@@ -7,18 +8,14 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { EngineLoop.RequestedScene = sceneName; }
 
+        // Loading takes no time here: the scene waits at 0.9, as Unity's does, until its activation is allowed.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            EngineLoop.RequestedScene = sceneName;
-            return new SceneLoadOperation(sceneName);
-        }
-
-        // Done once the host has switched to the scene.
-        private class SceneLoadOperation : AsyncOperation
-        {
-            private readonly string sceneName;
-            public SceneLoadOperation(string sceneName) { this.sceneName = sceneName; }
-            internal override bool CheckDone() { return EngineLoop.ActiveSceneName == sceneName && EngineLoop.RequestedScene == null; }
+            AsyncOperation operation = new AsyncOperation();
+            operation.m_SceneName = sceneName;
+            operation.m_Progress = 0.9f;
+            EngineLoop.PendingLoad = operation;
+            return operation;
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's textures: Texture2D keeps its pixels (stored only once written; blank is transparent),
-// PNG/JPG decoding and PNG encoding hand on to StbImageSharp and StbImageWriteSharp; RenderTexture and MovieTexture hold data only.
+// PNG/JPG decoding and PNG/JPG encoding hand on to StbImageSharp and StbImageWriteSharp; RenderTexture and MovieTexture hold data only.
 using System.IO;
 using StbImageSharp;
 using StbImageWriteSharp;
@@ -134,6 +134,29 @@ namespace UnityEngine
             using (MemoryStream stream = new MemoryStream())
             {
                 new ImageWriter().WritePng(data, m_Width, m_Height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+                return stream.ToArray();
+            }
+        }
+
+        // JPG has no alpha: the colour is kept, transparency is dropped; quality 75 as Unity's default.
+        public byte[] EncodeToJPG()
+        {
+            byte[] data = new byte[m_Width * m_Height * 3];
+            if (m_Pixels != null)
+            {
+                for (int y = 0; y < m_Height; y++)
+                {
+                    for (int x = 0; x < m_Width; x++)
+                    {
+                        Color32 c = m_Pixels[y * m_Width + x];
+                        int dst = ((m_Height - 1 - y) * m_Width + x) * 3;
+                        data[dst] = c.r; data[dst + 1] = c.g; data[dst + 2] = c.b;
+                    }
+                }
+            }
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new ImageWriter().WriteJpg(data, m_Width, m_Height, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, 75);
                 return stream.ToArray();
             }
         }

@@ -14,6 +14,7 @@ public class FunctionTimerTests : GameTest
     [Fact]
     public void TimerFiresAfterItsDelayAndNotBefore()
     {
+        if (RunFresh()) return;
         int fired = 0;
         FunctionTimer.NewFunc(() => fired++, 1f);
         Frames(29);
@@ -27,6 +28,7 @@ public class FunctionTimerTests : GameTest
     [Fact]
     public void UnscaledTimerFiresWhileTimeIsStopped()
     {
+        if (RunFresh()) return;
         int scaled = 0, unscaled = 0;
         Time.timeScale = 0f;
         FunctionTimer.NewFunc(() => scaled++, 0.5f);
@@ -39,6 +41,7 @@ public class FunctionTimerTests : GameTest
     [Fact]
     public void UpdaterStopsOnceItsFunctionReturnsTrue()
     {
+        if (RunFresh()) return;
         int calls = 0;
         FunctionUpdater.NewFunc(() => ++calls == 3);
         Frames(10);
@@ -48,6 +51,7 @@ public class FunctionTimerTests : GameTest
     [Fact]
     public void TimerIsGoneAfterTheSceneIsSwitched()
     {
+        if (RunFresh()) return;
         int fired = 0;
         FunctionTimer.NewFunc(() => fired++, 1f);
         SceneManager.LoadScene("Empty");

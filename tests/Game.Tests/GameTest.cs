@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using Host;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Base of every test class: its own data folder, and a fresh engine started at the given scene.
+// Base of every test class: its own data folder (and working folder), and the game driven as a player drives it.
 public abstract class GameTest : IDisposable
 {
     protected readonly string dataFolder;
@@ -19,8 +24,104 @@ public abstract class GameTest : IDisposable
         Directory.SetCurrentDirectory(dataFolder);
     }
 
+    // The game keeps much of its state in statics, as a Unity game does. Each test is a new run of the game: the test
+    // method starts with `if (RunFresh()) return;`, which runs it again in its own load of the game and the tests.
+    protected bool RunFresh([CallerMemberName] string testName = null)
+    {
+        if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default) return false;
+        FreshLoad context = new FreshLoad();
+        try
+        {
+            Type type = context.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+            object test = Activator.CreateInstance(type);
+            try
+            {
+                type.GetMethod(testName).Invoke(test, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+            finally
+            {
+                ((IDisposable)test).Dispose();
+            }
+        }
+        finally
+        {
+            context.Unload();
+        }
+        return true;
+    }
+
+    private class FreshLoad : AssemblyLoadContext
+    {
+        public FreshLoad() : base(true) { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+            return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+        }
+    }
+
+    // A start of the game at the named scene (the boot scene when none is named).
     protected void Start(string scene) { GameHost.Start(scene); }
     protected void Frames(int count) { GameHost.Frames(count); }
+    protected void Command(string line) { GameHost.Command(line); }
+    protected void Press(string key) { GameHost.Command("press " + key); }
+    protected string ActiveScene { get { return EngineLoop.ActiveSceneName; } }
+
+    // Runs frames until the condition holds; false when it never did.
+    protected bool RunUntil(Func<bool> condition, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !EngineLoop.QuitRequested; i++)
+        {
+            if (condition()) return true;
+            EngineLoop.Frame();
+        }
+        return condition();
+    }
+
+    // What the game shows: "path: text" for every active object that shows text.
+    protected List<string> Screen() { return GameHost.Screen(); }
+    protected bool Shows(string text) { return Screen().Exists(line => line.Contains(text)); }
+
+    // The live object at a path of names from its scene root.
+    protected GameObject Find(string path)
+    {
+        string[] names = path.Split(new[] { '/' }, 2);
+        foreach (GameObject go in EngineLoop.LiveObjects())
+        {
+            if (go.transform.parent == null && go.name == names[0])
+            {
+                if (names.Length == 1) return go;
+                Transform child = go.transform.Find(names[1]);
+                return child != null ? child.gameObject : null;
+            }
+        }
+        return null;
+    }
+
+    // A player's first starts on a fresh machine: Steam asks for a restart four times, the game itself then writes
+    // steam_appid.txt and the fifth start goes on through the intro (skipped with Escape) to the menu, picking
+    // English where the game asks for a language.
+    protected void BootToMainMenu()
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            Start(Scenes.Boot);
+            Assert.True(EngineLoop.QuitRequested);
+        }
+        Start(Scenes.Boot);
+        Assert.False(EngineLoop.QuitRequested);
+        Press("Escape");
+        Assert.True(RunUntil(() => ActiveScene == "ChooseLanguage" || ActiveScene == "MainMenu", 900));
+        Frames(2);
+        if (ActiveScene == "ChooseLanguage") Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "MainMenu", 10));
+        Frames(2);
+    }
 
     public virtual void Dispose()
     {

@@ -221,4 +221,26 @@ public class MainMenuTests : GameTest
         Frames(185);
         Assert.Equal("GameCorpDX", visualGame.sprite.texture.name);
     }
+
+    [Fact]
+    public void NewsletterFieldTakesOnlyEmailCharactersAndReportsTheSendingFailure()
+    {
+        if (RunFresh()) return;
+        BeginMenu();
+        // There is no pointer here: the test clicks where a player would.
+        Find("EndlessNewsletter/TxtEmail").GetComponent<InputField>().OnPointerClick(null);
+        Command("type bad mail!@example.org");
+        Assert.True(Shows("EndlessNewsletter/TxtEmail/Text: badmail@example.org"));
+
+        Find("EndlessNewsletter/SubmitBtn").GetComponent<EndlessNewsletter_Button_UI>().OnPointerClick(null);
+        Assert.True(Find("EndlessNewsletter/Loading").activeSelf);
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!Shows("EndlessNewsletter/Result/Label") && clock.Elapsed.TotalSeconds < 30)
+        {
+            Frames(1);
+            System.Threading.Thread.Sleep(10);
+        }
+        Assert.True(Shows("EndlessNewsletter/Result/Label: Error!"));
+        Assert.False(Find("EndlessNewsletter/Loading").activeSelf);
+    }
 }

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine.UI.InputField: holds the validation callback set on it; nothing is drawn.
+// Stand-in for UnityEngine.UI.InputField: once clicked it takes the typed characters (OnGUI key events) through its
+// validation callback into its text and its Text child; nothing is drawn.
+using UnityEngine.EventSystems;
+
 namespace UnityEngine.UI
 {
     // Unity's InputField : Selectable chain collapses to MonoBehaviour.
@@ -8,11 +11,31 @@ namespace UnityEngine.UI
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         private OnValidateInput m_OnValidateInput;
+        private string m_Text = "";
+        private bool m_Focused;
 
         public OnValidateInput onValidateInput
         {
             get { return m_OnValidateInput; }
             set { m_OnValidateInput = value; }
+        }
+
+        public string text { get { return m_Text; } }
+        public bool isFocused { get { return m_Focused; } }
+
+        // A click on the field gives it the keyboard.
+        public void OnPointerClick(PointerEventData eventData) { m_Focused = true; }
+
+        private void OnGUI()
+        {
+            Event e = Event.current;
+            if (!m_Focused || e.type != EventType.KeyDown || e.character == '\0') return;
+            char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, e.character) : e.character;
+            if (c == '\0') return;
+            m_Text += c;
+            // The field shows its text through its Text child, as Unity's default field does.
+            Transform shown = transform.Find("Text");
+            if (shown != null && shown.GetComponent<Text>() != null) shown.GetComponent<Text>().text = m_Text;
         }
     }
 }

@@ -9,9 +9,21 @@ public class Overmap_NodeArmyHolder : IArmyHolder, IOvermapBattleable {
     private Army army;
 
     // soldierAmount -1 for nodes built from the map's node list, 0 for the hideout and single-battle
-    // nodes.
+    // nodes. -1 starts the garrison full: at the node's soldier maximum, which SetOvermapNodeInfo
+    // has set by then.
     public Overmap_NodeArmyHolder(OvermapNode overmapNode, bool isEnemy, int soldierAmount) {
-        throw new System.NotImplementedException();
+        this.overmapNode = overmapNode;
+        this.isEnemy = isEnemy;
+        if (soldierAmount < 0) {
+            soldierAmount = overmapNode.armySoldierAmountMax;
+        }
+        army = new Army(this, Army.Type.Building, soldierAmount);
+    }
+
+    // Load: the node is linked once every node has loaded.
+    private Overmap_NodeArmyHolder(bool isEnemy, int soldierAmount) {
+        this.isEnemy = isEnemy;
+        army = new Army(this, Army.Type.Building, soldierAmount);
     }
 
     // Temporary battle node around a unit or building: the node fights with that army.
@@ -39,8 +51,9 @@ public class Overmap_NodeArmyHolder : IArmyHolder, IOvermapBattleable {
         return false;
     }
 
+    // A destroyed village or outpost; a castle's garrison never dies, it changes hands.
     public bool IsDead() {
-        throw new System.NotImplementedException();
+        return overmapNode.IsDead();
     }
 
     public Army GetArmy() {
@@ -48,27 +61,32 @@ public class Overmap_NodeArmyHolder : IArmyHolder, IOvermapBattleable {
     }
 
     public int GetSoldierAmountMax() {
-        throw new System.NotImplementedException();
+        return overmapNode.armySoldierAmountMax;
     }
 
     public bool CanBeAttacked() {
-        throw new System.NotImplementedException();
+        return !overmapNode.IsDead();
     }
 
+    // As a roamer's, one for every 20 soldiers, and the node's defence bonus on top (villages,
+    // outposts and castles: twice their difficulty).
     public int GetOvermapBattleDamage() {
-        throw new System.NotImplementedException();
+        return Mathf.RoundToInt(GetArmy().soldierAmount / 20f) + overmapNode.GetBonusOvermapBattleDamage();
     }
 
+    // A trebuchet rock: the garrison loses soldiers. What becomes of the node is settled when it is
+    // attacked.
     public void OvermapDamage(int damage) {
-        throw new System.NotImplementedException();
+        overmapNode.OvermapDamage(damage);
     }
 
+    // A garrison stays in its node: nothing changes for it when a battle there begins or ends.
+    // The battle is fought at the node itself and Overmap_Battle hands the outcome to the node
+    // (OvermapBattleOver).
     public void BeginOvermapBattle(Overmap_Battle overmapBattle) {
-        throw new System.NotImplementedException();
     }
 
     public void EndOvermapBattle() {
-        throw new System.NotImplementedException();
     }
 
     public OvermapNode GetDefendingOvermapNode() {
@@ -77,11 +95,24 @@ public class Overmap_NodeArmyHolder : IArmyHolder, IOvermapBattleable {
 
     // ------ Save/Load ------
 
+    // Team, soldiers and the node's index in Overmap.nodeList.
     public string Save() {
-        throw new System.NotImplementedException();
+        string[] content = new string[] {
+            isEnemy ? "1" : "0",
+            "" + army.soldierAmount,
+            "" + MyUtils.Save_Index(Overmap.nodeList, overmapNode)
+        };
+        return string.Join("#OVERMAPNODEARMYHOLDER#", content);
     }
 
+    // OvermapNode.Save writes an empty string for a node without a garrison, which loads as none.
     public static Overmap_NodeArmyHolder Load(string save) {
-        throw new System.NotImplementedException();
+        if (save == string.Empty) return null;
+        string[] content = MyUtils.SplitString(save, "#OVERMAPNODEARMYHOLDER#");
+        Overmap_NodeArmyHolder overmapNodeArmyHolder = new Overmap_NodeArmyHolder(content[0] == "1", int.Parse(content[1]));
+        SaveLoad.LinkReferences += delegate {
+            overmapNodeArmyHolder.overmapNode = MyUtils.Load_Index(Overmap.nodeList, content[2]);
+        };
+        return overmapNodeArmyHolder;
     }
 }

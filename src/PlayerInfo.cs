@@ -2,8 +2,17 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The player's knight: level and experience, personal upgrades, army, look and name. Held by
-// GameState.playerInfo and saved inside the GameState save.
-public class PlayerInfo {
+// GameState.playerInfo and saved inside the GameState save. It holds the player's army, so it is
+// the army's holder.
+public class PlayerInfo : IArmyHolder {
+
+    // Levels count from 0 (shown as level 1); the last one is 150.
+    private const int LEVEL_MAX = 149;
+
+    // Personal upgrades and their top levels, as the upgrades window (Window_PlayerUpgrades_2)
+    // shows them.
+    private const int UPGRADE_LEVEL_MAX = 3;
+    private const int UPGRADE_LEVEL_MAX_COMBO = 4;
 
     public string playerName;
     public ISkeleton skeleton;
@@ -19,9 +28,14 @@ public class PlayerInfo {
     public int upgradeLevelDashRecharge;
     public int upgradeLevelSpecialsCounterMax;
     public int upgradeLevelSpecialsBarsMax;
+    private int upgradeLevelPassiveCombo;
+    private int upgradeLevelStartingCombo;
 
+    // A new knight: level 1, no army, a look of its own until the character creator sets one.
     public PlayerInfo() {
-        throw new System.NotImplementedException();
+        playerName = string.Empty;
+        skeleton = Skeleton.GetNewSkeleton(false, false);
+        army = new Army(this, Army.Type.Hero, 0);
     }
 
     // ------ Army ------
@@ -34,65 +48,173 @@ public class PlayerInfo {
         return army.soldierAmount;
     }
 
+    // Room left in the army under the army size the overmap upgrades allow.
     public int GetAmountOfSoldiersPlayerCanRecruit() {
-        throw new System.NotImplementedException();
+        return Mathf.Max(0, GetSoldierAmountMax() - army.soldierAmount);
     }
 
     public Texture2D GetSkeletonSpriteSheetOvermap() {
         return skeleton.GetSkeletonSpriteSheetOvermap();
     }
 
-    // ------ Level and experience ------
+    // ------ IArmyHolder ------
 
-    public void AddExperience(int amount, bool showEffect) {
-        throw new System.NotImplementedException();
+    public bool IsEnemy() {
+        return false;
     }
 
+    public bool IsPlayer() {
+        return true;
+    }
+
+    public int GetSoldierAmountMax() {
+        return GameState.overmapUpgrades.GetMaxArmy();
+    }
+
+    // ------ Level and experience ------
+
+    // Each level gained gives an upgrade point, and every second one a combo point as well.
+    // Several levels can be gained at once; the experience past the last level is dropped.
+    public void AddExperience(int amount, bool showEffect) {
+        if (IsMaxLevel(level)) return;
+        experience += amount;
+        bool levelUp = false;
+        while (!IsMaxLevel(level) && experience >= GetExperienceMax(level)) {
+            experience -= GetExperienceMax(level);
+            level++;
+            levelUp = true;
+            upgradePoints++;
+            if (level % 2 == 0) {
+                GameState.comboInfo.comboPoints++;
+            }
+        }
+        if (IsMaxLevel(level)) {
+            experience = 0;
+        }
+        if (levelUp && showEffect) {
+            Sound_Manager.PlaySound(myNameSpace.Sound.Ding);
+        }
+    }
+
+    // The experience that takes a knight from this level to the next: 100 at the start, 10 more
+    // for every level.
     public int GetExperienceMax(int level) {
-        throw new System.NotImplementedException();
+        return 100 + level * 10;
     }
 
     public bool IsMaxLevel(int level) {
-        throw new System.NotImplementedException();
+        return level >= LEVEL_MAX;
     }
 
     // Sets every personal upgrade to its maximum (New Game Plus).
     public void SetupMaxLevel() {
-        throw new System.NotImplementedException();
+        upgradeLevelMovementSpeed = UPGRADE_LEVEL_MAX;
+        upgradeLevelHealth = UPGRADE_LEVEL_MAX;
+        upgradeLevelDashRecharge = UPGRADE_LEVEL_MAX;
+        upgradeLevelSpecialsCounterMax = UPGRADE_LEVEL_MAX;
+        upgradeLevelSpecialsBarsMax = 3;
+        upgradeLevelPassiveCombo = UPGRADE_LEVEL_MAX_COMBO;
+        upgradeLevelStartingCombo = UPGRADE_LEVEL_MAX_COMBO;
+        upgradePoints = 0;
     }
 
     // ------ Stats ------
 
     public float GetCameraOrthographicSize() {
-        throw new System.NotImplementedException();
+        return 100f;
     }
 
+    // Combo bars the knight can fill: one, two once the two-bar combos unlock (level 11), four
+    // once the four-bar ones do (level 19); upgradeLevelSpecialsBarsMax adds bars of its own.
     public int GetSpecialsBarsMax() {
-        throw new System.NotImplementedException();
+        int levelBars = 1;
+        if (level >= 11) levelBars = 2;
+        if (level >= 19) levelBars = 4;
+        return Mathf.Max(levelBars, 1 + upgradeLevelSpecialsBarsMax);
     }
 
     public float GetMovementSpeed(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 70f;
+            case 1: return 77f;
+            case 2: return 84f;
+            case 3: return 91f;
+        }
     }
 
     public int GetHealth(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 100;
+            case 1: return 130;
+            case 2: return 160;
+            case 3: return 200;
+        }
     }
 
+    // Seconds for the dash to recharge.
     public float GetDashRecharge(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 1.5f;
+            case 1: return 1.25f;
+            case 2: return 1f;
+            case 3: return .75f;
+        }
     }
 
+    // Hits that fill one combo bar.
     public int GetSpecialsCounterMax(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 20;
+            case 1: return 17;
+            case 2: return 14;
+            case 3: return 11;
+        }
     }
 
+    // Seconds for a combo bar to fill by itself in battle; 0: it never does.
     public float GetPassiveCombo(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 0f;
+            case 1: return 30f;
+            case 2: return 25f;
+            case 3: return 20f;
+            case 4: return 15f;
+        }
     }
 
+    // Combo bars full when a battle begins.
     public int GetStartingCombo(int level) {
-        throw new System.NotImplementedException();
+        switch (level) {
+            default:
+            case 0: return 0;
+            case 1: return 1;
+            case 2: return 2;
+            case 3: return 3;
+            case 4: return 4;
+        }
+    }
+
+    // ------ Upgrades ------
+    // Each costs upgrade points: as many as the level it is bought at, plus one (as the overmap
+    // upgrades in GameState cost).
+
+    private int GetUpgradeCost(int upgradeLevel) {
+        return upgradeLevel + 1;
+    }
+
+    // Pays for the upgrade when there are points for it; false leaves points and level as they
+    // were.
+    private bool TryPayUpgrade(bool canUpgrade, int upgradeLevel) {
+        if (canUpgrade && upgradePoints >= GetUpgradeCost(upgradeLevel)) {
+            upgradePoints -= GetUpgradeCost(upgradeLevel);
+            return true;
+        }
+        return false;
     }
 
     // ------ Upgrades: Movement Speed ------
@@ -102,19 +224,25 @@ public class PlayerInfo {
     }
 
     public bool CanUpgradeMovementSpeed() {
-        throw new System.NotImplementedException();
+        return upgradeLevelMovementSpeed < UPGRADE_LEVEL_MAX;
     }
 
     public int GetUpgradeCostMovementSpeed() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelMovementSpeed);
     }
 
     public bool TryUpgradeMovementSpeed() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradeMovementSpeed(), upgradeLevelMovementSpeed)) {
+            UpgradeMovementSpeed();
+            return true;
+        }
+        return false;
     }
 
     public void UpgradeMovementSpeed() {
-        throw new System.NotImplementedException();
+        if (CanUpgradeMovementSpeed()) {
+            upgradeLevelMovementSpeed++;
+        }
     }
 
     // ------ Upgrades: Health ------
@@ -124,19 +252,25 @@ public class PlayerInfo {
     }
 
     public bool CanUpgradeHealth() {
-        throw new System.NotImplementedException();
+        return upgradeLevelHealth < UPGRADE_LEVEL_MAX;
     }
 
     public int GetUpgradeCostHealth() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelHealth);
     }
 
     public bool TryUpgradeHealth() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradeHealth(), upgradeLevelHealth)) {
+            UpgradeHealth();
+            return true;
+        }
+        return false;
     }
 
     public void UpgradeHealth() {
-        throw new System.NotImplementedException();
+        if (CanUpgradeHealth()) {
+            upgradeLevelHealth++;
+        }
     }
 
     // ------ Upgrades: Dash Recharge ------
@@ -146,19 +280,25 @@ public class PlayerInfo {
     }
 
     public bool CanUpgradeDashRecharge() {
-        throw new System.NotImplementedException();
+        return upgradeLevelDashRecharge < UPGRADE_LEVEL_MAX;
     }
 
     public int GetUpgradeCostDashRecharge() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelDashRecharge);
     }
 
     public bool TryUpgradeDashRecharge() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradeDashRecharge(), upgradeLevelDashRecharge)) {
+            UpgradeDashRecharge();
+            return true;
+        }
+        return false;
     }
 
     public void UpgradeDashRecharge() {
-        throw new System.NotImplementedException();
+        if (CanUpgradeDashRecharge()) {
+            upgradeLevelDashRecharge++;
+        }
     }
 
     // ------ Upgrades: Specials Counter Max ------
@@ -168,64 +308,119 @@ public class PlayerInfo {
     }
 
     public bool CanUpgradeSpecialsCounterMax() {
-        throw new System.NotImplementedException();
+        return upgradeLevelSpecialsCounterMax < UPGRADE_LEVEL_MAX;
     }
 
     public int GetUpgradeCostSpecialsCounterMax() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelSpecialsCounterMax);
     }
 
     public bool TryUpgradeSpecialsCounterMax() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradeSpecialsCounterMax(), upgradeLevelSpecialsCounterMax)) {
+            UpgradeSpecialsCounterMax();
+            return true;
+        }
+        return false;
     }
 
     public void UpgradeSpecialsCounterMax() {
-        throw new System.NotImplementedException();
+        if (CanUpgradeSpecialsCounterMax()) {
+            upgradeLevelSpecialsCounterMax++;
+        }
     }
 
     // ------ Upgrades: Passive Combo ------
 
     public int GetUpgradeLevelPassiveCombo() {
-        throw new System.NotImplementedException();
+        return upgradeLevelPassiveCombo;
     }
 
     public bool CanUpgradePassiveCombo() {
-        throw new System.NotImplementedException();
+        return upgradeLevelPassiveCombo < UPGRADE_LEVEL_MAX_COMBO;
     }
 
     public int GetUpgradeCostPassiveCombo() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelPassiveCombo);
     }
 
     public bool TryUpgradePassiveCombo() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradePassiveCombo(), upgradeLevelPassiveCombo)) {
+            upgradeLevelPassiveCombo++;
+            return true;
+        }
+        return false;
     }
 
     // ------ Upgrades: Starting Combo ------
 
     public int GetUpgradeLevelStartingCombo() {
-        throw new System.NotImplementedException();
+        return upgradeLevelStartingCombo;
     }
 
     public bool CanUpgradeStartingCombo() {
-        throw new System.NotImplementedException();
+        return upgradeLevelStartingCombo < UPGRADE_LEVEL_MAX_COMBO;
     }
 
     public int GetUpgradeCostStartingCombo() {
-        throw new System.NotImplementedException();
+        return GetUpgradeCost(upgradeLevelStartingCombo);
     }
 
     public bool TryUpgradeStartingCombo() {
-        throw new System.NotImplementedException();
+        if (TryPayUpgrade(CanUpgradeStartingCombo(), upgradeLevelStartingCombo)) {
+            upgradeLevelStartingCombo++;
+            return true;
+        }
+        return false;
     }
 
     // ------ Save/Load ------
 
+    // Fields are read back by their place, so new ones go at the end (Load pads them for older
+    // saves). The overmap hero is the map's to save; Overmap links it back.
     public string Save() {
-        throw new System.NotImplementedException();
+        string[] content = new string[] {
+            playerName,
+            skeleton.SaveSkeleton(),
+            "" + army.soldierAmount,
+            "" + level,
+            "" + experience,
+            "" + upgradePoints,
+            "" + upgradeLevelMovementSpeed,
+            "" + upgradeLevelHealth,
+            "" + upgradeLevelDashRecharge,
+            "" + upgradeLevelSpecialsCounterMax,
+            "" + upgradeLevelSpecialsBarsMax,
+            "" + upgradeLevelPassiveCombo,
+            "" + upgradeLevelStartingCombo
+        };
+        return string.Join("#PLAYERINFO#", content);
     }
 
     public static PlayerInfo Load(string save) {
-        throw new System.NotImplementedException();
+        string[] content = MyUtils.SplitString(save, "#PLAYERINFO#");
+        PlayerInfo playerInfo = new PlayerInfo(content);
+        return playerInfo;
+    }
+
+    private PlayerInfo(string[] content) {
+        playerName = content[0];
+        if (GameHandler.IsOldOrEqualVersion(VersionInfo.versionLoaded, "1.04c")) {
+            content[1] = Skeleton.FixOldSkeletonSaves_V014c(content[1]);
+        }
+        skeleton = Skeleton.LoadSkeleton(content[1]);
+        army = new Army(this, Army.Type.Hero, int.Parse(content[2]));
+        level = int.Parse(content[3]);
+        experience = int.Parse(content[4]);
+        upgradePoints = int.Parse(content[5]);
+        upgradeLevelMovementSpeed = int.Parse(content[6]);
+        upgradeLevelHealth = int.Parse(content[7]);
+        upgradeLevelDashRecharge = int.Parse(content[8]);
+        upgradeLevelSpecialsCounterMax = int.Parse(content[9]);
+        MyUtils.StringArrPushIfIndex(10, ref content, "0");
+        upgradeLevelSpecialsBarsMax = int.Parse(content[10]);
+        MyUtils.StringArrPushIfIndex(11, ref content, "0");
+        upgradeLevelPassiveCombo = int.Parse(content[11]);
+        MyUtils.StringArrPushIfIndex(12, ref content, "0");
+        upgradeLevelStartingCombo = int.Parse(content[12]);
     }
 }

@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 // Saves and loads the whole campaign (GameState, Overmap). While loading, objects add callbacks to
 // LinkReferences to resolve saved list indices once every list is loaded; LinkReferences_Late runs
 // after them.
+// A save file holds the game version on its first line, then the game settings, the game state,
+// the overmap and the stats joined by "#SAVELOAD#".
 public static class SaveLoad {
 
     public static MyUtils.DelVoid LinkReferences;
@@ -14,20 +17,60 @@ public static class SaveLoad {
     // Name of the save file being loaded.
     public static string loadFile;
 
+    private const string AUTOSAVE_NAME = "Autosave";
+    private static string[] loadContent;
+
     // null: save under the current save name.
     public static void Save(string saveName) {
-        throw new System.NotImplementedException();
+        if (saveName == null) {
+            saveName = Save_Load_Handler.lastSaveName;
+        }
+        if (saveName == string.Empty) {
+            saveName = "Save_" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
+        }
+        string[] saveArray = new string[] {
+            GameSettings.Save(), GameState.Save(), Overmap.Save(), GameState_Stats.Save(),
+        };
+        Directory.CreateDirectory(Save_Load_Handler.SAVE_LOC);
+        File.WriteAllText(Save_Load_Handler.SAVE_LOC + saveName + Save_Load_Handler.SAVE_EXTENSION, GameHandler.version + "\n" + string.Join("#SAVELOAD#", saveArray));
+
+        Save_Load_Handler.lastSaveName = saveName;
+        Save_Load_Handler.lastSaveTime = System.DateTime.Now.ToString("HH:mm");
+        Debug.Log("Saved: " + saveName);
     }
 
+    // Kept apart from the player's own saves, so an autosave never writes over one of them.
     public static void AutoSave() {
-        throw new System.NotImplementedException();
+        string lastSaveName = Save_Load_Handler.lastSaveName;
+        Save(AUTOSAVE_NAME);
+        // The player's next save goes to their own file again.
+        Save_Load_Handler.lastSaveName = lastSaveName;
     }
 
+    // Reads the file picked by Save_Load_Handler and the game settings, which the rest needs
+    // first.
     public static void LoadFirst() {
-        throw new System.NotImplementedException();
+        string[] lines = File.ReadAllText(Save_Load_Handler.SAVE_LOC + loadFile).Split(new char[] { '\n' }, 2);
+        saveVersion = lines[0];
+        VersionInfo.versionLoaded = saveVersion;
+        loadContent = MyUtils.SplitString(lines[1], "#SAVELOAD#");
+        LinkReferences = null;
+        LinkReferences_Late = null;
+        GameSettings.Load(loadContent[0]);
     }
 
     public static void Load() {
-        throw new System.NotImplementedException();
+        GameState.Load(loadContent[1]);
+        Overmap.Load(loadContent[2]);
+        GameState_Stats.Load(loadContent[3]);
+
+        if (LinkReferences != null) LinkReferences();
+        if (LinkReferences_Late != null) LinkReferences_Late();
+        LinkReferences = null;
+        LinkReferences_Late = null;
+
+        // Saving again goes back to the same file.
+        string name = Path.GetFileNameWithoutExtension(loadFile);
+        Save_Load_Handler.lastSaveName = name == AUTOSAVE_NAME ? string.Empty : name;
     }
 }

@@ -576,10 +576,7 @@ public class Window_HeroOrders : MonoBehaviour {
         }
     }
     private void DeSelectOvermapHandlerHero(Overmap_Hero overmapHero) {
-        // Clears the visuals of displayHero, not of the overmapHero argument; callers pass
-        // selectedHero here too, so this only touches the right marker when both fields point at
-        // the same hero.
-        OvermapHandler_Hero overmapHandlerHero = OvermapHandler.GetOvermapHeroVisual(displayHero);
+        OvermapHandler_Hero overmapHandlerHero = OvermapHandler.GetOvermapHeroVisual(overmapHero);
         if(overmapHandlerHero != null) {
             if(overmapHandlerHero.transform.Find("SelectedHeroCircle") != null) {
                 Destroy(overmapHandlerHero.transform.Find("SelectedHeroCircle").gameObject);

@@ -24,11 +24,22 @@ namespace Host
             { "Workshop", new Type[] { typeof(Dont_Destroy_Creator), typeof(SpriteHolder), typeof(Window_InfoDialog), typeof(Window_MultipleChoice), typeof(Window_GamepadKeyboard), typeof(WorkshopScene), typeof(WorkshopScene_WorkshopResult), typeof(Loader_Callback) } },
         };
 
+        // Scripts that the code places under a parent: UICanvas finds the UI camera as its sibling.
+        private static readonly Dictionary<Type, string> parents = new Dictionary<Type, string>
+        {
+            { typeof(UICanvas), "UI" },
+        };
+
         // Inspector arrays that the code indexes, with the length the code reads from them.
         static Scenes()
         {
             // A key click is picked at random from the array, so it needs at least one clip.
             Placeholders.ArrayLengths["CalneVelIntro.keySounds"] = 1;
+            // Overmap.BuildOvermap_Regions reads one region entry for each region it builds: 9 on Alpha (regions
+            // 0 to 8), 33 on Large (0 to 32), 1 on Empty.
+            Placeholders.ArrayLengths["SpriteHolder.map_Alpha_MapRegionInfoArr"] = 9;
+            Placeholders.ArrayLengths["SpriteHolder.map_Large_MapRegionInfoArr"] = 33;
+            Placeholders.ArrayLengths["SpriteHolder.map_Empty_MapRegionInfoArr"] = 1;
         }
 
         // Each root script gets one object named after it; those objects stand for the missing scene data.
@@ -36,7 +47,7 @@ namespace Host
         {
             Type[] roots;
             if (!table.TryGetValue(scene, out roots)) return false;
-            EngineLoop.BuildScene(roots);
+            EngineLoop.BuildScene(roots, parents);
             return true;
         }
     }

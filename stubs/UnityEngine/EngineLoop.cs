@@ -92,16 +92,19 @@ namespace UnityEngine
             }
         }
 
-        // Builds a scene's root objects, one per script and named after it; they stand for scene data that is not here.
+        // Builds a scene's objects, one per script and named after it; they stand for scene data that is not here. A
+        // script whose code reaches for its parent gets its object under a blank parent of the given name.
         // As in Unity, every object of the scene exists before the first Awake runs, so inspector references can
         // point at the scene's objects.
-        public static void BuildScene(Type[] scripts)
+        public static void BuildScene(Type[] scripts, Dictionary<Type, string> parentNames)
         {
             List<MonoBehaviour> loaded = new List<MonoBehaviour>();
             sceneLoading = loaded;
             foreach (Type script in scripts)
             {
                 GameObject go = new GameObject(script.Name, false, true);
+                string parentName;
+                if (parentNames.TryGetValue(script, out parentName)) go.m_Transform.SetParent(new GameObject(parentName, false, true).m_Transform, false);
                 go.AddComponent(script);
             }
             sceneLoading = null;

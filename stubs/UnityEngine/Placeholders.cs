@@ -12,6 +12,10 @@ namespace UnityEngine
         // Inspector arrays that the code indexes at fixed places: "Type.field" -> the length the code reads.
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
 
+        // Scene data that a test hands in (say, a small map on SpriteHolder's map prefabs): called for each script of a
+        // scene being built, once its blanks are filled and before its Awake. None by default.
+        public static Action<MonoBehaviour> SceneData;
+
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         private static bool IsEngineType(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
@@ -71,6 +75,7 @@ namespace UnityEngine
                     f.SetValue(mb, Activator.CreateInstance(ft));
                 }
             }
+            if (inScene && SceneData != null) SceneData(mb);
         }
 
         private static Object SceneObject(Type type)

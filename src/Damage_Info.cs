@@ -48,12 +48,17 @@ public class Damage_Info {
         this.building = building;
     }
 
+    // The six amounts in the constructor's order (Hero_Info saves its hits with them).
     public string Save() {
-        throw new System.NotImplementedException();
+        string[] content = new string[] {
+            "" + player, "" + minion, "" + shielder, "" + arrow, "" + hero, "" + building
+        };
+        return string.Join("#DAMAGEINFO#", content);
     }
 
     public static Damage_Info Load(string save) {
-        throw new System.NotImplementedException();
+        string[] content = MyUtils.SplitString(save, "#DAMAGEINFO#");
+        return new Damage_Info(int.Parse(content[0]), int.Parse(content[1]), int.Parse(content[2]), int.Parse(content[3]), int.Parse(content[4]), int.Parse(content[5]));
     }
 
     public byte[] Save_Byte() {

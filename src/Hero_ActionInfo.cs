@@ -26,49 +26,110 @@ public class Hero_ActionInfo {
     /// Returns null for a type that has no action info.
     /// </summary>
     public static Hero_ActionInfo Spawn(Type type) {
-        throw new System.NotImplementedException();
+        // None and CombatAction (the knight's normal fighting) have no action info of their own.
+        switch (type) {
+            default:
+            case Type.None:
+            case Type.CombatAction:
+                return null;
+            case Type.FovAttack:                        return Hero_ActionInfo_FovAttack.Spawn();
+            case Type.Inspire:                          return Hero_ActionInfo_Inspire.Spawn();
+            case Type.Healing:                          return Hero_ActionInfo_Healing.Spawn();
+            case Type.Mortars:                          return Hero_ActionInfo_Mortars.Spawn();
+            case Type.Earthshatter:                     return Hero_ActionInfo_Earthshatter.Spawn();
+            case Type.ThrowTraps:                       return Hero_ActionInfo_ThrowTraps.Spawn();
+            case Type.Passive_ArrowDeflect:             return Hero_ActionInfo_Passive_ArrowDeflect.Spawn();
+            case Type.Passive_Regeneration:             return Hero_ActionInfo_Passive_Regeneration.Spawn();
+            case Type.Passive_UnitRandomHealthButtons:  return Hero_ActionInfo_Passive_UnitRandomHealthButtons.Spawn();
+            case Type.Passive_RiposteWrongButton:       return Hero_ActionInfo_Passive_RiposteWrongButton.Spawn();
+        }
     }
 
+    /// <summary>
+    /// A saved action is its type's name; the level-scaled settings are not saved, since
+    /// Hero_Info's load runs SetupAll, which sets them again from the hero's levels.
+    /// </summary>
     public static Hero_ActionInfo Load(string save) {
-        throw new System.NotImplementedException();
+        return Spawn(MyUtils.GetEnumFromString<Type>(save));
     }
 
     public static string Save_Static(Hero_ActionInfo heroActionInfo) {
-        throw new System.NotImplementedException();
+        return heroActionInfo.type.ToString();
     }
 
     /// <summary>
     /// Every type a hero of this side and level can be given.
     /// </summary>
     public static List<Type> GetAllTypesList(bool isEnemy, int level) {
-        throw new System.NotImplementedException();
+        // A type comes with the lowest level the preset heroes carry it at (Hero_Info.GetMiniHeroInfo).
+        // FovAttack every hero has from the start; CombatAction is no action info.
+        // There are always more than SetupHeroActions asks for: friendly heroes need up to 5,
+        // enemies up to 4.
+        List<Type> typeList = new List<Type>();
+        typeList.Add(Type.Healing);
+        typeList.Add(Type.Mortars);
+        typeList.Add(Type.Passive_ArrowDeflect);
+        if (level >= 3) typeList.Add(Type.Inspire);
+        if (level >= 5) typeList.Add(Type.Passive_Regeneration);
+        if (level >= 5) typeList.Add(Type.ThrowTraps);
+        if (level >= 7) typeList.Add(Type.Earthshatter);
+        if (isEnemy) {
+            // These two make the player's own buttons harder, so only enemies have them
+            if (level >= 4) typeList.Add(Type.Passive_UnitRandomHealthButtons);
+            if (level >= 9) typeList.Add(Type.Passive_RiposteWrongButton);
+        }
+        return typeList;
     }
 
+    /// <summary>
+    /// The battle's knight list shows an icon for every skill; None and CombatAction are none.
+    /// </summary>
     public static bool ShowTypeInGameSceneHeroWindow(Type type) {
-        throw new System.NotImplementedException();
+        switch (type) {
+            case Type.None:
+            case Type.CombatAction:
+                return false;
+            default:
+                return true;
+        }
     }
 
+    // There are no string tables for skills: the name and description show the type's name, as
+    // Localization shows a key's name.
     public static string GetName(Type type) {
-        throw new System.NotImplementedException();
+        return type == Type.None ? string.Empty : type.ToString();
     }
 
     public static string GetDescription(Type type) {
-        throw new System.NotImplementedException();
+        return type == Type.None ? string.Empty : type + "_Description";
     }
 
 
     public Type type;
 
-    public void SetupDefense(int level) {
-        throw new System.NotImplementedException();
+    // The levels the settings were last set up with (Hero_Info.SetupAll passes the hero's level
+    // plus its defense or attack level, 0 to 18); the kinds scale their settings from them.
+    public int levelDefense;
+    public int levelAttack;
+
+    public virtual void SetupDefense(int level) {
+        levelDefense = level;
     }
 
-    public void SetupAttack(int level) {
-        throw new System.NotImplementedException();
+    public virtual void SetupAttack(int level) {
+        levelAttack = level;
     }
 
     public bool IsPassive() {
-        throw new System.NotImplementedException();
+        switch (type) {
+            case Type.Passive_ArrowDeflect:
+            case Type.Passive_Regeneration:
+            case Type.Passive_UnitRandomHealthButtons:
+            case Type.Passive_RiposteWrongButton:
+                return true;
+            default:
+                return false;
+        }
     }
 
     public bool CanUse() {

@@ -1208,6 +1208,8 @@ public static class Overmap {
     public static string Save_Index_IOvermapBattleable(IOvermapBattleable overmapBattleable) {
         if (overmapBattleable is OvermapNode) {
             return "N" + nodeList.IndexOf(overmapBattleable as OvermapNode);
+        } else if (overmapBattleable is Overmap_NodeArmyHolder) {
+            return "N" + nodeList.IndexOf((overmapBattleable as Overmap_NodeArmyHolder).overmapNode);
         } else if (overmapBattleable is Overmap_Roamer) {
             return "R" + roamerList.IndexOf(overmapBattleable as Overmap_Roamer);
         } else if (overmapBattleable is Overmap_Convoy) {
@@ -1229,7 +1231,7 @@ public static class Overmap {
         int index;
         if (save[0] == 'N') {
             if (int.TryParse(save.Substring(1), out index) && index != -1) {
-                return nodeList[index] as IOvermapBattleable;
+                return nodeList[index].overmapNodeArmyHolder;
             }
         } else if (save[0] == 'R') {
             if (int.TryParse(save.Substring(1), out index) && index != -1) {

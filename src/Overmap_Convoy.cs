@@ -74,9 +74,9 @@ public class Overmap_Convoy : IArmyHolder, IOvermapUnit, IOvermapBattleable
     }
 
     /// <summary>
-    /// Field order must match Save: from index, to index, enemy flag, position, gold, soldiers.
-    /// Nodes are linked only after all nodes load, so from and to are null until
-    /// SaveLoad.LinkReferences runs. soldierAmountMax is not saved and stays 0 after a load.
+    /// Field order must match Save: from index, to index, enemy flag, position, gold, soldiers,
+    /// soldier maximum (older saves lack it: twice the soldiers). Nodes are linked only after all
+    /// nodes load, so from and to are null until SaveLoad.LinkReferences runs.
     /// </summary>
     public Overmap_Convoy(string save)
     {
@@ -89,6 +89,8 @@ public class Overmap_Convoy : IArmyHolder, IOvermapUnit, IOvermapBattleable
         goldAmount = int.Parse(data[4]);
 
         this.army = new Army(this, Army.Type.Convoy, int.Parse(data[5]));
+        MyUtils.StringArrPushIfIndex(6, ref data, "" + army.soldierAmount * 2);
+        this.soldierAmountMax = int.Parse(data[6]);
         
         this.overmapMovement = new Overmap_Movement(GetPosition, @set => { position = @set; }, speed);
         TestEnemyMinionBoost();
@@ -286,6 +288,7 @@ public class Overmap_Convoy : IArmyHolder, IOvermapUnit, IOvermapBattleable
             MyUtils.Save_Vector2(position),
             "" + goldAmount,
             "" + army.soldierAmount,
+            "" + soldierAmountMax,
         };
 
         return string.Join("#OVERMAPCONVOY#", data);

@@ -134,7 +134,7 @@ public class Overmap_Hero : IOvermapUnit, IOvermapBattleable, IArmyHolder, IGoin
         heroMovement = new Overmap_Movement(
             GetPosition,
             (set) => {
-                position = set;
+                this.position = set;
             },
             speed
         );
@@ -177,11 +177,12 @@ public class Overmap_Hero : IOvermapUnit, IOvermapBattleable, IArmyHolder, IGoin
         }
 
         heroInfo = heroRecruitInfo.heroInfo;
+        heroInfo.overmapHero = this;
 
         heroMovement = new Overmap_Movement(
             GetPosition,
             (set) => {
-                position = set;
+                this.position = set;
             },
             speed
         );

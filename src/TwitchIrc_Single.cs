@@ -14,8 +14,11 @@ public class TwitchIrc_Single {
     public static event Action<TwitchIrc.TwitchTags> onExperienceDrop;
     public static event Action<TwitchIrc.TwitchTags> onScreamer;
 
+    // On while the chat connection is up; nothing connects to Twitch chat yet (a later issue).
+    private static bool isEnabled;
+
     public static bool IsEnabled() {
-        throw new System.NotImplementedException();
+        return isEnabled;
     }
 
     public static string GetKnightUsername() {

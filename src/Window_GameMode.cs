@@ -54,6 +54,8 @@ public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
         OvermapSceneHandler.load = false;
         OvermapSceneHandler.newGame = true;
         OvermapSceneHandler.gameMode = gameMode;
+        // The new campaign's first save goes to a new file, not over the last one's.
+        Save_Load_Handler.lastSaveName = string.Empty;
         Overmap.ResetInit();
         GameState.SetGameMode(gameMode);
         Loader.Load("NewGameSettings");

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
         public float spatialBlend;
         public int priority = 128;

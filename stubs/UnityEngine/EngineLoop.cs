@@ -85,7 +85,6 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_KeepOnLoad) DestroyNow(go);
             }
             ActiveSceneName = sceneName;
-            Time.SceneLoaded();
             if (SceneBuilder == null || !SceneBuilder(sceneName))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");

@@ -13,10 +13,8 @@ namespace UnityEngine
         public EventModifiers modifiers;
 
         public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-        public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag; } }
         public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
         public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-        public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 
         public void Use() { type = EventType.Used; }
     }

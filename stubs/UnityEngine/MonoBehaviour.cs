@@ -19,8 +19,6 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, routine); }
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
     }
 
     public class YieldInstruction

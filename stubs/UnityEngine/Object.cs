@@ -21,7 +21,6 @@ namespace UnityEngine
         internal virtual string GetObjectName() { return m_Name; }
         internal virtual void SetObjectName(string value) { m_Name = value; }
 
-        public int GetInstanceID() { return m_InstanceId; }
 
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
@@ -53,7 +52,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { EngineLoop.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { EngineLoop.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { EngineLoop.KeepOnLoad(target); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

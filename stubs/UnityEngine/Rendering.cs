@@ -64,7 +64,6 @@ namespace UnityEngine
             get { if (m_Mesh == null) m_Mesh = new Mesh(); return m_Mesh; }
             set { m_Mesh = value; }
         }
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
     public class Renderer : Component
@@ -72,7 +71,6 @@ namespace UnityEngine
         private Material m_Material;
         private bool m_Enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
@@ -86,7 +84,6 @@ namespace UnityEngine
             }
             set { m_Material = value; }
         }
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -99,8 +96,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public class TextMesh : Component
@@ -109,7 +104,6 @@ namespace UnityEngine
         public Font font;
         public Color color = Color.white;
         public int fontSize;
-        public float characterSize = 1f;
     }
 
     public class TextAsset : Object

@@ -6,7 +6,6 @@ namespace UnityEngine
         public static int width { get { return 1920; } }
         public static int height { get { return 1080; } }
         public static bool fullScreen = true;
-        public static void SetResolution(int width, int height, bool fullscreen) { fullScreen = fullscreen; }
     }
 
     public static class QualitySettings

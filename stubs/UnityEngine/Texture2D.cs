@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Texture : Object
     {
         public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
         public virtual int width { get { return 0; } }
         public virtual int height { get { return 0; } }
     }
@@ -186,5 +185,4 @@ namespace UnityEngine
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 }

@@ -7,18 +7,15 @@ namespace UnityEngine
 
         private static float m_Time;
         private static float m_UnscaledTime;
-        private static float m_LevelLoadTime;
         private static int m_FrameCount;
 
         public static float timeScale = 1f;
 
         public static float deltaTime { get { return FrameLength * timeScale; } }
         public static float unscaledDeltaTime { get { return FrameLength; } }
-        public static float fixedDeltaTime { get { return 0.02f; } }
         public static float time { get { return m_Time; } }
         public static float unscaledTime { get { return m_UnscaledTime; } }
         public static float realtimeSinceStartup { get { return m_UnscaledTime; } }
-        public static float timeSinceLevelLoad { get { return m_Time - m_LevelLoadTime; } }
         public static int frameCount { get { return m_FrameCount; } }
 
         internal static void BeginFrame()
@@ -28,14 +25,11 @@ namespace UnityEngine
             m_UnscaledTime += FrameLength;
         }
 
-        internal static void SceneLoaded() { m_LevelLoadTime = m_Time; }
-
         // A fresh start (tests): clock at zero and normal speed.
         public static void ResetClock()
         {
             m_Time = 0f;
             m_UnscaledTime = 0f;
-            m_LevelLoadTime = 0f;
             m_FrameCount = 0;
             timeScale = 1f;
         }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -34,6 +34,5 @@ namespace UnityEngine
 
         public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
 
-        public void Dispose() { }
     }
 }

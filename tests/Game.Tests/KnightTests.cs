@@ -24,8 +24,7 @@ public class KnightTests : GameTest
 
     private void StartCampaign()
     {
-        // UICanvas.Awake stops without its UI camera beside it (see OvermapTests).
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception && !message.Contains("at UICanvas.Awake()")) exceptions.Add(message); };
+        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
         TestMap.Use(40, 1, 5, 6);
         System.Action<MonoBehaviour> mapData = Placeholders.SceneData;
         Placeholders.SceneData = mb =>

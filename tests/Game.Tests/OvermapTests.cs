@@ -142,10 +142,7 @@ public class OvermapTests : GameTest
 
     private void StartCampaign(int enemyCastleSoldiers, params int[] friendlyRegions)
     {
-        // UICanvas looks for the UI camera beside it, under the canvas' parent; the host builds it as
-        // a scene root, so its Awake stops there (with the canvas set, and no UI camera: the
-        // overlay canvas).
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception && !message.Contains("at UICanvas.Awake()")) exceptions.Add(message); };
+        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
         TestMap.Use(enemyCastleSoldiers, friendlyRegions);
         BootToMainMenu();
         Press("Space");

@@ -22,8 +22,7 @@ public class SaveLoadTests : GameTest
 
     private void ListenForExceptions()
     {
-        // UICanvas stops in its Awake as a scene root (see OvermapTests).
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception && !message.Contains("at UICanvas.Awake()")) exceptions.Add(message); };
+        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
     }
 
     // Main menu (after "press to begin" on the first visit) -> Play.

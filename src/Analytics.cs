@@ -13,10 +13,8 @@ public static class Analytics {
 
     public static void CustomEvent(string eventName, Dictionary<string, object> eventData) {
         string text = "Analytics.CustomEvent: " + eventName;
-        if (eventData != null) {
-            foreach (KeyValuePair<string, object> pair in eventData) {
-                text += "; " + pair.Key + ": " + pair.Value;
-            }
+        foreach (KeyValuePair<string, object> pair in eventData) {
+            text += "; " + pair.Key + ": " + pair.Value;
         }
         Debug.Log(text);
     }

@@ -21,7 +21,7 @@ public class BitmapFontLabel : MonoBehaviour {
     // label; a space is an empty cell. The glyph sprites are art that is not here, so each
     // letter's renderer holds none.
     public void SetText(string text) {
-        labelText = text ?? "";
+        labelText = text;
         foreach (Transform letter in letterList) {
             Destroy(letter.gameObject);
         }

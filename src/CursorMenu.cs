@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Gamepad and keyboard navigation for a menu: each action has a deselect, select and click

@@ -93,16 +93,6 @@ public class FunctionPeriodic : MonoBehaviour
     public void destroySelf()
     {
         FuncList.Remove(this);
-        // Unity's null check: the object may already be gone with its scene.
-        if (this.gameObject != null)
-        {
-            Destroy(this.gameObject);
-        }
-    }
-
-    private void OnDestroy()
-    {
-        // A function destroyed with its scene leaves the list too.
-        if (FuncList != null) FuncList.Remove(this);
+        Destroy(this.gameObject);
     }
 }

@@ -802,7 +802,7 @@ public static class GameSettings {
 		
 		spriteStructList = new List<SpriteStruct>(global_weaponSpriteArr);
 		foreach (Workshop_IndividualSprite workshopIndividualSprite in Workshop_IndividualSprite.GetAllIndividualSprites_Type(Workshop_IndividualSprite.Type.Weapon)) {
-			// Only assets whose name starts with '_' are taken. Unlike RecheckWorkshop there is no
+			// Only assets whose folder starts with '_' are taken. Unlike RecheckWorkshop there is no
 			// clear first, so calling this twice adds the same assets twice.
 			if (workshopIndividualSprite.parent[0] == '_') {
 				spriteStructList.Add(new SpriteStruct(workshopIndividualSprite));

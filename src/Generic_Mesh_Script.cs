@@ -69,11 +69,7 @@ public class Generic_Mesh_Script : MonoBehaviour {
     // Four corners per quad, in this object's space, and two triangles.
     private void Refresh() {
         needsRefresh = false;
-        MeshFilter meshFilter = GetComponent<MeshFilter>();
-        if (meshFilter == null) {
-            meshFilter = gameObject.AddComponent<MeshFilter>();
-        }
-        Mesh mesh = meshFilter.mesh;
+        Mesh mesh = GetComponent<MeshFilter>().mesh;
 
         Vector3[] vertices = new Vector3[quadList.Count * 4];
         Vector2[] uv = new Vector2[quadList.Count * 4];

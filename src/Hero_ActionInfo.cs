@@ -107,17 +107,12 @@ public class Hero_ActionInfo {
 
     public Type type;
 
-    // The levels the settings were last set up with (Hero_Info.SetupAll passes the hero's level
-    // plus its defense or attack level, 0 to 18); the kinds scale their settings from them.
-    public int levelDefense;
-    public int levelAttack;
-
+    // Hero_Info.SetupAll passes the hero's level plus its defense or attack level (0 to 18); the
+    // kinds with level-scaled settings set them up from it, the others have none.
     public virtual void SetupDefense(int level) {
-        levelDefense = level;
     }
 
     public virtual void SetupAttack(int level) {
-        levelAttack = level;
     }
 
     public bool IsPassive() {

@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Knight skill that shatters the ground around it
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Earthshatter : Hero_ActionInfo {
 

@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Knight skill that heals the knight and the soldiers around it
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Healing : Hero_ActionInfo {
 

@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Knight skill that calls mortar fire on the enemy
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Mortars : Hero_ActionInfo {
 

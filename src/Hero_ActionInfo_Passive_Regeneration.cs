@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Passive knight skill that regenerates its health
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Passive_Regeneration : Hero_ActionInfo {
 

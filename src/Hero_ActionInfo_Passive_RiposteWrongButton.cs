@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Passive knight skill that strikes back when the player presses the wrong button
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Passive_RiposteWrongButton : Hero_ActionInfo {
 

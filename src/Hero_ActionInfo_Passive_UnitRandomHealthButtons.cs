@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Passive knight skill that gives its soldiers random health buttons
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_Passive_UnitRandomHealthButtons : Hero_ActionInfo {
 

@@ -3,7 +3,6 @@ using UnityEngine;
 
 /*
  * Knight skill that throws traps on the ground
- * The levels its settings scale with are kept by the base class
 **/
 public class Hero_ActionInfo_ThrowTraps : Hero_ActionInfo {
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// Whatever owns an Army: heroes, roamers, convoys, buildings, node garrisons and the combined army.
+// Whatever owns an Army: the player, heroes, roamers, convoys, buildings, node garrisons and the
+// combined army.
 public interface IArmyHolder {
 
     bool IsEnemy();

@@ -19,14 +19,14 @@ public class ImageAnimator : MonoBehaviour {
     public void PlayStart() {
         frameIndex = 0;
         timer = timePerFrame;
-        isPlaying = FrameCount() > 1;
+        isPlaying = frameArray.Length > 1;
         ShowFrame();
     }
 
     // Jumps to the last frame and stops there.
     public void StopAtLastFrame() {
         isPlaying = false;
-        frameIndex = FrameCount() - 1;
+        frameIndex = frameArray.Length - 1;
         ShowFrame();
     }
 
@@ -37,25 +37,20 @@ public class ImageAnimator : MonoBehaviour {
             frameIndex++;
         } else {
             timer -= Time.unscaledDeltaTime;
-            while (timer <= 0f && frameIndex < FrameCount() - 1) {
+            while (timer <= 0f && frameIndex < frameArray.Length - 1) {
                 timer += timePerFrame;
                 frameIndex++;
             }
         }
-        if (frameIndex >= FrameCount() - 1) {
-            frameIndex = FrameCount() - 1;
+        if (frameIndex >= frameArray.Length - 1) {
+            frameIndex = frameArray.Length - 1;
             isPlaying = false;
         }
         ShowFrame();
     }
 
-    // No frames when the array is unset (an animator added by code).
-    private int FrameCount() {
-        return frameArray == null ? 0 : frameArray.Length;
-    }
-
     private void ShowFrame() {
-        if (frameIndex < 0 || frameIndex >= FrameCount()) return;
+        if (frameIndex < 0 || frameIndex >= frameArray.Length) return;
         GetComponent<Image>().sprite = frameArray[frameIndex];
     }
 }

@@ -37,8 +37,8 @@ public static class Loader {
         while (operation.progress < .9f) {
             yield return null;
         }
-        if (onLoaded != null) onLoaded();
-        while (canActivate != null && !canActivate()) {
+        onLoaded();
+        while (!canActivate()) {
             yield return null;
         }
         operation.allowSceneActivation = true;

@@ -428,10 +428,8 @@ public static class Localization {
     // "PersonalBest 120".
     public static string GetString(Key key, params string[] args) {
         string text = key.ToString();
-        if (args != null) {
-            foreach (string arg in args) {
-                text += " " + arg;
-            }
+        foreach (string arg in args) {
+            text += " " + arg;
         }
         return text;
     }

@@ -60,11 +60,7 @@ public class Overmap_Movement {
         if (pathVectorList != null && pathRefreshTimer > 0f) return;
         pathRefreshTimer = PATH_REFRESH_TIME;
 
-        Vector3 startPosition = getPosition();
-        List<Vector3> path = null;
-        if (MyPathfinding.instance != null) {
-            path = MyPathfinding.instance.FindPath(startPosition, position);
-        }
+        List<Vector3> path = MyPathfinding.instance.FindPath(getPosition(), position);
         if (path == null) {
             // No way over open cells (the unit or its goal stands off them): it heads straight
             // for the goal.

@@ -375,8 +375,8 @@ public class PlayerInfo : IArmyHolder {
 
     // ------ Save/Load ------
 
-    // Fields are read back by their place, so new ones go at the end (Load pads them for older
-    // saves). The overmap hero is the map's to save; Overmap links it back.
+    // Fields are read back by their place. The overmap hero is the map's to save; Overmap links
+    // it back.
     public string Save() {
         string[] content = new string[] {
             playerName,
@@ -416,11 +416,8 @@ public class PlayerInfo : IArmyHolder {
         upgradeLevelHealth = int.Parse(content[7]);
         upgradeLevelDashRecharge = int.Parse(content[8]);
         upgradeLevelSpecialsCounterMax = int.Parse(content[9]);
-        MyUtils.StringArrPushIfIndex(10, ref content, "0");
         upgradeLevelSpecialsBarsMax = int.Parse(content[10]);
-        MyUtils.StringArrPushIfIndex(11, ref content, "0");
         upgradeLevelPassiveCombo = int.Parse(content[11]);
-        MyUtils.StringArrPushIfIndex(12, ref content, "0");
         upgradeLevelStartingCombo = int.Parse(content[12]);
     }
 }

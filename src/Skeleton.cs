@@ -28,8 +28,6 @@ public class Skeleton : ISkeleton {
 
     public const string NO_SPRITE = "-1";
 
-    private const int FIELD_COUNT = 9;
-
     private string weaponName;
     private string secondaryName;
     private string bodyName;
@@ -89,7 +87,7 @@ public class Skeleton : ISkeleton {
     }
 
     // An empty string is no skeleton (null): Hero_Info saves one for a hero whose look was never
-    // built. A shorter string (an older save) keeps the default for the fields it lacks.
+    // built.
     public static ISkeleton LoadSkeleton(string save, SaveType saveType, SeparatorType separatorType) {
         if (save == null || save == string.Empty) return null;
 
@@ -99,10 +97,6 @@ public class Skeleton : ISkeleton {
         }
 
         Skeleton skeleton = new Skeleton();
-        string[] defaults = skeleton.GetSaveArr();
-        for (int i = 1; i < FIELD_COUNT; i++) {
-            MyUtils.StringArrPushIfIndex(i, ref content, defaults[i]);
-        }
         switch (saveType) {
         default:
         case SaveType.SpriteName:

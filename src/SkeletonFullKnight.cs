@@ -21,7 +21,7 @@ public class SkeletonFullKnight : ISkeleton {
 
     // content is a skeleton string split on its separator, its first field SAVE_KIND.
     public static SkeletonFullKnight Load(string[] content) {
-        return new SkeletonFullKnight(content.Length > 1 ? content[1] : string.Empty);
+        return new SkeletonFullKnight(content[1]);
     }
 
     public Texture2D GetSkeletonSpriteSheet() {

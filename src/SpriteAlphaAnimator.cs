@@ -20,14 +20,13 @@ public class SpriteAlphaAnimator : MonoBehaviour {
     }
 
     private void Update() {
-        if (spriteRenderer == null) return;
         timer += Time.deltaTime;
         Refresh();
     }
 
     // Transparent at the start of each period, full color half way through.
     private void Refresh() {
-        float pulse = period > 0f ? .5f - .5f * Mathf.Cos(timer / period * 2f * Mathf.PI) : 1f;
+        float pulse = .5f - .5f * Mathf.Cos(timer / period * 2f * Mathf.PI);
         spriteRenderer.color = new Color(color.r, color.g, color.b, color.a * pulse);
     }
 }

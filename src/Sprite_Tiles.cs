@@ -44,11 +44,6 @@ public class Sprite_Tiles {
         tileRectDic[Tile.Foot] = new Rect(128, 0, SMALL_TILE_SIZE, SMALL_TILE_SIZE);
     }
 
-    // The tile's pixel rect on a SHEET_SIZE sheet.
-    public Rect GetPixelRect(Tile tile) {
-        return tileRectDic[tile];
-    }
-
     // The tile's rect in texture coordinates (0 to 1), the same on the battle and overmap sheets.
     public Rect GetUV(Tile tile) {
         Rect rect = tileRectDic[tile];

@@ -62,13 +62,6 @@ public class Text_Writer : MonoBehaviour {
     // Real time (unscaled), so a message types at the same pace while the game is slowed.
     private void Update() {
         foreach (TextWriterSingle writer in writerList.ToArray()) {
-            // A writer cleared by an earlier onComplete of this frame stops at once.
-            if (!writerList.Contains(writer)) continue;
-            // Unity's null check: a Text destroyed with its window ends its writer.
-            if (writer.uiText == null) {
-                writerList.Remove(writer);
-                continue;
-            }
             writer.timer -= Time.unscaledDeltaTime;
             while (writer.timer <= 0f && writer.characterIndex < writer.textToWrite.Length) {
                 writer.timer += writer.timePerCharacter;

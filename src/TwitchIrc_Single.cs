@@ -15,10 +15,8 @@ public class TwitchIrc_Single {
     public static event Action<TwitchIrc.TwitchTags> onScreamer;
 
     // On while the chat connection is up; nothing connects to Twitch chat yet (a later issue).
-    private static bool isEnabled;
-
     public static bool IsEnabled() {
-        return isEnabled;
+        return false;
     }
 
     public static string GetKnightUsername() {

@@ -10,32 +10,186 @@ using UnityEngine.UI;
 // gives the map back.
 public class Window_CharacterCreator : MonoBehaviour {
 
+    // The rows of a character creator and the look they put together; Window_EditCharacterCreator
+    // shows the same rows. The window adds its own rows around the look's (AddLookRows), then
+    // SetupCursor; each change of the look calls the window's refresh.
+    public class LookMenu {
+
+        public delegate string DelValue();
+        public delegate void DelChange(int dir);
+
+        // One line of the window: its label, how its value reads, and what left/right or select do.
+        private class Row {
+            public string name;
+            public DelValue label;
+            public DelValue value;
+            public DelChange change;
+            public MyUtils.DelVoid click;
+        }
+
+        private Transform transform;
+        private MyUtils.DelVoid refresh;
+        private List<Row> rowList;
+        private CursorMenu cursorMenu;
+        private Row selectedRow;
+
+        // The look put together from parts, kept while a full knight is picked.
+        private Skeleton partsSkeleton;
+        // The full knight picked, null for the parts.
+        private string fullKnightSpriteName;
+
+        public LookMenu(Transform transform, MyUtils.DelVoid refresh) {
+            this.transform = transform;
+            this.refresh = refresh;
+            rowList = new List<Row>();
+        }
+
+        public void AddRow(string name, DelValue label, DelValue value, DelChange change, MyUtils.DelVoid click) {
+            Row row = new Row();
+            row.name = name;
+            row.label = label;
+            row.value = value;
+            row.change = change;
+            row.click = click;
+            rowList.Add(row);
+        }
+
+        public void AddLookRows() {
+            AddRow("Knight", () => Localization.GetString(Localization.Key.Knights), GetFullKnightText, ChangeFullKnight, null);
+            AddGearRow("Helmet", Localization.Key.Helmet, GameSettings.SpriteType.Helmet_Down);
+            AddGearRow("Armor", Localization.Key.Armor, GameSettings.SpriteType.Body_Down);
+            AddGearRow("Weapon", Localization.Key.Weapon, GameSettings.SpriteType.Weapon);
+            AddGearRow("Secondary", Localization.Key.Secondary, GameSettings.SpriteType.Secondary);
+            AddRow("Head", () => "Head", () => (partsSkeleton.GetHeadIndex() + 1) + "/" + Skeleton.GetHeadCount(), dir => partsSkeleton.ChangeHead(dir), null);
+            AddRow("Eyes", () => "Eyes", () => (partsSkeleton.GetEyesIndex() + 1) + "/" + Skeleton.GetEyesCount(), dir => partsSkeleton.ChangeEyes(dir), null);
+            AddRow("SkinColor", () => "Skin", () => (partsSkeleton.GetSkinColorIndex() + 1) + "/" + GameState.GetMaxSkinColorCount(), dir => partsSkeleton.ChangeSkinColor(dir), null);
+            AddRow("Gloves", () => "Gloves", () => Localization.GetString(partsSkeleton.IsUsingGloves() ? Localization.Key.Yes : Localization.Key.No), dir => partsSkeleton.ToggleGloves(), null);
+            AddRow("Randomize", () => "Random", () => string.Empty, null, Click_Randomize);
+        }
+
+        // A gear row steps through the friendly sprites of the game's settings; it shows the sprite's
+        // name and where it stands among them.
+        private void AddGearRow(string name, Localization.Key key, GameSettings.SpriteType spriteType) {
+            AddRow(name, () => Localization.GetString(key),
+                () => partsSkeleton.GetSpriteReadableName(spriteType) + " (" + partsSkeleton.GetSpritePositionText(spriteType, false) + ")",
+                dir => partsSkeleton.ChangeSprite(spriteType, dir, false), null);
+        }
+
+        // Up and down go through the rows, round.
+        public void SetupCursor() {
+            cursorMenu = new CursorMenu();
+            foreach (Row row in rowList) {
+                Row rowClosure = row;
+                cursorMenu.AddCursorAction(
+                    () => transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(false),
+                    () => {
+                        selectedRow = rowClosure;
+                        transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(true);
+                    },
+                    () => { if (rowClosure.click != null) rowClosure.click(); });
+            }
+            cursorMenu.SetupCursorMatrix_UpDown(true);
+        }
+
+        // The look to start from. A skeleton put together from parts is changed in place (the
+        // creator is given the player's own, so whatever shows it follows; the editor a clone).
+        public void SetLook(ISkeleton skeleton) {
+            if (skeleton is SkeletonFullKnight) {
+                fullKnightSpriteName = (skeleton as SkeletonFullKnight).fullKnightSpriteName;
+                partsSkeleton = new Skeleton();
+            } else {
+                fullKnightSpriteName = null;
+                partsSkeleton = (Skeleton)skeleton;
+            }
+        }
+
+        // False until the window is first shown.
+        public bool HasLook() {
+            return partsSkeleton != null;
+        }
+
+        public ISkeleton GetSkeleton() {
+            if (fullKnightSpriteName != null) {
+                return new SkeletonFullKnight(fullKnightSpriteName);
+            }
+            return partsSkeleton;
+        }
+
+        public void SelectFirstRow() {
+            cursorMenu.active = true;
+            cursorMenu.SelectFirstAction();
+        }
+
+        public void Update() {
+            cursorMenu.Update();
+            if (selectedRow != null && selectedRow.change != null) {
+                if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Left)) ChangeSelected(-1);
+                if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Right)) ChangeSelected(1);
+            }
+        }
+
+        private void ChangeSelected(int dir) {
+            selectedRow.change(dir);
+            refresh();
+        }
+
+        // The full knights the player can be: those the game's settings let the friendly side use.
+        private List<string> GetFullKnightNameList() {
+            List<string> fullKnightNameList = new List<string>();
+            foreach (int index in GameSettings.GetPossibleIndexes(GameSettings.SpriteType.FullKnight, false)) {
+                fullKnightNameList.Add(GameSettings.GetNameFromIndex(index, GameSettings.SpriteType.FullKnight));
+            }
+            return fullKnightNameList;
+        }
+
+        private string GetFullKnightText() {
+            if (fullKnightSpriteName == null) {
+                return Localization.GetString(Localization.Key.None);
+            }
+            GameSettings.SpriteStruct spriteStruct = GameSettings.GetFullKnightSpriteStruct(fullKnightSpriteName);
+            return spriteStruct != null ? spriteStruct.nameReadable : fullKnightSpriteName;
+        }
+
+        // Steps through none (the parts) and each full knight, round.
+        private void ChangeFullKnight(int dir) {
+            List<string> optionList = GetFullKnightNameList();
+            optionList.Insert(0, null);
+            int current = optionList.IndexOf(fullKnightSpriteName);
+            if (current < 0) current = 0;
+            fullKnightSpriteName = optionList[((current + dir) % optionList.Count + optionList.Count) % optionList.Count];
+        }
+
+        // The rows' texts, and the knight as it is now, standing in its idle animation.
+        public void RefreshRows() {
+            foreach (Row row in rowList) {
+                Transform rowTransform = transform.Find(row.name);
+                rowTransform.Find("Text").GetComponent<Text>().font = Localization.GetFont();
+                rowTransform.Find("Text").GetComponent<Text>().text = row.label().ToUpper();
+                rowTransform.Find("Value").GetComponent<Text>().font = Localization.GetFont();
+                rowTransform.Find("Value").GetComponent<Text>().text = row.value();
+            }
+
+            Transform body = transform.Find("Body");
+            body.GetComponent<MeshRenderer>().material.mainTexture = GetSkeleton().GetSkeletonSpriteSheet();
+            UnitSkeleton.Init_Static();
+            body.GetComponent<UnitSkeleton>().Init(new Sprite_Tiles(), 1f);
+        }
+
+        private void Click_Randomize() {
+            fullKnightSpriteName = null;
+            partsSkeleton.Randomize(false);
+            refresh();
+        }
+    }
+
     private static Window_CharacterCreator instance;
 
     // The longest name the keyboard takes, as for the workshop's object names.
     private const int NAME_MAX_CHARS = 30;
 
-    private delegate string DelValue();
-    private delegate void DelChange(int dir);
-
-    // One line of the window: its label, how its value reads, and what left/right or select do.
-    private class Row {
-        public string name;
-        public DelValue label;
-        public DelValue value;
-        public DelChange change;
-        public MyUtils.DelVoid click;
-    }
-
-    private List<Row> rowList;
-    private CursorMenu cursorMenu;
-    private Row selectedRow;
+    private LookMenu lookMenu;
 
     private string playerName;
-    // The look put together from parts, kept while a full knight is picked.
-    private Skeleton partsSkeleton;
-    // The full knight picked, null for the parts.
-    private string fullKnightSpriteName;
     // Input is not read on this frame: the press that opened or re-opened the window.
     private int inputBlockedFrame = -1;
 
@@ -47,55 +201,16 @@ public class Window_CharacterCreator : MonoBehaviour {
         instance = this;
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        rowList = new List<Row>();
-        AddRow("Name", () => Localization.GetString(Localization.Key.Name), () => playerName, null, Click_Name);
-        AddRow("Knight", () => Localization.GetString(Localization.Key.Knights), GetFullKnightText, ChangeFullKnight, null);
-        AddGearRow("Helmet", Localization.Key.Helmet, GameSettings.SpriteType.Helmet_Down);
-        AddGearRow("Armor", Localization.Key.Armor, GameSettings.SpriteType.Body_Down);
-        AddGearRow("Weapon", Localization.Key.Weapon, GameSettings.SpriteType.Weapon);
-        AddGearRow("Secondary", Localization.Key.Secondary, GameSettings.SpriteType.Secondary);
-        AddRow("Head", () => "Head", () => (partsSkeleton.GetHeadIndex() + 1) + "/" + Skeleton.GetHeadCount(), dir => partsSkeleton.ChangeHead(dir), null);
-        AddRow("Eyes", () => "Eyes", () => (partsSkeleton.GetEyesIndex() + 1) + "/" + Skeleton.GetEyesCount(), dir => partsSkeleton.ChangeEyes(dir), null);
-        AddRow("SkinColor", () => "Skin", () => (partsSkeleton.GetSkinColorIndex() + 1) + "/" + GameState.GetMaxSkinColorCount(), dir => partsSkeleton.ChangeSkinColor(dir), null);
-        AddRow("Gloves", () => "Gloves", () => Localization.GetString(partsSkeleton.IsUsingGloves() ? Localization.Key.Yes : Localization.Key.No), dir => partsSkeleton.ToggleGloves(), null);
-        AddRow("Randomize", () => "Random", () => string.Empty, null, Click_Randomize);
-        AddRow("Ok", () => Localization.GetString(Localization.Key.Ok), () => string.Empty, null, Click_Ok);
-
-        cursorMenu = new CursorMenu();
-        foreach (Row row in rowList) {
-            Row rowClosure = row;
-            cursorMenu.AddCursorAction(
-                () => transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(false),
-                () => {
-                    selectedRow = rowClosure;
-                    transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(true);
-                },
-                () => { if (rowClosure.click != null) rowClosure.click(); });
-        }
-        cursorMenu.SetupCursorMatrix_UpDown(true);
+        lookMenu = new LookMenu(transform, Refresh);
+        lookMenu.AddRow("Name", () => Localization.GetString(Localization.Key.Name), () => playerName, null, Click_Name);
+        lookMenu.AddLookRows();
+        lookMenu.AddRow("Ok", () => Localization.GetString(Localization.Key.Ok), () => string.Empty, null, Click_Ok);
+        lookMenu.SetupCursor();
 
         // The handler is added on every Awake and never removed, as the other windows do.
         Localization.onChangeLanguage += Refresh;
 
         Hide_Instance();
-    }
-
-    private void AddRow(string name, DelValue label, DelValue value, DelChange change, MyUtils.DelVoid click) {
-        Row row = new Row();
-        row.name = name;
-        row.label = label;
-        row.value = value;
-        row.change = change;
-        row.click = click;
-        rowList.Add(row);
-    }
-
-    // A gear row steps through the friendly sprites of the game's settings; it shows the sprite's
-    // name and where it stands among them.
-    private void AddGearRow(string name, Localization.Key key, GameSettings.SpriteType spriteType) {
-        AddRow(name, () => Localization.GetString(key),
-            () => partsSkeleton.GetSpriteReadableName(spriteType) + " (" + partsSkeleton.GetSpritePositionText(spriteType, false) + ")",
-            dir => partsSkeleton.ChangeSprite(spriteType, dir, false), null);
     }
 
     private void Show_Instance() {
@@ -107,22 +222,11 @@ public class Window_CharacterCreator : MonoBehaviour {
                 playerName = Hero_Info.GetRandomHeroName();
             }
         }
-
-        ISkeleton skeleton = GameState.playerInfo.skeleton;
-        if (skeleton is SkeletonFullKnight) {
-            fullKnightSpriteName = (skeleton as SkeletonFullKnight).fullKnightSpriteName;
-            partsSkeleton = new Skeleton();
-        } else {
-            fullKnightSpriteName = null;
-            // The player's own skeleton is changed in place, so whatever shows it follows.
-            partsSkeleton = skeleton as Skeleton;
-            if (partsSkeleton == null) partsSkeleton = new Skeleton();
-        }
+        lookMenu.SetLook(GameState.playerInfo.skeleton);
 
         gameObject.SetActive(true);
         inputBlockedFrame = Time.frameCount;
-        cursorMenu.active = true;
-        cursorMenu.SelectFirstAction();
+        lookMenu.SelectFirstRow();
         Refresh();
     }
 
@@ -133,69 +237,15 @@ public class Window_CharacterCreator : MonoBehaviour {
     private void Update() {
         if (Time.frameCount == inputBlockedFrame) return;
 
-        cursorMenu.Update();
-        if (selectedRow != null && selectedRow.change != null) {
-            if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Left)) ChangeSelected(-1);
-            if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Right)) ChangeSelected(1);
-        }
-    }
-
-    private void ChangeSelected(int dir) {
-        selectedRow.change(dir);
-        Refresh();
-    }
-
-    private ISkeleton GetSkeleton() {
-        if (fullKnightSpriteName != null) {
-            return new SkeletonFullKnight(fullKnightSpriteName);
-        }
-        return partsSkeleton;
-    }
-
-    // The full knights the player can be: those the game's settings let the friendly side use.
-    private List<string> GetFullKnightNameList() {
-        List<string> fullKnightNameList = new List<string>();
-        foreach (int index in GameSettings.GetPossibleIndexes(GameSettings.SpriteType.FullKnight, false)) {
-            fullKnightNameList.Add(GameSettings.GetNameFromIndex(index, GameSettings.SpriteType.FullKnight));
-        }
-        return fullKnightNameList;
-    }
-
-    private string GetFullKnightText() {
-        if (fullKnightSpriteName == null) {
-            return Localization.GetString(Localization.Key.None);
-        }
-        GameSettings.SpriteStruct spriteStruct = GameSettings.GetFullKnightSpriteStruct(fullKnightSpriteName);
-        return spriteStruct != null ? spriteStruct.nameReadable : fullKnightSpriteName;
-    }
-
-    // Steps through none (the parts) and each full knight, round.
-    private void ChangeFullKnight(int dir) {
-        List<string> optionList = GetFullKnightNameList();
-        optionList.Insert(0, null);
-        int current = optionList.IndexOf(fullKnightSpriteName);
-        if (current < 0) current = 0;
-        fullKnightSpriteName = optionList[((current + dir) % optionList.Count + optionList.Count) % optionList.Count];
+        lookMenu.Update();
     }
 
     private void Refresh() {
         transform.Find("Label_Title").GetComponent<Text>().font = Localization.GetFont();
         transform.Find("Label_Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.CharacterCreator).ToUpper();
-        if (partsSkeleton == null) return;
+        if (!lookMenu.HasLook()) return;
 
-        foreach (Row row in rowList) {
-            Transform rowTransform = transform.Find(row.name);
-            rowTransform.Find("Text").GetComponent<Text>().font = Localization.GetFont();
-            rowTransform.Find("Text").GetComponent<Text>().text = row.label().ToUpper();
-            rowTransform.Find("Value").GetComponent<Text>().font = Localization.GetFont();
-            rowTransform.Find("Value").GetComponent<Text>().text = row.value();
-        }
-
-        // The knight as the player has it now, standing in its idle animation.
-        Transform body = transform.Find("Body");
-        body.GetComponent<MeshRenderer>().material.mainTexture = GetSkeleton().GetSkeletonSpriteSheet();
-        UnitSkeleton.Init_Static();
-        body.GetComponent<UnitSkeleton>().Init(new Sprite_Tiles(), 1f);
+        lookMenu.RefreshRows();
     }
 
     // The window steps aside while the keyboard is open; the keyboard has no cancel, OK gives the
@@ -210,12 +260,6 @@ public class Window_CharacterCreator : MonoBehaviour {
         }, NAME_MAX_CHARS, false, false, true, true);
     }
 
-    private void Click_Randomize() {
-        fullKnightSpriteName = null;
-        partsSkeleton.Randomize(false);
-        Refresh();
-    }
-
     // A blank name is refused with the game's message. Otherwise the name and the look go to the
     // player (and the player's hero on the map), and the map takes input again.
     private void Click_Ok() {
@@ -228,12 +272,10 @@ public class Window_CharacterCreator : MonoBehaviour {
             return;
         }
 
-        ISkeleton skeleton = GetSkeleton();
+        ISkeleton skeleton = lookMenu.GetSkeleton();
         GameState.playerInfo.playerName = playerName.Trim();
         GameState.playerInfo.skeleton = skeleton;
-        if (GameState.playerInfo.overmapHero != null) {
-            GameState.playerInfo.overmapHero.skeleton = skeleton;
-        }
+        GameState.playerInfo.overmapHero.skeleton = skeleton;
 
         Hide_Instance();
         OvermapControls.isEnabled = true;

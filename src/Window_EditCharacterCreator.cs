@@ -1,39 +1,21 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 // Character creator opened from the overmap menu to edit the player's look; hands the edited
 // skeleton to the callback.
-// The name is shown, not edited. The rows are the creator's (full knight, gear from the friendly
-// sprites in use, head, eyes, skin colour, gloves, random); the skeleton given is changed in place
-// (the overmap menu gives a clone). Save hands it to onSave, Back (or the back button) drops the
-// changes; either way the window closes and the map takes input again.
+// The name is shown, not edited. The rows are the creator's (Window_CharacterCreator.LookMenu:
+// full knight, gear from the friendly sprites in use, head, eyes, skin colour, gloves, random);
+// the skeleton given is changed in place (the overmap menu gives a clone). Save hands it to
+// onSave, Back (or the back button) drops the changes; either way the window closes and the map
+// takes input again.
 public class Window_EditCharacterCreator : MonoBehaviour {
 
     private static Window_EditCharacterCreator instance;
 
-    private delegate string DelValue();
-    private delegate void DelChange(int dir);
-
-    // One line of the window: its label, how its value reads, and what left/right or select do.
-    private class Row {
-        public string name;
-        public DelValue label;
-        public DelValue value;
-        public DelChange change;
-        public MyUtils.DelVoid click;
-    }
-
-    private List<Row> rowList;
-    private CursorMenu cursorMenu;
-    private Row selectedRow;
+    private Window_CharacterCreator.LookMenu lookMenu;
 
     private string playerName;
     private System.Action<ISkeleton> onSave;
-    // The look put together from parts, kept while a full knight is picked.
-    private Skeleton partsSkeleton;
-    // The full knight picked, null for the parts.
-    private string fullKnightSpriteName;
     // Input is not read on this frame: the press that opened the window.
     private int inputBlockedFrame = -1;
 
@@ -45,32 +27,11 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         instance = this;
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        rowList = new List<Row>();
-        AddRow("Knight", () => Localization.GetString(Localization.Key.Knights), GetFullKnightText, ChangeFullKnight, null);
-        AddGearRow("Helmet", Localization.Key.Helmet, GameSettings.SpriteType.Helmet_Down);
-        AddGearRow("Armor", Localization.Key.Armor, GameSettings.SpriteType.Body_Down);
-        AddGearRow("Weapon", Localization.Key.Weapon, GameSettings.SpriteType.Weapon);
-        AddGearRow("Secondary", Localization.Key.Secondary, GameSettings.SpriteType.Secondary);
-        AddRow("Head", () => "Head", () => (partsSkeleton.GetHeadIndex() + 1) + "/" + Skeleton.GetHeadCount(), dir => partsSkeleton.ChangeHead(dir), null);
-        AddRow("Eyes", () => "Eyes", () => (partsSkeleton.GetEyesIndex() + 1) + "/" + Skeleton.GetEyesCount(), dir => partsSkeleton.ChangeEyes(dir), null);
-        AddRow("SkinColor", () => "Skin", () => (partsSkeleton.GetSkinColorIndex() + 1) + "/" + GameState.GetMaxSkinColorCount(), dir => partsSkeleton.ChangeSkinColor(dir), null);
-        AddRow("Gloves", () => "Gloves", () => Localization.GetString(partsSkeleton.IsUsingGloves() ? Localization.Key.Yes : Localization.Key.No), dir => partsSkeleton.ToggleGloves(), null);
-        AddRow("Randomize", () => "Random", () => string.Empty, null, Click_Randomize);
-        AddRow("Save", () => Localization.GetString(Localization.Key.Save), () => string.Empty, null, Click_Save);
-        AddRow("Back", () => Localization.GetString(Localization.Key.Back), () => string.Empty, null, Click_Back);
-
-        cursorMenu = new CursorMenu();
-        foreach (Row row in rowList) {
-            Row rowClosure = row;
-            cursorMenu.AddCursorAction(
-                () => transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(false),
-                () => {
-                    selectedRow = rowClosure;
-                    transform.Find(rowClosure.name).Find("Background").gameObject.SetActive(true);
-                },
-                () => { if (rowClosure.click != null) rowClosure.click(); });
-        }
-        cursorMenu.SetupCursorMatrix_UpDown(true);
+        lookMenu = new Window_CharacterCreator.LookMenu(transform, Refresh);
+        lookMenu.AddLookRows();
+        lookMenu.AddRow("Save", () => Localization.GetString(Localization.Key.Save), () => string.Empty, null, Click_Save);
+        lookMenu.AddRow("Back", () => Localization.GetString(Localization.Key.Back), () => string.Empty, null, Click_Back);
+        lookMenu.SetupCursor();
 
         // The handler is added on every Awake and never removed, as the other windows do.
         Localization.onChangeLanguage += Refresh;
@@ -78,41 +39,14 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         Hide_Instance();
     }
 
-    private void AddRow(string name, DelValue label, DelValue value, DelChange change, MyUtils.DelVoid click) {
-        Row row = new Row();
-        row.name = name;
-        row.label = label;
-        row.value = value;
-        row.change = change;
-        row.click = click;
-        rowList.Add(row);
-    }
-
-    // A gear row steps through the friendly sprites of the game's settings; it shows the sprite's
-    // name and where it stands among them.
-    private void AddGearRow(string name, Localization.Key key, GameSettings.SpriteType spriteType) {
-        AddRow(name, () => Localization.GetString(key),
-            () => partsSkeleton.GetSpriteReadableName(spriteType) + " (" + partsSkeleton.GetSpritePositionText(spriteType, false) + ")",
-            dir => partsSkeleton.ChangeSprite(spriteType, dir, false), null);
-    }
-
     private void Show_Instance(string playerName, ISkeleton skeleton, System.Action<ISkeleton> onSave) {
         this.playerName = playerName;
         this.onSave = onSave;
-
-        if (skeleton is SkeletonFullKnight) {
-            fullKnightSpriteName = (skeleton as SkeletonFullKnight).fullKnightSpriteName;
-            partsSkeleton = new Skeleton();
-        } else {
-            fullKnightSpriteName = null;
-            partsSkeleton = skeleton as Skeleton;
-            if (partsSkeleton == null) partsSkeleton = new Skeleton();
-        }
+        lookMenu.SetLook(skeleton);
 
         gameObject.SetActive(true);
         inputBlockedFrame = Time.frameCount;
-        cursorMenu.active = true;
-        cursorMenu.SelectFirstAction();
+        lookMenu.SelectFirstRow();
         Refresh();
     }
 
@@ -123,87 +57,27 @@ public class Window_EditCharacterCreator : MonoBehaviour {
     private void Update() {
         if (Time.frameCount == inputBlockedFrame) return;
 
-        cursorMenu.Update();
-        if (selectedRow != null && selectedRow.change != null) {
-            if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Left)) ChangeSelected(-1);
-            if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Right)) ChangeSelected(1);
-        }
+        lookMenu.Update();
         if (gameObject.activeSelf && InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Back)) {
             Click_Back();
         }
     }
 
-    private void ChangeSelected(int dir) {
-        selectedRow.change(dir);
-        Refresh();
-    }
-
-    private ISkeleton GetSkeleton() {
-        if (fullKnightSpriteName != null) {
-            return new SkeletonFullKnight(fullKnightSpriteName);
-        }
-        return partsSkeleton;
-    }
-
-    // The full knights the player can be: those the game's settings let the friendly side use.
-    private List<string> GetFullKnightNameList() {
-        List<string> fullKnightNameList = new List<string>();
-        foreach (int index in GameSettings.GetPossibleIndexes(GameSettings.SpriteType.FullKnight, false)) {
-            fullKnightNameList.Add(GameSettings.GetNameFromIndex(index, GameSettings.SpriteType.FullKnight));
-        }
-        return fullKnightNameList;
-    }
-
-    private string GetFullKnightText() {
-        if (fullKnightSpriteName == null) {
-            return Localization.GetString(Localization.Key.None);
-        }
-        GameSettings.SpriteStruct spriteStruct = GameSettings.GetFullKnightSpriteStruct(fullKnightSpriteName);
-        return spriteStruct != null ? spriteStruct.nameReadable : fullKnightSpriteName;
-    }
-
-    // Steps through none (the parts) and each full knight, round.
-    private void ChangeFullKnight(int dir) {
-        List<string> optionList = GetFullKnightNameList();
-        optionList.Insert(0, null);
-        int current = optionList.IndexOf(fullKnightSpriteName);
-        if (current < 0) current = 0;
-        fullKnightSpriteName = optionList[((current + dir) % optionList.Count + optionList.Count) % optionList.Count];
-    }
-
     private void Refresh() {
         transform.Find("Label_Title").GetComponent<Text>().font = Localization.GetFont();
         transform.Find("Label_Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.CharacterCreator).ToUpper();
-        if (partsSkeleton == null) return;
+        if (!lookMenu.HasLook()) return;
 
         transform.Find("Label_Name").GetComponent<Text>().font = Localization.GetFont();
         transform.Find("Label_Name").GetComponent<Text>().text = playerName;
 
-        foreach (Row row in rowList) {
-            Transform rowTransform = transform.Find(row.name);
-            rowTransform.Find("Text").GetComponent<Text>().font = Localization.GetFont();
-            rowTransform.Find("Text").GetComponent<Text>().text = row.label().ToUpper();
-            rowTransform.Find("Value").GetComponent<Text>().font = Localization.GetFont();
-            rowTransform.Find("Value").GetComponent<Text>().text = row.value();
-        }
-
-        // The knight as it is now, standing in its idle animation.
-        Transform body = transform.Find("Body");
-        body.GetComponent<MeshRenderer>().material.mainTexture = GetSkeleton().GetSkeletonSpriteSheet();
-        UnitSkeleton.Init_Static();
-        body.GetComponent<UnitSkeleton>().Init(new Sprite_Tiles(), 1f);
-    }
-
-    private void Click_Randomize() {
-        fullKnightSpriteName = null;
-        partsSkeleton.Randomize(false);
-        Refresh();
+        lookMenu.RefreshRows();
     }
 
     private void Click_Save() {
-        ISkeleton skeleton = GetSkeleton();
+        ISkeleton skeleton = lookMenu.GetSkeleton();
         Close();
-        if (onSave != null) onSave(skeleton);
+        onSave(skeleton);
     }
 
     private void Click_Back() {

@@ -8,9 +8,6 @@ public class Window_FadeToBlack : MonoBehaviour {
 
     private static Window_FadeToBlack instance;
 
-    // Counts the fades; a fade still running when a newer one starts stops changing the overlay.
-    private int fadeCount;
-
     private void Awake() {
         instance = this;
         Hide_Instance();
@@ -29,8 +26,6 @@ public class Window_FadeToBlack : MonoBehaviour {
     private void Show_Instance(float time, float alphaStart, float alphaEnd) {
         gameObject.SetActive(true);
         Image image = GetComponent<Image>();
-        fadeCount++;
-        int fade = fadeCount;
         if (time <= 0f) {
             SetAlpha(image, alphaEnd);
             if (alphaEnd <= 0f) Hide_Instance();
@@ -38,9 +33,9 @@ public class Window_FadeToBlack : MonoBehaviour {
         }
         SetAlpha(image, alphaStart);
         LeanTween.value(gameObject, alphaStart, alphaEnd, time).setIgnoreTimeScale(true).setOnUpdate((float alpha) => {
-            if (fade == fadeCount) SetAlpha(image, alpha);
+            SetAlpha(image, alpha);
         }).setOnComplete(() => {
-            if (fade == fadeCount && alphaEnd <= 0f) Hide_Instance();
+            if (alphaEnd <= 0f) Hide_Instance();
         });
     }
 

@@ -54,7 +54,7 @@ namespace Host
             return null;
         }
 
-        public static string PathOf(Transform t)
+        private static string PathOf(Transform t)
         {
             StringBuilder sb = new StringBuilder(t.name);
             for (Transform p = t.parent; p != null; p = p.parent) sb.Insert(0, p.name + "/");

@@ -67,7 +67,6 @@ public class LeanTween : MonoBehaviour
 
     void Update()
     {
-        if (driver != this) return;
         // Tweens started by a callback during this step begin next frame.
         LTDescr[] stepArr = tweenList.ToArray();
         foreach (LTDescr tween in stepArr)

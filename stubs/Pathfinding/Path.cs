@@ -15,7 +15,6 @@ namespace Pathfinding
         internal readonly Vector3 endPoint;
         internal readonly Seeker seeker;
         internal readonly OnPathDelegate callback;
-        internal bool error;
         internal bool canceled;
 
         internal Path(Vector3 startPoint, Vector3 endPoint, Seeker seeker, OnPathDelegate callback)

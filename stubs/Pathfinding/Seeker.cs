@@ -16,7 +16,6 @@ namespace Pathfinding
             if (AstarPath.active == null)
             {
                 Debug.LogError("There is no AstarPath object in the scene or it has not been initialized yet");
-                path.error = true;
                 return path;
             }
             currentPath = path;

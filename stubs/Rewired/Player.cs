@@ -59,20 +59,6 @@ namespace Rewired
             return down;
         }
 
-        public bool GetButtonUp(string actionName)
-        {
-            int actionId = GetActionIdOrLog(actionName);
-            if (actionId < 0) return false;
-            Refresh();
-            bool up = false;
-            foreach (ActionElementMap elementMap in ElementMapsOf(actionId))
-            {
-                if (Input.GetKeyUp(elementMap.keyCode)) up = true;
-            }
-            // Released only when no key of the action is still held.
-            return up && !IsHeld(actionId);
-        }
-
         public bool GetButtonRepeating(string actionName)
         {
             int actionId = GetActionIdOrLog(actionName);

@@ -63,11 +63,6 @@ namespace Rewired
 
             public Player GetPlayer(int playerId)
             {
-                if (playerId < 0 || playerId >= playerArr.Length)
-                {
-                    UnityEngine.Debug.LogError("Rewired: there is no player with id " + playerId);
-                    return null;
-                }
                 return playerArr[playerId];
             }
         }

@@ -98,19 +98,14 @@ namespace Steamworks
 
     public struct LeaderboardFindResult_t
     {
-        public const int k_iCallback = 1104;
         public SteamLeaderboard_t m_hSteamLeaderboard;
         public byte m_bLeaderboardFound;
     }
 
     public struct LeaderboardScoreUploaded_t
     {
-        public const int k_iCallback = 1106;
         public byte m_bSuccess;
         public SteamLeaderboard_t m_hSteamLeaderboard;
-        public int m_nScore;
-        public byte m_bScoreChanged;
         public int m_nGlobalRankNew;
-        public int m_nGlobalRankPrevious;
     }
 }

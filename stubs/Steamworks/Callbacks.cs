@@ -5,17 +5,14 @@ namespace Steamworks
     {
         public delegate void DispatchDelegate(T param);
 
-        private DispatchDelegate m_Func;
-
-        private Callback(DispatchDelegate func)
+        private Callback()
         {
-            m_Func = func;
         }
 
-        // Only stores the handler; nothing dispatches to it.
+        // Nothing dispatches to the handler, so it is not kept.
         public static Callback<T> Create(DispatchDelegate func)
         {
-            return new Callback<T>(func);
+            return new Callback<T>();
         }
     }
 
@@ -23,23 +20,19 @@ namespace Steamworks
     {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
 
-        private APIDispatchDelegate m_Func;
-        private SteamAPICall_t m_hAPICall;
-
-        private CallResult(APIDispatchDelegate func)
+        private CallResult()
         {
-            m_Func = func;
         }
 
+        // No result ever comes, so the handler is not kept.
         public static CallResult<T> Create(APIDispatchDelegate func)
         {
-            return new CallResult<T>(func);
+            return new CallResult<T>();
         }
 
-        // Only stores the call it waits for; no result ever comes.
+        // No result ever comes for the call.
         public void Set(SteamAPICall_t hAPICall)
         {
-            m_hAPICall = hAPICall;
         }
     }
 }

@@ -77,16 +77,6 @@ namespace Steamworks
         {
             return !(x == y);
         }
-
-        public override bool Equals(object other)
-        {
-            return other is SteamAPICall_t && this == (SteamAPICall_t)other;
-        }
-
-        public override int GetHashCode()
-        {
-            return m_SteamAPICall.GetHashCode();
-        }
     }
 
     public struct UGCUpdateHandle_t

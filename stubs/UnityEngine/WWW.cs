@@ -1,4 +1,6 @@
-// Stand-in for Unity's WWW: a real HTTP GET run in the background; a coroutine that yields it waits until it is done.
+// Stand-in for Unity's WWW: an HTTP GET run in the background; a coroutine that yields it waits until it is done.
+// The game's web services are not here, so only this machine is reached: any other host fails as on a machine
+// with no network.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -13,7 +15,8 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            download = client.GetByteArrayAsync(url);
+            Uri uri = new Uri(url);
+            download = uri.IsLoopback ? client.GetByteArrayAsync(uri) : Task.FromException<byte[]>(new HttpRequestException("Cannot resolve destination host"));
         }
 
         public bool isDone { get { return download.IsCompleted; } }

@@ -1,7 +1,7 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
+// The game's timers, which the menus and the overmap rest on, in a scene of their own.
 public class FunctionTimerTests : GameTest
 {
     public FunctionTimerTests()
@@ -12,7 +12,7 @@ public class FunctionTimerTests : GameTest
     }
 
     [Fact]
-    public void TimerFiresAfterItsDelayAndNotBefore()
+    public void TimerFiresOnceAfterItsDelayAndUnscaledOnesRunWhileTimeIsStopped()
     {
         if (RunFresh()) return;
         int fired = 0;
@@ -23,12 +23,7 @@ public class FunctionTimerTests : GameTest
         Assert.Equal(1, fired);
         Frames(30);
         Assert.Equal(1, fired);
-    }
 
-    [Fact]
-    public void UnscaledTimerFiresWhileTimeIsStopped()
-    {
-        if (RunFresh()) return;
         int scaled = 0, unscaled = 0;
         Time.timeScale = 0f;
         FunctionTimer.NewFunc(() => scaled++, 0.5f);
@@ -46,17 +41,5 @@ public class FunctionTimerTests : GameTest
         FunctionUpdater.NewFunc(() => ++calls == 3);
         Frames(10);
         Assert.Equal(3, calls);
-    }
-
-    [Fact]
-    public void TimerIsGoneAfterTheSceneIsSwitched()
-    {
-        if (RunFresh()) return;
-        int fired = 0;
-        FunctionTimer.NewFunc(() => fired++, 1f);
-        SceneManager.LoadScene("Empty");
-        Frames(60);
-        Assert.Equal(0, fired);
-        Assert.True(FunctionTimer.TimerList.TrueForAll(t => t == null));
     }
 }

@@ -8,6 +8,7 @@ using Xunit;
 // the character creator) on the overmap tests' map (TestMap), with regions 1, 5 and 6 the player's.
 // The castle of region 5, up the road from the start, offers three knights, as a castle's node
 // info would: level 1, no stat bonus, 20 soldiers, at a cost modifier of .5 (40 gold each).
+// A knight's way through a save and Continue is in SaveLoadTests (its Continue test).
 public class KnightTests : GameTest
 {
     // Keys: Space select, Z back, PageDown next, C action 1, arrows move, F runs the map's time,
@@ -136,6 +137,11 @@ public class KnightTests : GameTest
         Assert.Same(Overmap.regionList[5], knight.GetRegion());
         Assert.Equal(20, knight.GetArmy().soldierAmount);
         Assert.DoesNotContain(recruit, Castle.heroRecruitInfoList);
+        // A level (170 experience from level 1) brings a skill and room for 5 more soldiers.
+        knight.heroInfo.AddExperience(270);
+        Assert.Equal(2, knight.heroInfo.level);
+        Assert.Equal(25, knight.GetMaxSoldierAmount());
+        Assert.Equal(3, new HashSet<Hero_ActionInfo.Type>(knight.heroInfo.actionInfoList.ConvertAll(actionInfo => actionInfo.type)).Count);
 
         // The orders, one tab on from the upgrades: the knight, then the region it is sent to,
         // picked with the map cursor (250 units a second), here the friendly region 6 next door.
@@ -223,51 +229,6 @@ public class KnightTests : GameTest
         WalkTo(new Vector2(820f, 275f));
         RunTimeUntil(() => Region.GetRegionWithPosition(knight.GetPosition()) == Overmap.regionList[6], 300);
         Assert.Same(Overmap.regionList[6], knight.GetRegion());
-        NoExceptions();
-    }
-
-    [Fact]
-    public void KnightComesBackFromASaveWithItsSkills()
-    {
-        if (RunFresh()) return;
-        StartCampaign();
-        WalkTo((Vector2)Castle.GetPosition() + new Vector2(10f, 0f));
-        RunTimeUntil(() => GameState.GetGold() >= KNIGHT_COST, 900);
-        OpenRecruitWindow();
-        Press("Space");
-        Overmap_Hero knight = Assert.Single(Knights());
-        // A level (170 experience from level 1) brings a skill and room for 5 more soldiers.
-        knight.heroInfo.AddExperience(270);
-        Assert.Equal(2, knight.heroInfo.level);
-        Assert.Equal(25, knight.GetMaxSoldierAmount());
-        string name = knight.GetName();
-        List<Hero_ActionInfo.Type> skills = knight.heroInfo.actionInfoList.ConvertAll(actionInfo => actionInfo.type);
-        Assert.Equal(3, new HashSet<Hero_ActionInfo.Type>(skills).Count);
-
-        // Pause menu: Save, then OK; Main menu, Yes; then Play, Continue.
-        Press("Escape");
-        Press("DownArrow");
-        Press("Space");
-        Press("Space");
-        Press("Escape");
-        Press("UpArrow");
-        Press("Space");
-        Press("LeftArrow");
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "MainMenu", 5));
-        Frames(2);
-        Press("Space");
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
-        Frames(2);
-
-        knight = Assert.Single(Knights());
-        Assert.Equal(name, knight.GetName());
-        Assert.Equal(2, knight.heroInfo.level);
-        Assert.Equal(25, knight.GetMaxSoldierAmount());
-        Assert.Equal(skills, knight.heroInfo.actionInfoList.ConvertAll(actionInfo => actionInfo.type));
-        Assert.Same(knight, knight.heroInfo.overmapHero);
-        Assert.IsType<Hero_ActionInfo_FovAttack>(knight.heroInfo.actionInfoList[0]);
         NoExceptions();
     }
 

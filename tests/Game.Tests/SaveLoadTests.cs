@@ -297,7 +297,10 @@ public class SaveLoadTests : GameTest
         Overmap_Hero loadedKnight = Assert.Single(Overmap.heroList.FindAll(hero => !hero.IsPlayer()));
         Assert.Equal(knight.heroInfo.GetName(), loadedKnight.heroInfo.GetName());
         Assert.Same(loadedKnight, loadedKnight.heroInfo.overmapHero);
+        Assert.Equal(knight.heroInfo.level, loadedKnight.heroInfo.level);
+        Assert.Equal(knight.GetMaxSoldierAmount(), loadedKnight.GetMaxSoldierAmount());
         Assert.Equal(knight.heroInfo.actionInfoList.ConvertAll(action => action.type), loadedKnight.heroInfo.actionInfoList.ConvertAll(action => action.type));
+        Assert.IsType<Hero_ActionInfo_FovAttack>(loadedKnight.heroInfo.actionInfoList[0]);
         Assert.Equal(2, Assert.Single(hideout.heroRecruitInfoList).heroInfo.level);
         Assert.Equal(Overmap_Building.Type.Trebuchet, Assert.Single(Overmap.buildingList).type);
         Assert.Equal(convoySoldiersMax, Overmap.convoyList.ConvertAll(convoy => convoy.GetSoldierAmountMax()));

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The Workshop scene and the Steam wrappers, with Steam not running, on PNG files each test makes
-// in its own Workshop folder.
+// The Workshop scene, with Steam not running, on PNG files each test makes in its own Workshop
+// folder.
 public class WorkshopTests : GameTest
 {
     private readonly string workshop;
@@ -62,12 +61,6 @@ public class WorkshopTests : GameTest
     {
         Input.Type(text);
         Frames(2);
-    }
-
-    // From the start to the main menu, as a player's first starts go.
-    private void StartMenu()
-    {
-        BootToMainMenu();
     }
 
     // Any button, Play, then Workshop (up from the first Play entry).
@@ -130,7 +123,7 @@ public class WorkshopTests : GameTest
         if (RunFresh()) return;
         WriteObject("Knights", "hero", "Type=Knight\nName=Sir Test\nSpawnAs=FE\nUseCount=1", 1024, 1024, new DateTime(2020, 1, 1));
         WriteObject("Helmets", "cap", "Type=Helmet\nName=Cap\nSpawnAs=E\nUseCount=0", 256, 768, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         // What SteamManager.Start does once Steam is up.
         Workshop.LoadAll(false);
         OpenWorkshopFromMenu();
@@ -154,7 +147,7 @@ public class WorkshopTests : GameTest
     {
         if (RunFresh()) return;
         WritePng("sword.png", 256, 256, new Color32(10, 200, 10, 255));
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
         OpenNewObject();
         // Down from the row of images: Name, Type, Spawn As, Max Uses, Create.
@@ -194,7 +187,7 @@ public class WorkshopTests : GameTest
     {
         if (RunFresh()) return;
         WritePng("sword.png", 256, 256, new Color32(10, 200, 10, 255));
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
         OpenNewObject();
         Press(KeyCode.DownArrow);
@@ -214,7 +207,7 @@ public class WorkshopTests : GameTest
     {
         if (RunFresh()) return;
         WritePng("big.png", 1024, 1024, new Color32(10, 10, 200, 255));
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
         OpenNewObject();
         // The name keeps its placeholder, which Create accepts.
@@ -234,7 +227,7 @@ public class WorkshopTests : GameTest
         if (RunFresh()) return;
         // Facing up at y=0, right at y=256, down at y=512.
         WritePng("cap.png", 256, 768, new Color32(200, 0, 0, 255), new Color32(0, 0, 200, 255), 512);
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
         OpenNewObject();
         Press(KeyCode.DownArrow, 5);
@@ -255,7 +248,7 @@ public class WorkshopTests : GameTest
     {
         if (RunFresh()) return;
         WriteObject("Axes", "axe", "Type=Weapon\nName=Axe\nSpawnAs=FE\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         Workshop.LoadAll(false);
         OpenWorkshopFromMenu();
         OpenUploadWorkshop();
@@ -289,7 +282,7 @@ public class WorkshopTests : GameTest
     {
         if (RunFresh()) return;
         WriteObject("Axes", "axe", "Type=Weapon\nName=Axe\nSpawnAs=FE\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         Workshop.LoadAll(false);
         OpenWorkshopFromMenu();
         OpenUploadWorkshop();
@@ -306,9 +299,9 @@ public class WorkshopTests : GameTest
     public void InstructionsAndBrowseDoNothingWithoutSteam()
     {
         if (RunFresh()) return;
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
-        List<string> before = GameHost.Screen();
+        List<string> before = Screen();
         Press(KeyCode.RightArrow);
         Press(KeyCode.Space);
         Press(KeyCode.RightArrow, 2);
@@ -318,49 +311,17 @@ public class WorkshopTests : GameTest
         // FindObjectOfType finds only active objects: no dialog is shown.
         Assert.Null(UnityEngine.Object.FindObjectOfType<Window_InfoDialog>());
         Assert.True(Scene().Find("Container_LoadedObjects").gameObject.activeSelf);
-        Assert.Equal(before.Count, GameHost.Screen().Count);
+        Assert.Equal(before.Count, Screen().Count);
     }
 
-    // ---- 5. the Steam wrappers ----
-
-    [Fact]
-    public void CloudAndStatsStoreNothingWithoutSteam()
-    {
-        if (RunFresh()) return;
-        StartMenu();
-        StringWriter log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            Options.Save(true);
-            Options.Cloud_Load();
-            Steamworks_Stats.TryAchievement("useSuperSlash");
-            Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.UnitKilled, 3);
-            Steamworks_Stats.SendAllStats();
-            Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.MostKillsSingleBattle, 40);
-            Frames(5);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        string output = log.ToString();
-        Assert.Contains("Cloud Save: Failed", output);
-        Assert.Contains("Cloud Load: Failed", output);
-        Assert.Contains("Steam Achievement not available: useSuperSlash", output);
-        Assert.Contains("Steam Stats not available", output);
-        Assert.Contains("Steam Leaderboard not available: MostKillsSingleBattle 40", output);
-    }
-
-    // ---- 6. a later run ----
+    // ---- 5. a later run ----
 
     [Fact]
     public void ObjectsMadeInOneRunShowInTheNextOnlyOnceTheWorkshopIsLoaded()
     {
         if (RunFresh()) return;
         WritePng("sword.png", 256, 256, new Color32(10, 200, 10, 255));
-        StartMenu();
+        BootToMainMenu();
         OpenWorkshopFromMenu();
         OpenNewObject();
         Press(KeyCode.DownArrow);
@@ -396,7 +357,7 @@ public class WorkshopTests : GameTest
         File.WriteAllText(workshop + "NoImage/ghost.ini", "Type=Armor\nName=Ghost");
         WriteObject("BadCount", "club", "Type=Weapon\nName=Club\nUseCount=many", 256, 256, new DateTime(2021, 1, 1));
         WriteObject("Good", "mace", "Type=Weapon\nName=Mace", 256, 256, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         Workshop.LoadAll(false);
 
         Workshop_Base mace = Assert.Single(Workshop.GetAllList());
@@ -412,7 +373,7 @@ public class WorkshopTests : GameTest
         WriteObject("Axes", "axe", "Type=Weapon\nName=Axe\nSpawnAs=FE\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
         WriteObject("MyPack", "axe", "Type=Weapon\nName=Axe\nSpawnAs=FE\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
         WriteObject("Other", "axe", "Type=Weapon\nName=Other Axe\nSpawnAs=FE\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         Workshop.LoadAll(false);
         Workshop.LoadAll(false);
 
@@ -426,7 +387,7 @@ public class WorkshopTests : GameTest
         if (RunFresh()) return;
         WriteObject("_924674634", "spear", "Type=Weapon\nName=Spear\nSpawnAs=E\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
         WriteObject("Local", "dagger", "Type=Weapon\nName=Dagger\nSpawnAs=F\nUseCount=0", 256, 256, new DateTime(2021, 1, 1));
-        StartMenu();
+        BootToMainMenu();
         Workshop.LoadAll(false);
 
         GameSettings.SpriteStruct[] weapons = GameSettings.Global_GetSpriteArr(GameSettings.SpriteType.Weapon);

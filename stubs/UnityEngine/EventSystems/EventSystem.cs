@@ -6,12 +6,11 @@ namespace UnityEngine.EventSystems
     // The scenes' EventSystem objects are not here, so one stand-in always serves as current.
     public class EventSystem
     {
-        private static EventSystem s_Current = new EventSystem();
+        private static readonly EventSystem s_Current = new EventSystem();
 
         public static EventSystem current
         {
             get { return s_Current; }
-            set { s_Current = value; }
         }
 
         // No raycaster sees the pointer: it is never over a UI object.

@@ -4,12 +4,10 @@ namespace UnityEngine.EventSystems
     // Unity's PointerEventData : BaseEventData : AbstractEventData chain collapses to this class.
     public class PointerEventData
     {
-        private readonly EventSystem m_EventSystem;
         private Vector2 m_Position;
 
         public PointerEventData(EventSystem eventSystem)
         {
-            m_EventSystem = eventSystem;
         }
 
         public Vector2 position

@@ -9,14 +9,12 @@ namespace UnityEngine
         public float scaleFactor
         {
             get { return m_ScaleFactor; }
-            set { m_ScaleFactor = value; }
         }
 
         // Null for a screen-space overlay canvas: screen points are then canvas world points.
         public Camera worldCamera
         {
             get { return m_WorldCamera; }
-            set { m_WorldCamera = value; }
         }
     }
 }

@@ -6,7 +6,7 @@ namespace UnityEngine.UI
     {
         private Color m_Color = Color.white;
 
-        public virtual Color color
+        public Color color
         {
             get { return m_Color; }
             set { m_Color = value; }

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField: once clicked it takes the typed characters (OnGUI key events) through its
-// validation callback into its text and its Text child; nothing is drawn.
+// Stand-in for UnityEngine.UI.InputField: once clicked, it takes typed characters through its validation callback and shows them in its Text child.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -19,9 +18,6 @@ namespace UnityEngine.UI
             get { return m_OnValidateInput; }
             set { m_OnValidateInput = value; }
         }
-
-        public string text { get { return m_Text; } }
-        public bool isFocused { get { return m_Focused; } }
 
         // A click on the field gives it the keyboard.
         public void OnPointerClick(PointerEventData eventData) { m_Focused = true; }

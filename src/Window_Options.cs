@@ -32,6 +32,8 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 
     // While set, the next key pressed is bound to it.
     private System.Action<KeyCode> rebindFunc;
+    // While set, the on-screen keyboard takes the keys.
+    private bool typingChannel;
 
     private void Awake() {
         instance = this;
@@ -76,6 +78,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
         AddKeyRow("MoveSecondary_Down", () => Options.K_MoveSecondary_Down, key => Options.K_MoveSecondary_Down = key);
         AddKeyRow("MoveSecondary_Left", () => Options.K_MoveSecondary_Left, key => Options.K_MoveSecondary_Left = key);
         AddKeyRow("MoveSecondary_Right", () => Options.K_MoveSecondary_Right, key => Options.K_MoveSecondary_Right = key);
+        AddRow("Twitch", () => Options.Twitch_ChannelName, null, Click_Twitch);
         AddRow("Back", () => string.Empty, null, Click_Back);
 
         cursorMenu = new CursorMenu();
@@ -137,6 +140,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
             }
             return;
         }
+        if (typingChannel) return;
 
         cursorMenu.Update();
         if (selectedRow != null && selectedRow.change != null) {
@@ -165,6 +169,17 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
         InputHandler.TriggerOnChangeInput();
         RefreshAll();
         cursorMenu.active = true;
+    }
+
+    // The channel name is typed on the on-screen keyboard; OK keeps it and connects to its chat.
+    private void Click_Twitch() {
+        typingChannel = true;
+        Window_GamepadKeyboard.Show("TWITCH", Options.Twitch_ChannelName, delegate (string str) {
+            typingChannel = false;
+            Options.SetTwitch_ChannelName(str);
+            TwitchIrc_Single.Connect();
+            RefreshAll();
+        }, 25, true, true, false, true);
     }
 
     private void Click_Back() {

@@ -20,8 +20,9 @@ public static class WebAPI {
             onComplete(false);
             return;
         }
-        // Reading the curated list needs the game's web API, which comes with the web services.
-        throw new System.NotImplementedException();
+        // The game names no address for the curated list, so it cannot be read.
+        Debug.Log("WebAPI: no address for the curated Workshop list");
+        onComplete(false);
     }
 
     // How many items of the curated list Steam has installed, out of all of them.

@@ -17,6 +17,8 @@ namespace Host
             Input.ResetInput();
             PlayerPrefs.Reload();
             EngineLoop.SceneBuilder = Scenes.Build;
+            // GAME_WEB points WebClient (the newsletter) at the web stand-in, as it does WWW.
+            System.Net.WebRequest.DefaultWebProxy = WWW.StandInProxy();
             EngineLoop.SwitchScene(scene);
         }
 

@@ -7,6 +7,15 @@ namespace Unity3dAzure.StorageServices
         public string ErrorMessage { get; private set; }
         public string Content { get; private set; }
         public string Url { get; private set; }
+
+        // A reply to a request to url: an error when errorMessage is set.
+        internal RestResponse(string errorMessage, string content, string url)
+        {
+            IsError = errorMessage != null;
+            ErrorMessage = errorMessage;
+            Content = content;
+            Url = url;
+        }
     }
 
     public interface IRestResponse<T>

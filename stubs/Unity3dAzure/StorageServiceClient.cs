@@ -12,9 +12,11 @@ namespace Unity3dAzure.StorageServices
             this.accessKey = accessKey;
         }
 
+        // The account's blob service, at Azure's blob address for the account. The key would sign the requests;
+        // the web stand-in asks for no signature.
         public BlobService GetBlobService()
         {
-            throw new System.NotImplementedException();
+            return new BlobService("https://" + account + ".blob.core.windows.net/");
         }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 /// A clickable UI element: ClickFunc runs on click, MouseOverOnceFunc and MouseOutOnceFunc once
 /// each time the pointer enters or leaves.
 /// </summary>
-public class Button_UI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
+public class Button_UI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler {
 
     public MyUtils.DelVoid ClickFunc;
     public MyUtils.DelVoid MouseOverOnceFunc;

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// A clickable element of the cross-promotion widget (CalneVelWidget).
 /// </summary>
-public class CalneVelWidget_Button_UI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
+public class CalneVelWidget_Button_UI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler {
 
     public MyUtils.DelVoid ClickFunc;
     public MyUtils.DelVoid MouseOverOnceFunc;

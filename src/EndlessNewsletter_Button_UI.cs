@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// A clickable element of the newsletter form (EndlessNewsletter).
 /// </summary>
-public class EndlessNewsletter_Button_UI : MonoBehaviour {
+public class EndlessNewsletter_Button_UI : MonoBehaviour, IPointerClickHandler {
 
     public MyUtils.DelVoid ClickFunc;
 

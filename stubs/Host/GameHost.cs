@@ -1,9 +1,10 @@
-// Stand-in for Unity's player: the frame loop, the scene switch and the input the typed commands feed.
+// Stand-in for Unity's player: the frame loop, the scene switch and the input the typed commands feed (keys, text, a pointer).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -40,8 +41,55 @@ namespace Host
                     string text = TextOf(c);
                     if (!string.IsNullOrEmpty(text)) lines.Add(PathOf(go.transform) + ": " + text);
                 }
+                // An object that takes the pointer is shown too, so that `click` can reach it.
+                if (go.GetComponents<IPointerClickHandler>().Length + go.GetComponents<IPointerEnterHandler>().Length > 0) lines.Add(PathOf(go.transform) + " [click]");
             }
             return lines;
+        }
+
+        // The active object at a path as `screen` prints it; Find is not used, as it makes missing children on blanks.
+        private static GameObject ActiveAt(string path)
+        {
+            string[] names = path.Trim().Split('/');
+            foreach (GameObject go in EngineLoop.LiveObjects())
+            {
+                if (go.transform.parent != null || go.name != names[0] || !go.activeInHierarchy) continue;
+                Transform t = go.transform;
+                for (int i = 1; i < names.Length && t != null; i++)
+                {
+                    Transform next = null;
+                    foreach (Transform child in t)
+                    {
+                        if (child.name != names[i] || !child.gameObject.activeSelf) continue;
+                        next = child;
+                        break;
+                    }
+                    t = next;
+                }
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        // Typed text, a frame for each run of capitals with Shift held down and for each run between them with Shift up,
+        // as a keyboard gives it.
+        private static void Type(string text)
+        {
+            bool shift = false;
+            int start = 0;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                bool letter = i < text.Length && char.IsLetter(text[i]);
+                if (i < text.Length && (!letter || char.IsUpper(text[i]) == shift)) continue;
+                if (i > start)
+                {
+                    if (shift) Input.Hold(KeyCode.LeftShift, 1);
+                    Input.Type(text.Substring(start, i - start));
+                    Frames(1);
+                }
+                start = i;
+                shift = letter && char.IsUpper(text[i]);
+            }
         }
 
         private static string TextOf(Component c)
@@ -87,7 +135,12 @@ namespace Host
                         Frames(holdFrames);
                         break;
                     case "type":
-                        Input.Type(rest);
+                        Type(rest);
+                        break;
+                    case "click":
+                        GameObject target = ActiveAt(rest);
+                        if (target == null) Console.WriteLine("Nothing to click at " + rest);
+                        else EventSystem.current.Click(target);
                         Frames(1);
                         break;
                     case "screen":
@@ -99,7 +152,7 @@ namespace Host
                     case "quit":
                         return false;
                     default:
-                        Console.WriteLine("Unknown command: " + verb + " (frames N, press KEY, hold KEY N, type TEXT, screen, scene, quit)");
+                        Console.WriteLine("Unknown command: " + verb + " (frames N, press KEY, hold KEY N, type TEXT, click PATH, screen, scene, quit)");
                         break;
                 }
             }

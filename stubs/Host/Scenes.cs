@@ -22,6 +22,22 @@ namespace Host
             { "Challenges", new Type[] { typeof(Dont_Destroy_Creator), typeof(SpriteHolder), typeof(Window_LoadingMessages), typeof(ChallengesScene), typeof(ChallengesScene_Challenge), typeof(ChallengesScene_AutoSubWorkshop), typeof(Loader_Callback) } },
             { "Multiplayer", new Type[] { typeof(Dont_Destroy_Creator), typeof(SpriteHolder), typeof(MultiplayerScene), typeof(Window_QuestionDialog), typeof(Window_InfoDialog), typeof(Window_MultipleChoice), typeof(Window_GamepadKeyboard), typeof(Window_LoadingMessages), typeof(MultiplayerScene_Menu_CreateGame), typeof(MultiplayerScene_Menu_JoinGame), typeof(MultiplayerScene_Menu_Lobby), typeof(Loader_Callback) } },
             { "Workshop", new Type[] { typeof(Dont_Destroy_Creator), typeof(SpriteHolder), typeof(Window_InfoDialog), typeof(Window_MultipleChoice), typeof(Window_GamepadKeyboard), typeof(WorkshopScene), typeof(WorkshopScene_WorkshopResult), typeof(Loader_Callback) } },
+            // The development scenes, each named after its script.
+            { "CameraSaveFrames", new Type[] { typeof(CameraSaveFrames) } },
+            { "Test_Pathfinder", new Type[] { typeof(AstarPath), typeof(Test_Pathfinder) } },
+            { "Test_MoveBackground", new Type[] { typeof(Test_MoveBackground) } },
+            { "TestAddGrassTile", new Type[] { typeof(TestAddGrassTile) } },
+            { "TestAddGrassSprites", new Type[] { typeof(TestAddGrassSprites) } },
+            { "TestAddGrassIsometricTiles", new Type[] { typeof(TestAddGrassIsometricTiles) } },
+            { "AzureBlobTest", new Type[] { typeof(Dont_Destroy_Creator), typeof(Window_DebugMessages) } },
+        };
+
+        // What a development scene holds beyond its scripts: CameraSaveFrames' inspector time (one second of frames),
+        // and AzureBlobTest, a plain class that is made once Dont_Destroy_Creator.instance exists.
+        private static readonly Dictionary<string, Action> setups = new Dictionary<string, Action>
+        {
+            { "CameraSaveFrames", () => UnityEngine.Object.FindObjectOfType<CameraSaveFrames>().timerMax = 1f },
+            { "AzureBlobTest", () => new AzureBlobTest() },
         };
 
         // Scripts that the code places under a parent: UICanvas finds the UI camera as its sibling.
@@ -40,6 +56,9 @@ namespace Host
             Placeholders.ArrayLengths["SpriteHolder.map_Alpha_MapRegionInfoArr"] = 9;
             Placeholders.ArrayLengths["SpriteHolder.map_Large_MapRegionInfoArr"] = 33;
             Placeholders.ArrayLengths["SpriteHolder.map_Empty_MapRegionInfoArr"] = 1;
+            // The grass scripts pick a random sprite from their list, so it needs at least one.
+            Placeholders.ArrayLengths["TestAddGrassSprites.grassSprites"] = 1;
+            Placeholders.ArrayLengths["TestAddGrassIsometricTiles.grassSprites"] = 1;
         }
 
         // Each root script gets one object named after it; those objects stand for the missing scene data.
@@ -48,6 +67,8 @@ namespace Host
             Type[] roots;
             if (!table.TryGetValue(scene, out roots)) return false;
             EngineLoop.BuildScene(roots, parents);
+            Action setup;
+            if (setups.TryGetValue(scene, out setup)) setup();
             return true;
         }
     }

@@ -19,9 +19,11 @@ public class AstarPath : MonoBehaviour
         }
     }
 
+    // The graph is scanned at once, as the inspector's Scan On Startup (on by default) does.
     void Awake()
     {
         active = this;
+        Scan();
     }
 
     void OnDestroy()

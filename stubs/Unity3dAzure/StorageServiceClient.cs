@@ -14,7 +14,7 @@ namespace Unity3dAzure.StorageServices
 
         public BlobService GetBlobService()
         {
-            throw new System.NotImplementedException();
+            return new BlobService();
         }
     }
 }

@@ -49,6 +49,15 @@ namespace UnityEngine
             {
                 if (!mb.m_Destroyed && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
             }
+            // Each enabled camera renders (nothing is drawn); then the scripts on its object get OnPostRender.
+            foreach (Object cam in FindLoaded(typeof(Camera)))
+            {
+                if (!((Camera)cam).enabled) continue;
+                foreach (MonoBehaviour mb in ((Camera)cam).GetComponents<MonoBehaviour>())
+                {
+                    if (mb.m_Started && mb.isActiveAndEnabled) Send(mb, "OnPostRender");
+                }
+            }
             foreach (Event e in Input.TakeGuiEvents())
             {
                 Event.current = e;

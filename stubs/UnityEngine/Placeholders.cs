@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class Placeholders
     {
-        // Inspector arrays that the code indexes at fixed places: "Type.field" -> the length the code reads.
+        // Inspector arrays and lists that the code indexes at fixed places: "Type.field" -> the length the code reads.
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
 
         // Scene data that a test hands in (say, a small map on SpriteHolder's map prefabs): called for each script of a
@@ -62,9 +62,15 @@ namespace UnityEngine
                     for (int i = 0; i < length; i++) array.SetValue(typeof(Object).IsAssignableFrom(element) ? MakeFor(element, f.Name + "_" + i, mb.transform) : Activator.CreateInstance(element), i);
                     f.SetValue(mb, array);
                 }
-                else if (current == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(ft.GetGenericArguments()[0]))
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(ft.GetGenericArguments()[0]) && (current == null || ArrayLengths.ContainsKey(f.DeclaringType.Name + "." + f.Name)))
                 {
-                    f.SetValue(mb, Activator.CreateInstance(ft));
+                    // A serialized list as well, whose inspector length replaces the field's first value where the code reads it.
+                    int length;
+                    ArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out length);
+                    Type element = ft.GetGenericArguments()[0];
+                    IList list = (IList)Activator.CreateInstance(ft);
+                    for (int i = 0; i < length; i++) list.Add(typeof(Object).IsAssignableFrom(element) ? MakeFor(element, f.Name + "_" + i, mb.transform) : Activator.CreateInstance(element));
+                    f.SetValue(mb, list);
                 }
                 else if (current == null && ft == typeof(string))
                 {

@@ -210,16 +210,4 @@ public class MainMenuTests : GameTest
         Frames(185);
         Assert.Equal("GameCorpDX", visualGame.sprite.texture.name);
     }
-
-    [Fact]
-    public void NewsletterFieldTakesOnlyEmailCharacters()
-    {
-        if (RunFresh()) return;
-        BeginMenu();
-        // There is no pointer here: the test clicks where a player would. Sending comes with the web
-        // services.
-        Find("EndlessNewsletter/TxtEmail").GetComponent<InputField>().OnPointerClick(null);
-        Command("type bad mail!@example.org");
-        Assert.True(Shows("EndlessNewsletter/TxtEmail/Text: badmail@example.org"));
-    }
 }

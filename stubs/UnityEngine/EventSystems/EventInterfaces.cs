@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems' pointer and drag handler interfaces.
+// Stand-in for UnityEngine.EventSystems' pointer and drag handler interfaces, which the host's pointer calls.
 namespace UnityEngine.EventSystems
 {
     public interface IPointerEnterHandler
@@ -9,6 +9,11 @@ namespace UnityEngine.EventSystems
     public interface IPointerExitHandler
     {
         void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IPointerDownHandler

@@ -1,17 +1,16 @@
-// Stand-in for UnityEngine.UI.InputField: once clicked, it takes typed characters through its validation callback and shows them in its Text child.
+// Stand-in for UnityEngine.UI.InputField: clicked, it is selected and, while selected, takes typed characters through its validation callback and shows them in its Text child.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     // Unity's InputField : Selectable chain collapses to MonoBehaviour.
-    public class InputField : MonoBehaviour
+    public class InputField : MonoBehaviour, IPointerClickHandler
     {
         // Returns the character to insert, or '\0' to reject it.
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         private OnValidateInput m_OnValidateInput;
         private string m_Text = "";
-        private bool m_Focused;
 
         public OnValidateInput onValidateInput
         {
@@ -19,13 +18,13 @@ namespace UnityEngine.UI
             set { m_OnValidateInput = value; }
         }
 
-        // A click on the field gives it the keyboard.
-        public void OnPointerClick(PointerEventData eventData) { m_Focused = true; }
+        // A click on the field selects it, which gives it the keyboard until a click elsewhere.
+        public void OnPointerClick(PointerEventData eventData) { EventSystem.current.m_Selected = gameObject; }
 
         private void OnGUI()
         {
             Event e = Event.current;
-            if (!m_Focused || e.type != EventType.KeyDown || e.character == '\0') return;
+            if (EventSystem.current.m_Selected != gameObject || e.type != EventType.KeyDown || e.character == '\0') return;
             char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, e.character) : e.character;
             if (c == '\0') return;
             m_Text += c;

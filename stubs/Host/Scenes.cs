@@ -40,6 +40,8 @@ namespace Host
             Placeholders.ArrayLengths["SpriteHolder.map_Alpha_MapRegionInfoArr"] = 9;
             Placeholders.ArrayLengths["SpriteHolder.map_Large_MapRegionInfoArr"] = 33;
             Placeholders.ArrayLengths["SpriteHolder.map_Empty_MapRegionInfoArr"] = 1;
+            // The overmap's maps go on SpriteHolder's map prefabs in every scene, as Overmap.Init and Load read them.
+            Placeholders.SceneData = OvermapMap.Apply;
         }
 
         // Each root script gets one object named after it; those objects stand for the missing scene data.

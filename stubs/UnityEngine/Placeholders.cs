@@ -12,8 +12,8 @@ namespace UnityEngine
         // Inspector arrays that the code indexes at fixed places: "Type.field" -> the length the code reads.
         public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
 
-        // Scene data that a test hands in (say, a small map on SpriteHolder's map prefabs): called for each script of a
-        // scene being built, once its blanks are filled and before its Awake. None by default.
+        // Scene data that the host holds (the overmap's maps on SpriteHolder's map prefabs): called for each script of a
+        // scene being built, once its blanks are filled and before its Awake.
         public static Action<MonoBehaviour> SceneData;
 
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

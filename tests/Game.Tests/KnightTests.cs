@@ -1,13 +1,13 @@
 using System.Collections.Generic;
+using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 // Issue 6, job 5: knights. From the start (boot, main menu, Play, New Game, campaign, Use defaults,
-// the character creator) on the overmap tests' map (TestMap), with regions 1, 5 and 6 the player's.
-// The castle of region 5, up the road from the start, offers three knights, as a castle's node
-// info would: level 1, no stat bonus, 20 soldiers, at a cost modifier of .5 (40 gold each).
+// the character creator) on the host's map (OvermapMap), with regions 1, 5 and 6 the player's.
+// The castle of region 5, up the road from the start, offers three knights, as each castle of the
+// map does: level 1, no stat bonus, 20 soldiers, at a cost modifier of .5 (40 gold each).
 // A knight's way through a save and Continue is in SaveLoadTests (its Continue test).
 public class KnightTests : GameTest
 {
@@ -26,22 +26,7 @@ public class KnightTests : GameTest
     private void StartCampaign()
     {
         Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-        TestMap.Use(40, 1, 5, 6);
-        System.Action<MonoBehaviour> mapData = Placeholders.SceneData;
-        Placeholders.SceneData = mb =>
-        {
-            mapData(mb);
-            SpriteHolder spriteHolder = mb as SpriteHolder;
-            if (spriteHolder == null || SceneManager.GetActiveScene().name != "Overmap") return;
-            OvermapNode_Info castleInfo = spriteHolder.t_pfOvermap_Map_Large.Find("Nodes/Castle_5").GetComponent<OvermapNode_InfoHolder>().overmapNodeInfo;
-            castleInfo.heroRecruitInfoData = new OvermapNode_Info.HeroRecruitInfoData
-            {
-                amountMin = 3, amountMax = 4,
-                levelMin = 1, levelMax = 2,
-                costModifierMin = .5f, costModifierMax = .5f,
-                soldierAmountMin = 20, soldierAmountMax = 21,
-            };
-        };
+        OvermapMap.PlayerRegions.UnionWith(new int[] { 1, 5, 6 });
         BootToMainMenu();
         Press("Space");
         Press("Space");

@@ -1,132 +1,14 @@
 using System.Collections.Generic;
+using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The Large map's scene data (its nodes, region areas, roam points and the colour areas the
-// pathfinding grid is read from) is not here, and on blank placeholders Overmap.Init stops at the
-// first region without a castle. The tests hand the overmap a small map of their own in its place,
-// as the scene would: when the Overmap scene is built (Placeholders.SceneData), SpriteHolder's map
-// prefabs get nodes, roam points and region textures. 33 regions in a grid of squares, each with a
-// castle and two roam points; region 0 (x 600-900, y 0-200) holds the hideout and the player's
-// start as the code puts them, a friendly village and its castle. Everything outside the squares
-// is black on the colour areas, so the grid closes it.
-public static class TestMap
-{
-    public const int REGION_COUNT = 33;
-    public static readonly Vector2 VillagePosition = new Vector2(744.5f, 110f);
-
-    // Castles of these regions are the player's; the rest are the enemy's.
-    private static HashSet<int> friendlyRegions;
-    // The garrison of each enemy castle (its soldier maximum, which it starts with); the player's
-    // castles hold 40.
-    private static int enemyCastleSoldiers;
-
-    public static void Use(int enemyCastleSoldiers, params int[] friendlyRegions)
-    {
-        TestMap.enemyCastleSoldiers = enemyCastleSoldiers;
-        TestMap.friendlyRegions = new HashSet<int>(friendlyRegions);
-        Placeholders.SceneData = mb =>
-        {
-            SpriteHolder spriteHolder = mb as SpriteHolder;
-            if (spriteHolder != null && SceneManager.GetActiveScene().name == "Overmap") Fill(spriteHolder);
-        };
-    }
-
-    public static Rect GetRegionRect(int i)
-    {
-        if (i == 0) return new Rect(600f, 0f, 300f, 200f);
-        int column = (i - 1) % 8;
-        int row = (i - 1) / 8;
-        return new Rect(150f * column, 200f + 150f * row, 150f, 150f);
-    }
-
-    public static Vector2 GetCastlePosition(int i)
-    {
-        if (i == 0) return new Vector2(850f, 150f);
-        return GetRegionRect(i).center;
-    }
-
-    private static List<Vector2> GetRoamPositions(int i)
-    {
-        // Regions 1 and 2 roam along their shared border, so their roamers meet.
-        if (i == 0) return new List<Vector2>() { new Vector2(850f, 170f), new Vector2(870f, 120f) };
-        if (i == 1) return new List<Vector2>() { new Vector2(135f, 260f), new Vector2(140f, 290f) };
-        if (i == 2) return new List<Vector2>() { new Vector2(165f, 270f), new Vector2(160f, 290f) };
-        Vector2 center = GetRegionRect(i).center;
-        return new List<Vector2>() { center + new Vector2(-30f, 20f), center + new Vector2(30f, -20f) };
-    }
-
-    private static void Fill(SpriteHolder spriteHolder)
-    {
-        Texture2D colorAreas = spriteHolder.tex_RegionsColorAreas_Large;
-        Transform nodes = spriteHolder.t_pfOvermap_Map_Large.Find("Nodes");
-        Transform mapAreas = spriteHolder.t_pfOvermap_Map_Large_MapAreas;
-        for (int i = 0; i < REGION_COUNT; i++)
-        {
-            Rect rect = GetRegionRect(i);
-            int pixelX = Mathf.RoundToInt(rect.x / .7f);
-            int pixelY = Mathf.RoundToInt(rect.y / .7f);
-            int pixelWidth = Mathf.RoundToInt(rect.width / .7f);
-            int pixelHeight = Mathf.RoundToInt(rect.height / .7f);
-            Color[] block = new Color[pixelWidth * pixelHeight];
-            for (int p = 0; p < block.Length; p++) block[p] = new Color(1f, 0f, 0f, 1f);
-
-            Texture2D regionArea = new Texture2D(pixelWidth, pixelHeight);
-            regionArea.SetPixels(block);
-            spriteHolder.map_Large_MapRegionInfoArr[i].regionArea = regionArea;
-            spriteHolder.map_Large_MapRegionInfoArr[i].regionAreaPixelsOrigin = new Vector2(pixelX, pixelY);
-            colorAreas.SetPixels(pixelX, pixelY, pixelWidth, pixelHeight, block);
-
-            bool isFriendly = friendlyRegions.Contains(i);
-            AddNode(nodes, "Castle_" + i, GetCastlePosition(i), NodeInfo(OvermapNode.Type.Castle, !isFriendly, isFriendly ? 40 : enemyCastleSoldiers));
-            if (i == 0) AddNode(nodes, "Village_0", VillagePosition, NodeInfo(OvermapNode.Type.Village, false, 20));
-
-            Transform area = new GameObject("Region_" + i + "_RoamPositions").transform;
-            area.SetParent(mapAreas, false);
-            foreach (Vector2 position in GetRoamPositions(i))
-            {
-                Transform point = new GameObject("Point").transform;
-                point.SetParent(area, false);
-                point.position = position;
-            }
-        }
-    }
-
-    private static void AddNode(Transform nodes, string name, Vector2 position, OvermapNode_Info info)
-    {
-        GameObject node = new GameObject(name);
-        node.transform.SetParent(nodes, false);
-        node.transform.position = position;
-        node.AddComponent<OvermapNode_InfoHolder>().overmapNodeInfo = info;
-    }
-
-    private static OvermapNode_Info NodeInfo(OvermapNode.Type type, bool isEnemy, int soldiers)
-    {
-        OvermapNode_Info info = new OvermapNode_Info();
-        info.type = type;
-        info.nodeMap = type == OvermapNode.Type.Castle ? OvermapNode.NodeMap.Castle_1 : OvermapNode.NodeMap.Village_1;
-        info.environment = OvermapNode.Environment.Grass;
-        info.goldAmount = 50;
-        info.goldAmountMin = 0;
-        info.armySoldierAmountMin = soldiers / 4;
-        info.isEnemy = isEnemy;
-        info.maxRoamerAmount = 1;
-        info.goldAmountMax = new OvermapNode_Info.UpgradeInfoInt { _0 = 100, _1 = 150, _2 = 200, _3 = 250 };
-        info.armySoldierAmountMax = new OvermapNode_Info.UpgradeInfoInt { _0 = soldiers, _1 = soldiers + 10, _2 = soldiers + 20, _3 = soldiers + 30 };
-        info.difficulty = new OvermapNode_Info.UpgradeInfoInt { _0 = 0, _1 = 1, _2 = 2, _3 = 3 };
-        info.goldGenerateTimerMax = new OvermapNode_Info.UpgradeInfoFloat { _0 = 2f, _1 = 1.75f, _2 = 1.5f, _3 = 1.25f };
-        info.soldierSpawnTimerMax = new OvermapNode_Info.UpgradeInfoFloat { _0 = .5f, _1 = .4f, _2 = .3f, _3 = .2f };
-        info.presetUpgradeLevel = 0;
-        info.nodeHeroes = new OvermapNode_Info.UpgradeInfoHeroes { _All = new List<Hero_Info.Preset_Hero>() };
-        info.upgradeLevelCost = new OvermapNode_Info.UpgradeLevelCost { _0_1 = 100, _1_2 = 200, _2_3 = 300 };
-        return info;
-    }
-}
-
 // Issue 6, jobs 2 to 7: the overmap of a new campaign, from the start (boot, main menu, Play, New
-// Game, campaign, Use defaults, the character creator), on the test map.
+// Game, campaign, Use defaults, the character creator), on the host's map (stubs/Host/OvermapMap.cs:
+// 33 square regions with a castle and roam points each; region 0, x 600-900 and y 0-200, holds the
+// hideout, the start and a village). A new campaign starts with every region the enemy's; most tests
+// start with some regions the player's (OvermapMap.PlayerRegions).
 public class OvermapTests : GameTest
 {
     // Keys: Space select, Z back, C/X take/give, arrows move, F runs the map's time, Escape the
@@ -140,10 +22,10 @@ public class OvermapTests : GameTest
         Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
     }
 
-    private void StartCampaign(int enemyCastleSoldiers, params int[] friendlyRegions)
+    private void StartCampaign(params int[] playerRegions)
     {
         Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-        TestMap.Use(enemyCastleSoldiers, friendlyRegions);
+        OvermapMap.PlayerRegions.UnionWith(playerRegions);
         BootToMainMenu();
         Press("Space");
         Press("Space");
@@ -197,10 +79,23 @@ public class OvermapTests : GameTest
     }
 
     [Fact]
+    public void NewCampaignFromTheProgramsStartOpensTheMapAndItsTimeRuns()
+    {
+        if (RunFresh()) return;
+        StartCampaign();
+        Assert.False(Find("Window_LoadFailed").activeSelf);
+        CloseCharacterCreator();
+        Assert.Same(Overmap.regionList[0], Region.GetRegionWithPosition(PlayerPosition));
+        Command("hold F 30");
+        Assert.True(GameState.overmapTimer > 2f);
+        NoExceptions();
+    }
+
+    [Fact]
     public void NewCampaignShowsTheCreatorThenThePlayerAtTheHideout()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         Assert.False(OvermapControls.isEnabled);
         CloseCharacterCreator();
         Assert.True(OvermapControls.isEnabled);
@@ -210,7 +105,7 @@ public class OvermapTests : GameTest
         Assert.Equal(OvermapNode.Type.Hideout, hideout.type);
         Assert.Equal(new Vector3(744.5f, 32.8f), hideout.GetPosition());
         Assert.Same(Overmap.regionList[0], hideout.region);
-        Assert.Equal(TestMap.REGION_COUNT, Overmap.regionList.Count);
+        Assert.Equal(33, Overmap.regionList.Count);
         Assert.True(Overmap.regionList[0].IsEnemy());
         Assert.False(Overmap.regionList[1].IsEnemy());
         // The map shows the player and the nodes around the start, the hideout among them.
@@ -224,7 +119,7 @@ public class OvermapTests : GameTest
     public void ArrowsMoveTheHeroOverTheGridWhileTheMapsTimeRuns()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
 
         // Standing still, the map's time stands still.
@@ -259,7 +154,7 @@ public class OvermapTests : GameTest
     public void NodeWindowHiresForGoldTakesAndGivesSoldiersAndUpgrades()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
         OvermapNode hideout = Overmap.overmapNodePlayerHideout;
 
@@ -307,9 +202,11 @@ public class OvermapTests : GameTest
         Assert.Equal(hideoutSoldiers - 10, hideout.GetArmy().soldierAmount);
         Press("Z");
 
-        // The village up the road: its upgrade costs 100 gold and raises its defence.
+        // The village up the road, the player's (as when taken): its upgrade costs 100 gold and
+        // raises its defence.
         OvermapNode village = Overmap.regionList[0].nodeList[0];
-        WalkTo(TestMap.VillagePosition + new Vector2(0f, -10f));
+        village.ChangeTeamIsEnemy(false);
+        WalkTo((Vector2)village.GetPosition() + new Vector2(0f, -10f));
         Press("Space");
         Assert.True(Shows("Window_NodeInfo/Type: Village"));
         Assert.True(Shows("Window_NodeInfo/UpgradeWindow/ButtonUpgrade/Text: UPGRADE (100)"));
@@ -325,7 +222,7 @@ public class OvermapTests : GameTest
     public void PauseMenuResumesOpensOptionsAndQuitsToTheMainMenuAfterAsking()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
 
         Press("Escape");
@@ -369,7 +266,7 @@ public class OvermapTests : GameTest
     public void TrebuchetIsPlacedForGoldBuiltOverTimeThrowsRocksAndUpgrades()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
 
         // Buildings come with level 19.
@@ -445,7 +342,7 @@ public class OvermapTests : GameTest
     public void TimeRunsNodesEarnRoamersAndConvoysMoveArmiesFightAndTheFeedTells()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
 
         List<myNameSpace.Event_Trigger> events = new List<myNameSpace.Event_Trigger>();
@@ -476,7 +373,7 @@ public class OvermapTests : GameTest
     public void UpgradesShopSpendsUpgradePointsOnlyWhenThereAreEnough()
     {
         if (RunFresh()) return;
-        StartCampaign(40, 1);
+        StartCampaign(1);
         CloseCharacterCreator();
         PlayerInfo playerInfo = GameState.playerInfo;
 
@@ -516,10 +413,11 @@ public class OvermapTests : GameTest
     public void TakingTheLastEnemyRegionShowsVictoryAndUnlocksNewGamePlus()
     {
         if (RunFresh()) return;
-        int[] friendlyRegions = new int[TestMap.REGION_COUNT - 1];
-        for (int i = 0; i < friendlyRegions.Length; i++) friendlyRegions[i] = i;
+        int[] playerRegions = new int[32];
+        for (int i = 0; i < playerRegions.Length; i++) playerRegions[i] = i;
         // Region 32's castle holds 4 soldiers.
-        StartCampaign(4, friendlyRegions);
+        OvermapMap.EnemyCastleSoldiers = 4;
+        StartCampaign(playerRegions);
         CloseCharacterCreator();
         Assert.False(Find("Window_Victory").activeSelf);
         Assert.False(Options.IsNewGamePlusUnlocked());

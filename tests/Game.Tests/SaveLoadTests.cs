@@ -7,7 +7,8 @@ using Xunit;
 
 // Issue 7, jobs 1 to 6: save from the pause menu, Continue, Load Game, the autosave, a save that
 // cannot be read and one of an older version, the main menu's key migration; from the start (boot,
-// main menu, Play, New Game, campaign, the character creator), on the overmap tests' map (TestMap).
+// main menu, Play, New Game, campaign, the character creator), on the host's map (OvermapMap), with
+// region 1 the player's.
 public class SaveLoadTests : GameTest
 {
     // Keys: Space select, Z back, C take soldiers, arrows move, F runs the map's time, Escape the
@@ -95,7 +96,7 @@ public class SaveLoadTests : GameTest
     private void Boot()
     {
         ListenForExceptions();
-        TestMap.Use(40, 1);
+        OvermapMap.PlayerRegions.Add(1);
         BootToMainMenu();
     }
 
@@ -220,7 +221,7 @@ public class SaveLoadTests : GameTest
         Assert.True(GameState.overmapUpgrades.TryUpgradeSquads());
         Assert.True(GameState.overmapUpgrades.TryUpgradeMaxArmy());
         OvermapNode hideout = Overmap.overmapNodePlayerHideout;
-        // Two knights to hire at the hideout (the test map's nodes have none of their own).
+        // Two knights to hire at the hideout (it has none of its own).
         hideout.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 1, 0, 0, 0, 0, 20, .5f));
         hideout.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 2, 1, 0, 0, 0, 20, .5f));
         WalkTo(new Vector2(744.5f, 45f));
@@ -234,8 +235,10 @@ public class SaveLoadTests : GameTest
         Press("Space");
         Overmap_Hero knight = Assert.Single(Overmap.heroList.FindAll(hero => !hero.IsPlayer()));
         Assert.Single(hideout.heroRecruitInfoList);
+        // The village, the player's (as when taken), upgraded.
         OvermapNode village = Overmap.regionList[0].nodeList[0];
-        WalkTo(TestMap.VillagePosition + new Vector2(0f, -10f));
+        village.ChangeTeamIsEnemy(false);
+        WalkTo((Vector2)village.GetPosition() + new Vector2(0f, -10f));
         Press("Space");
         Press("Space");
         Press("Z");

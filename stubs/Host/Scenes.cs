@@ -59,6 +59,8 @@ namespace Host
             // The grass scripts pick a random sprite from their list, so it needs at least one.
             Placeholders.ArrayLengths["TestAddGrassSprites.grassSprites"] = 1;
             Placeholders.ArrayLengths["TestAddGrassIsometricTiles.grassSprites"] = 1;
+            // The overmap's maps go on SpriteHolder's map prefabs in every scene, as Overmap.Init and Load read them.
+            Placeholders.SceneData = OvermapMap.Apply;
         }
 
         // Each root script gets one object named after it; those objects stand for the missing scene data.

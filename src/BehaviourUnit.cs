@@ -7,7 +7,9 @@ using UnityEngine;
 **/
 public class BehaviourUnit {
 
+    protected Unit unit;
+
     public void SetUnit(Unit unit) {
-        throw new System.NotImplementedException();
+        this.unit = unit;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -5,15 +6,39 @@ using UnityEngine;
 /// </summary>
 public class Blood_Handler {
 
+    // A splatter runs along the ground for a moment, then dries where it stopped
+    private class Blood {
+        public Vector3 position;
+        public Vector3 dir;
+        public float timer;
+    }
+
+    private const float FLOW_TIME = .3f;
+    private const float FLOW_SPEED = 40f;
+
+    private static List<Blood> flowingList = new List<Blood>();
+
     public static void ResetStatic() {
-        throw new System.NotImplementedException();
+        flowingList = new List<Blood>();
     }
 
     public static void Update_Static() {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < flowingList.Count; i++) {
+            Blood blood = flowingList[i];
+            blood.position += blood.dir * FLOW_SPEED * Time.deltaTime;
+            blood.timer -= Time.deltaTime;
+            if (blood.timer <= 0f) {
+                flowingList.RemoveAt(i);
+                i--;
+            }
+        }
     }
 
     public static void SpawnBlood(Vector3 position, Vector3 dir) {
-        throw new System.NotImplementedException();
+        Blood blood = new Blood();
+        blood.position = position;
+        blood.dir = dir;
+        blood.timer = FLOW_TIME;
+        flowingList.Add(blood);
     }
 }

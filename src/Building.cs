@@ -22,6 +22,7 @@ public class Building : MonoBehaviour, ITargetable {
     }
 
     public struct Network_BuildingSpawn : Network_BuildingData {
+        public Building building;
         public Multiplayer.Network_ExtraData extraData;
 
         public byte[] Save() {
@@ -70,12 +71,24 @@ public class Building : MonoBehaviour, ITargetable {
     }
 
     public static Building GetInstanceWithUniqueId(ushort uniqueId) {
-        throw new System.NotImplementedException();
+        foreach (Building building in instanceList) {
+            if (building.uniqueId == uniqueId) return building;
+        }
+        return null;
     }
 
     public static List<ITargetable> GetTargetsInsideAoeArea_Alive(Vector3 position, float range, bool isEnemy) {
-        throw new System.NotImplementedException();
+        List<ITargetable> targetList = new List<ITargetable>();
+        foreach (Building building in instanceList) {
+            if (building.IsDead() || building.IsNeutral() || building.IsEnemy() != isEnemy) continue;
+            if (Vector3.Distance(position, building.GetPosition()) < range + building.GetSize()) targetList.Add(building);
+        }
+        return targetList;
     }
+
+    // Health a sword hit of the player takes, and a combo
+    private const int PLAYER_HIT_DAMAGE = 2;
+    private const int PLAYER_COMBO_DAMAGE = 10;
 
 
     protected int health;
@@ -96,19 +109,29 @@ public class Building : MonoBehaviour, ITargetable {
     public MyUtils.DelVoid onDemolished;
 
     protected virtual void Awake() {
-        throw new System.NotImplementedException();
+        uniqueId = GameHandler.GetNextUniqueId_Building();
+        if (unitAttackPositionDic == null) unitAttackPositionDic = new Dictionary<Unit, Vector3>();
+        damageInfo = new Damage_Info(10, 1, 1, 1, 1, 1);
+        maxAttackerCount = 10;
+        instanceList.Add(this);
     }
 
+    // A building does nothing by itself; the turrets and the others that act override this
     protected virtual void Update() {
-        throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Subclasses set healthMax and the like first; SetMaxHealth then fills the health.
+    /// </summary>
     public virtual void Setup(bool m_isEnemy) {
-        throw new System.NotImplementedException();
+        this.m_isEnemy = m_isEnemy;
+        dead = false;
+        SetMaxHealth();
     }
 
     protected virtual void SetMaxHealth() {
-        throw new System.NotImplementedException();
+        health = healthMax;
+        UpdateVisualHealth();
     }
 
     /// <summary>
@@ -128,96 +151,145 @@ public class Building : MonoBehaviour, ITargetable {
         this.capturePoint = capturePoint;
     }
 
+    /// <summary>
+    /// Where a soldier stands to hit it: its own spot on a ring around the building, one of
+    /// maxAttackerCount spots.
+    /// </summary>
+    public Vector3 GetUnitAttackPosition(Unit unit) {
+        Vector3 position;
+        if (!unitAttackPositionDic.TryGetValue(unit, out position)) {
+            int spot = unitAttackPositionDic.Count % Mathf.Max(1, maxAttackerCount);
+            float angle = 360f * spot / Mathf.Max(1, maxAttackerCount);
+            position = GetPosition() + attackerPositionOffset + Quaternion.Euler(0f, 0f, angle) * new Vector3(GetSize() + 6f, 0f);
+            unitAttackPositionDic[unit] = position;
+        }
+        return position;
+    }
+
     protected virtual void UpdateVisualHealth() {
-        throw new System.NotImplementedException();
+        transform.Find("HealthBar").localScale = new Vector3(Mathf.Max(0f, GetHealthRatio()), 1f, 1f);
     }
 
     protected virtual void SetVisualDead() {
-        throw new System.NotImplementedException();
+        transform.Find("Sprite").gameObject.SetActive(false);
     }
 
+    // Left standing as a ruin: it no longer fights or counts, and Rebuild can bring it back
     protected virtual void DestroySelf() {
-        throw new System.NotImplementedException();
+        dead = true;
+        health = 0;
+        SetVisualDead();
     }
 
     protected virtual void DamagedToDeath() {
-        throw new System.NotImplementedException();
+        DestroySelf();
+        if (capturePoint != null) capturePoint.BuildingDisabled(this);
+        if (onDestroyed != null) onDestroyed();
+        Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Building_DamagedToDeath, this);
     }
 
+    // Gone for good
     public virtual void Demolish() {
-        throw new System.NotImplementedException();
+        dead = true;
+        instanceList.Remove(this);
+        if (capturePoint != null) capturePoint.BuildingDemolished(this);
+        if (onDemolished != null) onDemolished();
+        Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Building_Demolished, this);
+        Destroy(gameObject);
     }
 
     public void Rebuild(bool isEnemy) {
-        throw new System.NotImplementedException();
+        m_isEnemy = isEnemy;
+        dead = false;
+        lastAttacker = null;
+        unitAttackPositionDic.Clear();
+        transform.Find("Sprite").gameObject.SetActive(true);
+        transform.GetComponent<BoxCollider2D>().enabled = true;
+        SetMaxHealth();
     }
 
     public virtual float GetSize() {
-        throw new System.NotImplementedException();
+        return 10f;
     }
 
     public virtual int GetPriority() {
-        throw new System.NotImplementedException();
+        return 50;
     }
 
     public virtual bool CanBeTargeted() {
-        throw new System.NotImplementedException();
+        return !dead && !m_isNeutral;
     }
 
     public virtual bool CanBeTargetedByPlayer() {
-        throw new System.NotImplementedException();
+        return CanBeTargeted();
     }
 
     public virtual bool CanBeDamagedBy(ITargetableObject attacker) {
-        throw new System.NotImplementedException();
+        return !dead;
     }
 
     public virtual bool CanBeDamagedBy(ITargetable attacker) {
-        throw new System.NotImplementedException();
+        return !dead && attacker.IsEnemy() != IsEnemy();
     }
 
     public virtual void Damage(ITargetableObject targetObject, Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageInfo.building, null);
     }
 
     public virtual void Damage(ITargetable target, Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageInfo.building, target);
     }
 
+    /// <summary>
+    /// The player's sword: any button hits a plain building.
+    /// </summary>
     public virtual bool Damage(Player.GamepadButton gamepadButton, ITargetable attacker) {
-        throw new System.NotImplementedException();
+        if (IsDead()) return false;
+        TakeDamage(PLAYER_HIT_DAMAGE, attacker);
+        return true;
     }
 
     public virtual bool Damage_Multiplayer(Player.GamepadButton gamepadButton, ITargetable attacker) {
-        throw new System.NotImplementedException();
+        return Damage(gamepadButton, attacker);
+    }
+
+    private void TakeDamage(int amount, ITargetable attacker) {
+        if (dead || m_isNeutral) return;
+        if (attacker != null) lastAttacker = attacker;
+        health -= amount;
+        UpdateVisualHealth();
+        if (health <= 0) {
+            DamagedToDeath();
+        }
     }
 
     public void DamagePlayerCombo(Player.Combo combo) {
-        throw new System.NotImplementedException();
+        TakeDamage(PLAYER_COMBO_DAMAGE, Player.instance);
     }
 
+    // A plain building has no health buttons: any press hits it
     public virtual List<Player.GamepadButton> GetHealthButtonList() {
-        throw new System.NotImplementedException();
+        return null;
     }
 
+    // Only the buildings with health buttons have any to highlight
     public virtual void ShowHighlightHealthButtons() {
-        throw new System.NotImplementedException();
     }
 
     public virtual void HideHighlightHealthButtons() {
-        throw new System.NotImplementedException();
     }
 
+    // Buildings stand where they were built
     public void Knockback(Vector3 knockbackFrom, float knockbackAmount) {
-        throw new System.NotImplementedException();
     }
 
     public void GetStunned() {
-        throw new System.NotImplementedException();
     }
 
     public Network_BuildingSpawn GetNetwork_BuildingSpawn() {
-        throw new System.NotImplementedException();
+        Network_BuildingSpawn networkBuildingSpawn = new Network_BuildingSpawn();
+        networkBuildingSpawn.building = this;
+        return networkBuildingSpawn;
     }
 
     public Vector3 GetPosition() {
@@ -225,11 +297,11 @@ public class Building : MonoBehaviour, ITargetable {
     }
 
     public Vector3 GetMoveVector() {
-        throw new System.NotImplementedException();
+        return Vector3.zero;
     }
 
     public float GetMoveSpeed() {
-        throw new System.NotImplementedException();
+        return 0f;
     }
 
     public Transform GetTransform() {
@@ -257,6 +329,6 @@ public class Building : MonoBehaviour, ITargetable {
     }
 
     public bool IsPlayer() {
-        throw new System.NotImplementedException();
+        return false;
     }
 }

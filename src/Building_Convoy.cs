@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -5,14 +6,34 @@ using UnityEngine;
 /// </summary>
 public class Building_Convoy : Building {
 
+    private static List<Building_Convoy> convoyList;
+
     public static void Init_Static() {
-        throw new System.NotImplementedException();
+        convoyList = new List<Building_Convoy>();
     }
 
     /// <summary>
     /// A Convoy battle is won only once this is true.
     /// </summary>
     public static bool AllConvoysDead() {
-        throw new System.NotImplementedException();
+        foreach (Building_Convoy convoy in convoyList) {
+            if (!convoy.IsDead()) return false;
+        }
+        return true;
+    }
+
+    protected override void Awake() {
+        convoyList.Add(this);
+        base.Awake();
+    }
+
+    public override void Setup(bool m_isEnemy) {
+        healthMax = GameHandler.overmapNode.GetConvoyHealth();
+        attackerPositionOffset = new Vector3(0f, 10f);
+        base.Setup(m_isEnemy);
+    }
+
+    public override float GetSize() {
+        return 15f;
     }
 }

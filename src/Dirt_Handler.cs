@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Dirt_Handler {
 
+    // Nothing in the battle leaves dirt marks, so there are none to tick
     public static void Update_Static() {
-        throw new System.NotImplementedException();
     }
 }

@@ -6,7 +6,18 @@ using UnityEngine;
 **/
 public class Enemy_Arrow : Enemy {
 
-    public BehaviourParameters behaviourParameters;
-    public Object_Arrow.BehaviourParameters objectArrowBehaviourParameters;
+    public BehaviourParameters behaviourParameters = new BehaviourParameters() { distAttack = 120f, distTargetTooFarMoveCloser = 140f, distTooFarCancelAttack = 200f, runAway = true };
+    public Object_Arrow.BehaviourParameters objectArrowBehaviourParameters = Object_Arrow.BehaviourParameters.NewDefault();
 
+    protected override bool IsArcher() {
+        return true;
+    }
+
+    protected override BehaviourParameters GetBehaviourParameters() {
+        return behaviourParameters;
+    }
+
+    protected override Object_Arrow.BehaviourParameters GetArrowParameters() {
+        return objectArrowBehaviourParameters;
+    }
 }

@@ -16,7 +16,10 @@ public class ExtraCapturePoint {
         instanceList = new List<ExtraCapturePoint>();
     }
 
+    // The point stands as long as its turret does
+    private Building_ExtraCapturePointTurret turret;
+
     public bool IsDead() {
-        throw new System.NotImplementedException();
+        return turret == null || turret.IsDead();
     }
 }

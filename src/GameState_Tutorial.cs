@@ -9,11 +9,13 @@ public static class GameState_Tutorial {
 
     public static bool active;
 
+    // Active on a tutorial node's battle only
     public static void Init() {
-        throw new System.NotImplementedException();
+        active = GameHandler.overmapNode.type == OvermapNode.Type.Tutorial;
     }
 
     public static void Update() {
+        if (!active) return;
         throw new System.NotImplementedException();
     }
 

@@ -11,11 +11,13 @@ public static class GameState_TutorialVillage {
         throw new System.NotImplementedException();
     }
 
+    // Begin turns it on, after this
     public static void Init() {
-        throw new System.NotImplementedException();
+        active = false;
     }
 
     public static void Update() {
+        if (!active) return;
         throw new System.NotImplementedException();
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using myNameSpace;
 
 /*
  * Battle knight on either side, built from a Hero_Info
@@ -16,6 +17,12 @@ public class Hero : MonoBehaviour, ITargetable {
 
     public delegate void DelOnStateDead(Hero hero);
 
+    // Reach of a sword swing, the time between swings, how far a knight looks for a fight
+    private const float ATTACK_DISTANCE = 16f;
+    private const float ATTACK_TIME = 1f;
+    private const float FIND_TARGET_DISTANCE = 150f;
+    private const float STUN_TIME = 1.5f;
+
     /// <summary>
     /// Every hero in the battle, dead ones too; Init_Static creates it for every battle.
     /// </summary>
@@ -26,18 +33,29 @@ public class Hero : MonoBehaviour, ITargetable {
     }
 
     public static Hero GetInstanceWithUniqueId(ushort uniqueId) {
-        throw new System.NotImplementedException();
+        foreach (Hero hero in instanceList) {
+            if (hero.uniqueId == uniqueId) return hero;
+        }
+        return null;
     }
 
     /// <summary>
     /// The living heroes of the isEnemy side within range of the position.
     /// </summary>
     public static List<ITargetable> GetHeroesInsideAoeArea_Alive(Vector3 position, float range, bool isEnemy) {
-        throw new System.NotImplementedException();
+        List<ITargetable> heroList = new List<ITargetable>();
+        foreach (Hero hero in instanceList) {
+            if (hero.IsDead() || hero.IsEnemy() != isEnemy) continue;
+            if (Vector3.Distance(position, hero.GetPosition()) < range) heroList.Add(hero);
+        }
+        return heroList;
     }
 
     public static bool AreAllHeroesDead(bool isEnemy) {
-        throw new System.NotImplementedException();
+        foreach (Hero hero in instanceList) {
+            if (hero.IsEnemy() == isEnemy && !hero.IsDead()) return false;
+        }
+        return true;
     }
 
 
@@ -47,92 +65,286 @@ public class Hero : MonoBehaviour, ITargetable {
     public DelOnStateDead OnStateDead;
 
     private ushort uniqueId;
+    private Overmap_Hero overmapHero;
+    private Vector3 spawnPosition;
+    private Squad playerSquad;
+    private Squad followerSquad;
+    private BehaviourHero behaviourHero;
+    private int health;
+    private List<Player.GamepadButton> healthButtonList;
+    private bool dead;
+    private float respawnTimer;
+    private bool introPlaying;
+    private bool stopMoving;
+    private ITargetable target;
+    private float attackTimer;
+    private float findTargetTimer;
+    private Hero_Action activeHeroAction;
+    private float stunTimer;
+    private Vector3 moveVector;
+    private Vector3 knockbackVector;
+
+    private void Awake() {
+        uniqueId = GameHandler.GetNextUniqueId_Hero();
+        heroParameters.showHeroIntro = true;
+        b_CanRespawn = true;
+        healthButtonList = new List<Player.GamepadButton>();
+        instanceList.Add(this);
+    }
 
     public void SetSpawnPosition(Vector3 spawnPosition) {
-        throw new System.NotImplementedException();
+        this.spawnPosition = spawnPosition;
     }
 
     public void SetOvermapHero(Overmap_Hero overmapHero) {
-        throw new System.NotImplementedException();
+        this.overmapHero = overmapHero;
+        SetHeroInfo(overmapHero.heroInfo);
     }
 
     public void SetHeroInfo(Hero_Info heroInfo) {
-        throw new System.NotImplementedException();
+        this.heroInfo = heroInfo;
+        health = heroInfo.health;
+        RefreshHealthButtons();
     }
 
     public void SetPlayerSquad(Squad squad) {
-        throw new System.NotImplementedException();
+        playerSquad = squad;
     }
 
     public void SetFollowerSquad(Squad squad) {
-        throw new System.NotImplementedException();
+        followerSquad = squad;
     }
 
     public void SetBehaviourHero(BehaviourHero behaviourHero) {
-        throw new System.NotImplementedException();
+        this.behaviourHero = behaviourHero;
     }
 
     public int GetSquadUnitMaxAmount() {
-        throw new System.NotImplementedException();
+        return heroInfo.squadMaxUnitAmount;
     }
 
     public bool CanPlayHeroIntro() {
-        throw new System.NotImplementedException();
+        return heroParameters.showHeroIntro;
     }
 
     public void PlayAnimHeroIntro() {
-        throw new System.NotImplementedException();
+        introPlaying = true;
+        moveVector = Vector3.zero;
     }
 
     public void StopAnimHeroIntro() {
-        throw new System.NotImplementedException();
+        introPlaying = false;
     }
 
     public void ShowHeroName() {
-        throw new System.NotImplementedException();
+        transform.Find("HeroName").gameObject.SetActive(true);
     }
 
     public void HideHeroName() {
-        throw new System.NotImplementedException();
+        transform.Find("HeroName").gameObject.SetActive(false);
     }
 
     public void SetHealthButtonsVisible(bool visible) {
-        throw new System.NotImplementedException();
+        transform.Find("HealthButtons").gameObject.SetActive(visible);
     }
 
     public void ChangeLayerToEffectsCamera(bool set) {
-        throw new System.NotImplementedException();
+        transform.Find("Sprite").gameObject.layer = set ? 13 : 0;
     }
 
     public void CancelActiveHeroAction() {
-        throw new System.NotImplementedException();
+        activeHeroAction = null;
     }
 
     public void StopMoving() {
-        throw new System.NotImplementedException();
+        stopMoving = true;
+        moveVector = Vector3.zero;
     }
 
     public void TeleportTo(Vector3 position) {
-        throw new System.NotImplementedException();
+        position.z = 0f;
+        transform.position = position;
     }
 
     public void AddKill() {
-        throw new System.NotImplementedException();
+        foreach (MapResults.HeroStats heroStats in MapResults.heroStatsList) {
+            if (overmapHero != null && heroStats.overmapHero == overmapHero) heroStats.kills++;
+        }
     }
 
     /// <summary>
     /// A flat amount, as the projectiles deal to heroes instead of their Damage_Info.
     /// </summary>
     public void Damage(ITargetableObject attacker, int damageAmount) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageAmount, null);
+    }
+
+    /// <summary>
+    /// Hit by someone standing next to it: a soldier or a knight.
+    /// </summary>
+    public void Damage(ITargetable attacker, Damage_Info damageInfo) {
+        TakeDamage(attacker is Hero ? damageInfo.hero : damageInfo.minion, attacker);
+    }
+
+    /// <summary>
+    /// The player's sword: the first health button (or All) takes it; the last one of the row
+    /// takes healthAmountPerCombo health and a new row comes up. False for a wrong button.
+    /// </summary>
+    public bool DamageButton(Player.GamepadButton gamepadButton, ITargetable attacker) {
+        if (IsDead() || healthButtonList.Count == 0) return false;
+        if (healthButtonList[0] != gamepadButton && healthButtonList[0] != Player.GamepadButton.All && gamepadButton != Player.GamepadButton.All) {
+            return false;
+        }
+        healthButtonList.RemoveAt(0);
+        if (healthButtonList.Count == 0) {
+            TakeDamage(heroInfo.healthAmountPerCombo, attacker);
+            RefreshHealthButtons();
+        }
+        return true;
+    }
+
+    private void RefreshHealthButtons() {
+        healthButtonList.Clear();
+        for (int i = 0; i < heroInfo.heroHealthSize; i++) {
+            healthButtonList.Add(Random.Range(0, 2) == 0 ? Player.GamepadButton.X : Player.GamepadButton.Y);
+        }
+    }
+
+    private void TakeDamage(int amount, ITargetable attacker) {
+        if (IsDead()) return;
+        health -= amount;
+        if (attacker != null) Knockback(attacker.GetPosition(), 4f);
+        if (health <= 0) {
+            Die(attacker);
+        }
+    }
+
+    private void Die(ITargetable attacker) {
+        health = 0;
+        dead = true;
+        moveVector = Vector3.zero;
+        activeHeroAction = null;
+        transform.Find("Sprite").gameObject.SetActive(false);
+        SetHealthButtonsVisible(false);
+        HideHeroName();
+
+        foreach (MapResults.HeroStats heroStats in MapResults.heroStatsList) {
+            if (overmapHero != null && heroStats.overmapHero == overmapHero) heroStats.deaths++;
+        }
+        if (IsEnemy()) {
+            GameState_Stats.AddStats(GameState_Stats.Type.KnightKilled);
+        } else {
+            GameState_Stats.AddStats(GameState_Stats.Type.FriendlyKnightKilled);
+        }
+        if (attacker != null && attacker.IsPlayer()) {
+            GameState_Stats.AddStats(GameState_Stats.Type.PlayerKnightsKilled);
+        }
+        respawnTimer = heroInfo.respawnTimer;
+
+        if (OnStateDead != null) OnStateDead(this);
+        Event_Speaker.Broadcast(Event_Trigger.Hero_Died, this);
+    }
+
+    private void Respawn() {
+        dead = false;
+        health = heroInfo.health;
+        RefreshHealthButtons();
+        transform.position = spawnPosition;
+        transform.Find("Sprite").gameObject.SetActive(true);
+        SetHealthButtonsVisible(true);
+        ShowHeroName();
     }
 
     public void Suicide() {
-        throw new System.NotImplementedException();
+        Die(null);
+        b_CanRespawn = false;
     }
 
+    // Gone without a trace: no events
     public void SuicideVisual() {
-        throw new System.NotImplementedException();
+        dead = true;
+        b_CanRespawn = false;
+        instanceList.Remove(this);
+        Destroy(gameObject);
+    }
+
+    private void Update() {
+        float deltaTime = Time.deltaTime;
+        if (dead) {
+            if (b_CanRespawn && !GameHandler.IsMapOver()) {
+                respawnTimer -= deltaTime;
+                if (IsEnemy()) Window_HeroInfoList.UpdateHeroDead(heroInfo, respawnTimer, heroInfo.respawnTimer);
+                if (respawnTimer <= 0f) Respawn();
+            }
+            return;
+        }
+        if (knockbackVector != Vector3.zero) {
+            transform.position += knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            knockbackVector -= knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            if (knockbackVector.magnitude < .1f) knockbackVector = Vector3.zero;
+        }
+        if (introPlaying || stunTimer > 0f) {
+            stunTimer -= deltaTime;
+            return;
+        }
+
+        attackTimer -= deltaTime;
+        findTargetTimer -= deltaTime;
+        if (target != null && (target.IsDead() || !target.CanBeTargeted())) target = null;
+        if (findTargetTimer <= 0f) {
+            findTargetTimer = .5f;
+            target = IsEnemy() ?
+                Unit.GetFriendlyTargetPrioritizeUnits(GetPosition(), FIND_TARGET_DISTANCE) :
+                Unit.GetEnemyTarget(GetPosition(), FIND_TARGET_DISTANCE);
+        }
+
+        if (target != null) {
+            stopMoving = false;
+            float distance = Vector3.Distance(GetPosition(), target.GetPosition());
+            if (distance > ATTACK_DISTANCE + (target is Building ? (target as Building).GetSize() : 0f)) {
+                MoveTowards(target.GetPosition(), deltaTime);
+            } else {
+                moveVector = Vector3.zero;
+                if (attackTimer <= 0f) {
+                    attackTimer = ATTACK_TIME;
+                    Attack(target);
+                }
+            }
+        } else if (!stopMoving) {
+            MoveTowards(GetDestination(), deltaTime);
+        }
+    }
+
+    private void Attack(ITargetable target) {
+        if (target == (ITargetable)Player.instance) {
+            Player.instance.Damage(heroInfo.damageInfo);
+        } else if (target is Unit) {
+            (target as Unit).Damage(this, heroInfo.damageInfo);
+        } else if (target is Hero) {
+            (target as Hero).Damage(this, heroInfo.damageInfo);
+        } else if (target is Building) {
+            (target as Building).Damage(this, heroInfo.damageInfo);
+        } else {
+            target.Damage(null, heroInfo.damageInfo);
+        }
+    }
+
+    // With no one to fight: its squad's orders, else toward the other side's headquarters
+    private Vector3 GetDestination() {
+        if (playerSquad != null) return playerSquad.GetMoveTo();
+        IHeadquarters opponent = Headquarters.GetHeadquarters(!IsEnemy());
+        if (opponent != null) return opponent.GetPosition();
+        return GetPosition();
+    }
+
+    private void MoveTowards(Vector3 destination, float deltaTime) {
+        destination.z = 0f;
+        if (Vector3.Distance(GetPosition(), destination) < 5f) {
+            moveVector = Vector3.zero;
+            return;
+        }
+        moveVector = (destination - GetPosition()).normalized;
+        transform.position += moveVector * Mathf.Min(GetMoveSpeed() * deltaTime, Vector3.Distance(GetPosition(), destination));
     }
 
 
@@ -142,11 +354,11 @@ public class Hero : MonoBehaviour, ITargetable {
     }
 
     public Vector3 GetMoveVector() {
-        throw new System.NotImplementedException();
+        return moveVector;
     }
 
     public float GetMoveSpeed() {
-        throw new System.NotImplementedException();
+        return heroInfo.speed;
     }
 
     public Transform GetTransform() {
@@ -162,39 +374,43 @@ public class Hero : MonoBehaviour, ITargetable {
     }
 
     public bool IsEnemy() {
-        throw new System.NotImplementedException();
+        return heroInfo.IsEnemy();
     }
 
     public bool IsDead() {
-        throw new System.NotImplementedException();
+        return dead;
     }
 
     public bool CanBeTargeted() {
-        throw new System.NotImplementedException();
+        return !dead && !introPlaying;
     }
 
     public bool CanBeDamagedBy(ITargetableObject attacker) {
-        throw new System.NotImplementedException();
+        return !dead;
     }
 
     public void Damage(ITargetableObject attacker, Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageInfo.hero, null);
     }
 
+    /// <summary>
+    /// A combo takes a row of health.
+    /// </summary>
     public void DamagePlayerCombo(Player.Combo combo) {
-        throw new System.NotImplementedException();
+        TakeDamage(heroInfo.healthAmountPerCombo, Player.instance);
     }
 
     public List<Player.GamepadButton> GetHealthButtonList() {
-        throw new System.NotImplementedException();
+        return healthButtonList;
     }
 
     public void GetStunned() {
-        throw new System.NotImplementedException();
+        stunTimer = STUN_TIME;
+        moveVector = Vector3.zero;
     }
 
     public void Knockback(Vector3 knockbackFrom, float knockbackAmount) {
-        throw new System.NotImplementedException();
+        knockbackVector += (GetPosition() - knockbackFrom).normalized * knockbackAmount;
     }
     /* END: ITargetable */
 }

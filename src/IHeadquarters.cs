@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,11 @@ public interface IHeadquarters {
     bool IsEnemy();
     Vector3 GetPosition();
     Vector3 GetHeroSpawnPosition();
+    Vector3 GetSquadSpawnPosition();
+    Vector3 GetRoamPosition(Unit unit, bool firstRequest);
+    Vector3 GetDefenderPosition(Unit unit);
+    Vector3 GetWildernessPosition(Unit unit);
+    void SetIdlePositionList(List<Vector3> idlePositionList);
     void AddSquad(Squad squad);
     Squad GetHeroSquad();
     void RefreshSquadUnits(int unitsMax);

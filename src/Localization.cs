@@ -292,6 +292,7 @@ public static class Localization {
         RequiresXXBars,
         Respawn,
         Resume,
+        Retreat,
         Retry,
         Roamers,
         Save,

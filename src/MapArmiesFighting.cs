@@ -9,8 +9,13 @@ public class MapArmiesFighting {
     private ArmyCombined armyCombinedPlayer;
     private ArmyCombined armyCombinedEnemy;
 
+    /// <summary>
+    /// A battle with no armies behind it (the challenges): both sides hold no soldiers and no
+    /// heroes.
+    /// </summary>
     public MapArmiesFighting() {
-        throw new System.NotImplementedException();
+        armyCombinedPlayer = new ArmyCombined(new List<Army>() { new Army(new ArmyCombined_ArmyHolder(null, false), Army.Type.Empty, 0) });
+        armyCombinedEnemy = new ArmyCombined(new List<Army>() { new Army(new ArmyCombined_ArmyHolder(null, true), Army.Type.Empty, 0) });
     }
 
     public MapArmiesFighting(ArmyCombined armyCombinedPlayer, ArmyCombined armyCombinedEnemy) {
@@ -18,51 +23,61 @@ public class MapArmiesFighting {
         this.armyCombinedEnemy = armyCombinedEnemy;
     }
 
+    private ArmyCombined GetArmyCombined(bool isEnemy) {
+        return isEnemy ? armyCombinedEnemy : armyCombinedPlayer;
+    }
+
     public int GetSoldierAmount(bool isEnemy) {
-        throw new System.NotImplementedException();
+        return GetArmy(isEnemy).soldierAmount;
     }
 
     public void UnitSpawned(bool isEnemy) {
-        throw new System.NotImplementedException();
+        GetArmy(isEnemy).UnitSpawned();
     }
 
     public bool IsArmyDepleted(bool isEnemy) {
-        throw new System.NotImplementedException();
+        return GetArmy(isEnemy).IsDepleted();
     }
 
     public Army GetArmy(bool isEnemy) {
-        throw new System.NotImplementedException();
+        return GetArmyCombined(isEnemy).army;
     }
 
     public Army GetArmyPlayer() {
-        throw new System.NotImplementedException();
+        return GetArmy(false);
     }
 
     public Army GetArmyEnemy() {
-        throw new System.NotImplementedException();
+        return GetArmy(true);
     }
 
+    // An army joining the battle: its soldiers join its side's reserve and its knight the battle
     public void AddArmy(Army army) {
-        throw new System.NotImplementedException();
+        GetArmyCombined(army.IsEnemy()).AddArmy(army);
     }
 
+    // An army merging into one already in the battle: only its soldiers join the reserve
     public void AddArmySoldierAmount(Army army) {
-        throw new System.NotImplementedException();
+        GetArmy(army.IsEnemy()).AddSoldierAmount(army.soldierAmount);
     }
 
     public void AddArmySoldierAmount(bool isEnemy, int amount) {
-        throw new System.NotImplementedException();
+        GetArmy(isEnemy).AddSoldierAmount(amount);
     }
 
     public bool ContainsArmy(Army army) {
-        throw new System.NotImplementedException();
+        return armyCombinedPlayer.ContainsArmy(army) || armyCombinedEnemy.ContainsArmy(army);
     }
 
     public List<Overmap_Hero> GetHeroesInBattle() {
-        throw new System.NotImplementedException();
+        List<Overmap_Hero> heroList = armyCombinedPlayer.GetHeroesInArmies();
+        heroList.AddRange(armyCombinedEnemy.GetHeroesInArmies());
+        return heroList;
     }
 
+    // Hands the surviving soldiers back to the armies that brought them
     public void BattleOver() {
-        throw new System.NotImplementedException();
+        armyCombinedPlayer.BattleOver();
+        armyCombinedEnemy.BattleOver();
     }
 }

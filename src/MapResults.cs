@@ -30,6 +30,13 @@ public static class MapResults {
         public int deaths;
     }
 
+    // Gold scavenged for every enemy soldier killed; experience for every soldier the player's
+    // side killed, again for each the player killed, and for a won battle
+    private const int GOLD_PER_KILL = 1;
+    private const int EXPERIENCE_PER_KILL = 1;
+    private const int EXPERIENCE_PER_PLAYER_KILL = 1;
+    private const int EXPERIENCE_WIN = 25;
+
     public static bool friendlyWin;
     public static int friendlyKills;
     public static int friendlyDeaths;
@@ -46,39 +53,86 @@ public static class MapResults {
     public static ExperienceAnim experienceAnim;
     public static List<HeroStats> heroStatsList;
 
+    private static bool mapOver;
+
     public static void Init() {
-        throw new System.NotImplementedException();
+        mapOver = false;
+        friendlyWin = false;
+        friendlyKills = 0;
+        friendlyDeaths = 0;
+        enemyKills = 0;
+        enemyDeaths = 0;
+        playerKills = 0;
+        playerDeaths = 0;
+        friendlyArmyStart = GameHandler.mapArmiesFighting.GetSoldierAmount(false);
+        enemyArmyStart = GameHandler.mapArmiesFighting.GetSoldierAmount(true);
+        friendlyArmyEnd = friendlyArmyStart;
+        enemyArmyEnd = enemyArmyStart;
+        goldScavengedAmount = 0;
+        experienceGained = 0;
+        experienceAnim = null;
+        heroStatsList = new List<HeroStats>();
     }
 
     public static void AddOvermapHero(Overmap_Hero overmapHero) {
-        throw new System.NotImplementedException();
+        HeroStats heroStats = new HeroStats();
+        heroStats.overmapHero = overmapHero;
+        heroStatsList.Add(heroStats);
     }
 
     public static void Trigger(Type type) {
-        throw new System.NotImplementedException();
+        switch (type) {
+            case Type.PlayerKill:
+                playerKills++;
+                break;
+        }
     }
 
     public static bool IsMapOver() {
-        throw new System.NotImplementedException();
+        return mapOver;
     }
 
     public static void AddGoldScavengedAmount(int amount) {
         goldScavengedAmount += amount;
     }
 
+    // The armies after the battle: their reserves and the soldiers still standing
     public static void SetupLivingAmounts(int friendlyAlive, int enemyAlive) {
-        throw new System.NotImplementedException();
+        friendlyArmyEnd = GameHandler.mapArmiesFighting.GetSoldierAmount(false) + friendlyAlive;
+        enemyArmyEnd = GameHandler.mapArmiesFighting.GetSoldierAmount(true) + enemyAlive;
     }
 
     public static void CalculateGoldScavengedPerKill() {
-        throw new System.NotImplementedException();
+        int gold = friendlyKills * GOLD_PER_KILL;
+        GameState.AddGold(gold);
+        AddGoldScavengedAmount(gold);
     }
 
+    /// <summary>
+    /// Gives the player (and the friendly knights) the battle's experience, keeping where the
+    /// player stood before for the results window.
+    /// </summary>
     public static void CalculatePlayerExperience() {
-        throw new System.NotImplementedException();
+        PlayerInfo playerInfo = GameState.playerInfo;
+        experienceGained = friendlyKills * EXPERIENCE_PER_KILL + playerKills * EXPERIENCE_PER_PLAYER_KILL + (friendlyWin ? EXPERIENCE_WIN : 0);
+
+        experienceAnim = new ExperienceAnim();
+        experienceAnim.startLevel = playerInfo.level;
+        experienceAnim.startLevelExp = playerInfo.experience;
+        int upgradePointsBefore = playerInfo.upgradePoints;
+        int comboPointsBefore = GameState.comboInfo.comboPoints;
+
+        playerInfo.AddExperience(experienceGained, false);
+        Hero_Info.AddExperienceToFriendlyHeroes(experienceGained);
+
+        experienceAnim.lastLevel = playerInfo.level;
+        experienceAnim.upgradePoints = playerInfo.upgradePoints - upgradePointsBefore;
+        experienceAnim.comboPoints = GameState.comboInfo.comboPoints - comboPointsBefore;
+        experienceAnim.extraMessage = string.Empty;
     }
 
     public static void ShowResults() {
-        throw new System.NotImplementedException();
+        mapOver = true;
+        Window_MapResults.Show();
     }
 }

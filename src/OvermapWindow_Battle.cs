@@ -44,7 +44,10 @@ public class OvermapWindow_Battle : MonoBehaviour {
 
     // Sets the battle node and the fighting armies for GameHandler and loads GameScene.
     private void StartBattle() {
-        throw new System.NotImplementedException();
+        GameHandler.overmapNode = overmapNode;
+        GameHandler.mapArmiesFighting = new MapArmiesFighting(new ArmyCombined(leftArmyList), new ArmyCombined(rightArmyList));
+        Hide_Instance();
+        Loader.Load("GameScene");
     }
 
     private static int GetSoldierAmount(List<Army> armyList) {

@@ -61,12 +61,21 @@ public class Player : MonoBehaviour, ITargetable {
 
     public static Player instance;
 
+    // Reach of the sword, the dash's length and time, the parry's reach is each projectile's own
+    private const float ATTACK_DISTANCE = 30f;
+    private const float DASH_DISTANCE = 45f;
+    private const float DASH_TIME = .15f;
+    private const int DASH_MAX = 4;
+    private const float STUN_TIME = 1f;
+    private const float HARVEST_DISTANCE = 20f;
+
     public static void StopSoundFootsteps() {
-        throw new System.NotImplementedException();
+        GameHandler.FootstepsSoundPause();
     }
 
     public static void RefreshPlayerInfoUpgrades() {
-        throw new System.NotImplementedException();
+        instance.Init(GameState.playerInfo, GameState.comboInfo);
+        instance.RefreshHUD();
     }
 
     public static Network_PlayerFullState GetNetwork_PlayerFullState() {
@@ -91,25 +100,78 @@ public class Player : MonoBehaviour, ITargetable {
     public DelOnJuicyComboCounter_Add OnJuicyComboCounter_Add;
 
     private ushort uniqueId;
+    private PlayerInfo playerInfo;
+    private ComboInfo comboInfo;
+    private int health;
+    private int healthMax;
+    private float moveSpeed;
+    private Vector3 moveVector;
+    private Vector3 lastMoveDir;
+    private bool dead;
+    private float respawnTimer;
+    private float stunTimer;
+    private Vector3 knockbackVector;
+
+    private int dashCount;
+    private float dashRechargeTimer;
+    private float dashRechargeTimerMax;
+    private float dashTimer;
+    private Vector3 dashDir;
+
+    private int specialsBars;
+    private int specialsBarsMax;
+    private int specialsCounter;
+    private int specialsCounterMax;
+    private float passiveComboTimer;
+    private float passiveComboTimerMax;
+
+    private Building_Resources harvesting;
+
+    private void Awake() {
+        instance = this;
+        lastMoveDir = new Vector3(0f, 1f);
+    }
 
     public void Init(PlayerInfo playerInfo, ComboInfo comboInfo) {
-        throw new System.NotImplementedException();
+        instance = this;
+        this.playerInfo = playerInfo;
+        this.comboInfo = comboInfo;
+        healthMax = playerInfo.GetHealth(playerInfo.upgradeLevelHealth);
+        health = healthMax;
+        moveSpeed = playerInfo.GetMovementSpeed(playerInfo.upgradeLevelMovementSpeed);
+        dashRechargeTimerMax = playerInfo.GetDashRecharge(playerInfo.upgradeLevelDashRecharge);
+        dashCount = DASH_MAX;
+        specialsCounterMax = playerInfo.GetSpecialsCounterMax(playerInfo.upgradeLevelSpecialsCounterMax);
+        specialsBarsMax = playerInfo.GetSpecialsBarsMax();
+        specialsBars = Mathf.Min(specialsBarsMax, playerInfo.GetStartingCombo(playerInfo.GetUpgradeLevelStartingCombo()));
+        passiveComboTimerMax = playerInfo.GetPassiveCombo(playerInfo.GetUpgradeLevelPassiveCombo());
+        passiveComboTimer = passiveComboTimerMax;
+        dead = false;
+    }
+
+    // The HUD wakes after the battle's Awake that calls Init
+    private void Start() {
+        RefreshHUD();
     }
 
     public void TeleportTo(Vector3 position) {
-        throw new System.NotImplementedException();
+        position.z = 0f;
+        transform.position = position;
     }
 
+    /// <summary>
+    /// A hit from a sword next to it.
+    /// </summary>
     public void Damage(Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageInfo.player);
     }
 
     public float GetHealthRatio() {
-        throw new System.NotImplementedException();
+        return (float)health / healthMax;
     }
 
     public int GetSpecialsBars() {
-        throw new System.NotImplementedException();
+        return specialsBars;
     }
 
     public void TestEnoughComboBars(Combo combo) {
@@ -136,6 +198,222 @@ public class Player : MonoBehaviour, ITargetable {
         throw new System.NotImplementedException();
     }
 
+    private void Update() {
+        float deltaTime = Time.deltaTime;
+        if (dead) {
+            HandleRespawn(deltaTime);
+            return;
+        }
+
+        HandleDashRecharge(deltaTime);
+        HandlePassiveCombo(deltaTime);
+        if (knockbackVector != Vector3.zero) {
+            transform.position += knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            knockbackVector -= knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            if (knockbackVector.magnitude < .1f) knockbackVector = Vector3.zero;
+        }
+        if (stunTimer > 0f) {
+            stunTimer -= deltaTime;
+            moveVector = Vector3.zero;
+            return;
+        }
+        if (dashTimer > 0f) {
+            dashTimer -= deltaTime;
+            transform.position += dashDir * (DASH_DISTANCE / DASH_TIME) * deltaTime;
+            return;
+        }
+        if (!GameHandler.activeControls || GameHandler.IsMapOver() || Window_Map.IsVisible_Static() || Window_Combo.IsActive()) {
+            moveVector = Vector3.zero;
+            StopHarvesting();
+            return;
+        }
+
+        HandleMovement(deltaTime);
+        HandleHarvesting();
+
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.SelectButton)) {
+            Window_Map.ToggleShow();
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Dash)) {
+            Dash();
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_X)) {
+            Attack(GamepadButton.X);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) {
+            Attack(GamepadButton.Y);
+        }
+    }
+
+    private void HandleMovement(float deltaTime) {
+        moveVector = InputHandler.GetMovementVectorNormalized();
+        if (moveVector != Vector3.zero) {
+            lastMoveDir = moveVector;
+            transform.position += moveVector * moveSpeed * deltaTime;
+        }
+    }
+
+    private void Dash() {
+        if (dashCount <= 0) return;
+        if (dashCount == DASH_MAX) dashRechargeTimer = 0f;
+        dashCount--;
+        dashDir = lastMoveDir;
+        dashTimer = DASH_TIME;
+        StopHarvesting();
+        Sound_Manager.PlaySound(myNameSpace.Sound.Dash, GetPosition());
+        RefreshHUD();
+    }
+
+    private void HandleDashRecharge(float deltaTime) {
+        if (dashCount >= DASH_MAX) return;
+        dashRechargeTimer += deltaTime * Combo_Refresh.GetDashRechargeModifier();
+        if (dashRechargeTimer >= dashRechargeTimerMax) {
+            dashRechargeTimer -= dashRechargeTimerMax;
+            dashCount++;
+        }
+        Window_HitCounter.UpdateDashBar(dashCount, dashRechargeTimer, dashRechargeTimerMax);
+    }
+
+    // With the passive combo upgrade a bar fills by itself every so often
+    private void HandlePassiveCombo(float deltaTime) {
+        if (passiveComboTimerMax <= 0f || specialsBars >= specialsBarsMax) return;
+        passiveComboTimer -= deltaTime;
+        if (passiveComboTimer <= 0f) {
+            passiveComboTimer += passiveComboTimerMax;
+            specialsBars++;
+            RefreshHUD();
+        }
+    }
+
+    /// <summary>
+    /// A sword hit on the closest enemy in reach: the first of its health buttons must be the one
+    /// pressed. A right press takes the button and counts a hit; a wrong one breaks the hit run.
+    /// </summary>
+    private void Attack(GamepadButton gamepadButton) {
+        ITargetable target = GetAttackTarget();
+        if (target == null) return;
+        lastMoveDir = (target.GetPosition() - GetPosition()).normalized;
+
+        bool hit;
+        if (target is Unit) {
+            hit = (target as Unit).DamageButton(gamepadButton, this);
+        } else if (target is Hero) {
+            hit = (target as Hero).DamageButton(gamepadButton, this);
+        } else {
+            hit = (target as Building).Damage(gamepadButton, this);
+        }
+
+        if (hit) {
+            Sound_Manager.PlaySound(target.IsDead() ? myNameSpace.Sound.Sword_Kill : myNameSpace.Sound.Sword_Hit, GetPosition());
+            Window_HitCounter.AddHitCounter(1);
+            Juicy_ComboCounter.Add(1);
+            if (OnJuicyComboCounter_Add != null) OnJuicyComboCounter_Add(1);
+            AddSpecialsCounter(1);
+        } else {
+            Sound_Manager.PlaySound(myNameSpace.Sound.Sword_Wrong, GetPosition());
+            Window_HitCounter.ResetHitCounter();
+            Juicy_ComboCounter.Reset();
+        }
+    }
+
+    private ITargetable GetAttackTarget() {
+        ITargetable closest = null;
+        float closestDistance = ATTACK_DISTANCE;
+        List<ITargetable> targetList = new List<ITargetable>(Unit.enemyList.ToArray());
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsEnemy()) targetList.Add(hero);
+        }
+        foreach (Building building in Building.instanceList) {
+            if (building.IsEnemy() && building.CanBeTargetedByPlayer()) targetList.Add(building);
+        }
+        foreach (ITargetable target in targetList) {
+            if (target.IsDead()) continue;
+            if ((target is Unit || target is Hero) && !target.CanBeTargeted()) continue;
+            float distance = Vector3.Distance(GetPosition(), target.GetPosition());
+            if (target is Building) distance -= (target as Building).GetSize();
+            if (distance < closestDistance) {
+                closest = target;
+                closestDistance = distance;
+            }
+        }
+        return closest;
+    }
+
+    private void AddSpecialsCounter(int amount) {
+        if (specialsBars >= specialsBarsMax) return;
+        specialsCounter += amount;
+        if (specialsCounter >= specialsCounterMax) {
+            specialsCounter = 0;
+            specialsBars++;
+        }
+        RefreshHUD();
+    }
+
+    // Standing by a resource node gathers from it
+    private void HandleHarvesting() {
+        Building_Resources closest = null;
+        foreach (Building_Resources resources in Building_Resources.resourcesInstanceList) {
+            if (Vector3.Distance(GetPosition(), resources.GetPosition()) < HARVEST_DISTANCE) {
+                closest = resources;
+                break;
+            }
+        }
+        if (closest == harvesting) return;
+        StopHarvesting();
+        harvesting = closest;
+        if (harvesting != null) harvesting.PlayerStartHarvesting();
+    }
+
+    private void StopHarvesting() {
+        if (harvesting != null) {
+            harvesting.PlayerStopHarvesting();
+            harvesting = null;
+        }
+    }
+
+    private void TakeDamage(int amount) {
+        if (dead || dashTimer > 0f) return;
+        health -= amount;
+        Window_HitCounter.ResetHitCounter();
+        Juicy_ComboCounter.Reset();
+        if (health <= 0) {
+            Die();
+        }
+        RefreshHUD();
+    }
+
+    private void Die() {
+        health = 0;
+        dead = true;
+        moveVector = Vector3.zero;
+        StopHarvesting();
+        MapResults.playerDeaths++;
+        GameState_Stats.AddStats(GameState_Stats.Type.Deaths);
+        TimeScaleManager.AddEffect(TimeScaleManager.Effect.Player_Dead);
+        respawnTimer = GameHandler.GetPlayerRespawnTimer();
+        Window_Info.ShowRespawnBar();
+        if (OnPlayerDeath != null) OnPlayerDeath(this);
+    }
+
+    // Back at the start after the respawn time, paid for with soldiers of the army
+    private void HandleRespawn(float deltaTime) {
+        respawnTimer -= Time.unscaledDeltaTime;
+        Window_Info.UpdateRespawnBar(respawnTimer);
+        if (respawnTimer > 0f || GameHandler.IsMapOver()) return;
+        TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Player_Dead);
+        Window_Info.HideRespawnBar();
+        GameHandler.mapArmiesFighting.GetArmyPlayer().PlayerRespawned();
+        Window_Info.RefreshReinforcementAmount();
+        dead = false;
+        health = healthMax;
+        OvermapNode overmapNode = GameHandler.overmapNode;
+        TeleportTo(overmapNode.IsAttacking() ? overmapNode.playerStartPosition_Attack : overmapNode.playerStartPosition_Defend);
+        RefreshHUD();
+    }
+
+    private void RefreshHUD() {
+        Window_HitCounter.UpdateHealthBar(health, healthMax);
+        Window_HitCounter.UpdateDashBar(dashCount, dashRechargeTimer, dashRechargeTimerMax);
+        Window_HitCounter.UpdateSpecialsBar(specialsBars, specialsBarsMax, specialsCounter, specialsCounterMax);
+    }
+
 
     /* BEGIN: ITargetable */
     public Vector3 GetPosition() {
@@ -143,11 +421,11 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public Vector3 GetMoveVector() {
-        throw new System.NotImplementedException();
+        return moveVector;
     }
 
     public float GetMoveSpeed() {
-        throw new System.NotImplementedException();
+        return moveSpeed;
     }
 
     public Transform GetTransform() {
@@ -167,35 +445,38 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public bool IsDead() {
-        throw new System.NotImplementedException();
+        return dead;
     }
 
     public bool CanBeTargeted() {
-        throw new System.NotImplementedException();
+        return !dead;
     }
 
+    // Nothing hurts it while it dashes
     public bool CanBeDamagedBy(ITargetableObject attacker) {
-        throw new System.NotImplementedException();
+        return !dead && dashTimer <= 0f;
     }
 
     public void Damage(ITargetableObject attacker, Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(damageInfo.player);
     }
 
     public void DamagePlayerCombo(Combo combo) {
-        throw new System.NotImplementedException();
+        TakeDamage(healthMax / 4);
     }
 
     public List<GamepadButton> GetHealthButtonList() {
-        throw new System.NotImplementedException();
+        return null;
     }
 
     public void GetStunned() {
-        throw new System.NotImplementedException();
+        if (dead) return;
+        stunTimer = STUN_TIME;
+        StopHarvesting();
     }
 
     public void Knockback(Vector3 knockbackFrom, float knockbackAmount) {
-        throw new System.NotImplementedException();
+        knockbackVector += (GetPosition() - knockbackFrom).normalized * knockbackAmount;
     }
     /* END: ITargetable */
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,11 +10,11 @@ public class Scenario_Event {
         CapturePoint_Taken,
     }
 
+    // No battle map scripts events of its own, so there is nothing to set up and a trigger
+    // starts nothing
     public static void Init() {
-        throw new System.NotImplementedException();
     }
 
     public static void Trigger(TriggerType triggerType, object obj, bool flag) {
-        throw new System.NotImplementedException();
     }
 }

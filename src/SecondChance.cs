@@ -5,11 +5,14 @@ using UnityEngine;
 /// </summary>
 public class SecondChance {
 
+    private static bool active;
+
     public static void Init_Static() {
-        throw new System.NotImplementedException();
+        active = false;
     }
 
     public static void Update_Static() {
+        if (!active) return;
         throw new System.NotImplementedException();
     }
 }

@@ -7,25 +7,49 @@ using UnityEngine;
 **/
 public class Squad {
 
+    // Every squad of the battle, both sides
+    private static List<Squad> squadList;
+
     public static void Init_Static() {
-        throw new System.NotImplementedException();
+        squadList = new List<Squad>();
     }
 
+    /// <summary>
+    /// The player's squad ordered by that button, or null.
+    /// </summary>
     public static Squad GetSquadWithButton(Player.GamepadButton gamepadButton) {
-        throw new System.NotImplementedException();
+        foreach (Squad squad in GetFriendlySquadList()) {
+            if (squad.gamepadButton == gamepadButton) return squad;
+        }
+        return null;
     }
 
     public static List<Squad> GetFriendlySquadList() {
-        throw new System.NotImplementedException();
+        List<Squad> friendlySquadList = new List<Squad>();
+        foreach (Squad squad in squadList) {
+            if (squad.headquarters != null && !squad.headquarters.IsEnemy()) friendlySquadList.Add(squad);
+        }
+        return friendlySquadList;
     }
 
 
     private Player.GamepadButton gamepadButton;
     private Color color;
+    private IHeadquarters headquarters;
+    private Unit.BehaviourType behaviourType;
+    private Vector3 moveTo;
+    private List<Unit> unitList;
+    private List<Hero> heroList;
+    private Hero followable;
+    private int squadMaxAmount;
 
     public Squad(Player.GamepadButton gamepadButton, Color color) {
         this.gamepadButton = gamepadButton;
         this.color = color;
+        behaviourType = Unit.BehaviourType.Squad;
+        unitList = new List<Unit>();
+        heroList = new List<Hero>();
+        squadList.Add(this);
     }
 
     public Player.GamepadButton GetGamepadButton() {
@@ -33,61 +57,95 @@ public class Squad {
     }
 
     public void SetHeadquarters(IHeadquarters headquarters) {
-        throw new System.NotImplementedException();
+        this.headquarters = headquarters;
     }
 
     public void SetBehaviourType(Unit.BehaviourType behaviourType) {
-        throw new System.NotImplementedException();
+        this.behaviourType = behaviourType;
+        foreach (Unit unit in unitList) {
+            unit.SetBehaviourType(behaviourType);
+        }
     }
 
     public void SetMoveTo(Vector3 moveTo) {
-        throw new System.NotImplementedException();
+        moveTo.z = 0f;
+        this.moveTo = moveTo;
     }
 
     public Vector3 GetMoveTo() {
-        throw new System.NotImplementedException();
+        return moveTo;
     }
 
+    // Where the squad is: its knight when it follows one, else where it was sent
     public Vector3 GetPosition() {
-        throw new System.NotImplementedException();
+        if (behaviourType == Unit.BehaviourType.FollowFollowable && followable != null && !followable.IsDead()) {
+            return followable.GetPosition();
+        }
+        return moveTo;
     }
 
     public void AddHeroToSquad(Hero hero) {
-        throw new System.NotImplementedException();
+        heroList.Add(hero);
     }
 
     public void SetFollowable(Hero hero) {
-        throw new System.NotImplementedException();
+        followable = hero;
     }
 
     public bool IsHeroSquad() {
-        throw new System.NotImplementedException();
+        return GetHero() != null;
     }
 
     public Hero GetHero() {
-        throw new System.NotImplementedException();
+        if (followable != null) return followable;
+        return heroList.Count > 0 ? heroList[0] : null;
     }
 
     public void SetSquadMaxAmount(int squadMaxAmount) {
-        throw new System.NotImplementedException();
+        this.squadMaxAmount = squadMaxAmount;
     }
 
     public int GetSquadMaxAmount() {
-        throw new System.NotImplementedException();
+        return squadMaxAmount;
     }
 
     public bool NeedsUnits() {
-        throw new System.NotImplementedException();
+        return unitList.Count < squadMaxAmount;
     }
 
     public void ReceiveReassignedUnit(Unit unit) {
-        throw new System.NotImplementedException();
+        unitList.Add(unit);
+        unit.SetSquad(this);
+        unit.SetBehaviourType(behaviourType);
+    }
+
+    public void RemoveUnit(Unit unit) {
+        unitList.Remove(unit);
     }
 
     /// <summary>
     /// Spawns up to amount units toward the squad maximum and adds them to spawnedAmount.
     /// </summary>
     public void TriggerSpawnSquadReinforcements(int amount, ref int spawnedAmount) {
-        throw new System.NotImplementedException();
+        bool isEnemy = headquarters.IsEnemy();
+        List<Unit.Type> typeList = isEnemy ?
+            new List<Unit.Type>() { Unit.Type.Minion, Unit.Type.Arrow, Unit.Type.Shielder } :
+            new List<Unit.Type>() { Unit.Type.FMinion, Unit.Type.FArrow, Unit.Type.FShielder };
+        Dictionary<Unit.Type, float> dicUnitRatio = new Dictionary<Unit.Type, float>();
+        foreach (Unit.Type type in typeList) {
+            dicUnitRatio[type] = 1f / typeList.Count;
+        }
+
+        while (NeedsUnits() && spawnedAmount < amount && GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy) > 0) {
+            Unit.Type type = GameHandler.GetNextSpawnType(unitList, dicUnitRatio);
+            int level = GameHandler.GetNextSpawnLevel(type);
+            Unit unit = GameHandler.SpawnUnit(type, headquarters.GetSquadSpawnPosition(), Unit.BehaviourType.Roamer, level);
+            ReceiveReassignedUnit(unit);
+            spawnedAmount++;
+            GameHandler.mapArmiesFighting.UnitSpawned(isEnemy);
+            if (GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy) <= 0) {
+                Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Army_Depleted);
+            }
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Pathfinding;
+using myNameSpace;
 
 /*
  * Battle soldier: a minion, shielder or archer on either side
@@ -40,30 +42,48 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     public struct Network_UnitSpawn : Network_UnitData {
+        public Type type;
+        public ushort uniqueId;
+        public Vector3 position;
+        public int level;
+
+        // type, level, id (2 bytes), position (4 bytes)
         public byte[] Save() {
-            throw new System.NotImplementedException();
+            List<byte> byteList = new List<byte>() { (byte)type, (byte)level };
+            byteList.AddRange(MyUtils.Save_ByteUShort(uniqueId));
+            byteList.AddRange(MyUtils.Save_BytePos(position));
+            return byteList.ToArray();
         }
 
         public byte GetNetworkTypeByte() {
-            throw new System.NotImplementedException();
+            return 48;
         }
 
         public bool DoSendAsReliable() {
-            throw new System.NotImplementedException();
+            return true;
         }
     }
 
     public struct Network_UnitFullState : Network_UnitData {
+        public ushort uniqueId;
+        public Vector3 position;
+        public byte healthButtons;
+
+        // id (2 bytes), position (4 bytes), health buttons left
         public byte[] Save() {
-            throw new System.NotImplementedException();
+            List<byte> byteList = new List<byte>();
+            byteList.AddRange(MyUtils.Save_ByteUShort(uniqueId));
+            byteList.AddRange(MyUtils.Save_BytePos(position));
+            byteList.Add(healthButtons);
+            return byteList.ToArray();
         }
 
         public byte GetNetworkTypeByte() {
-            throw new System.NotImplementedException();
+            return 49;
         }
 
         public bool DoSendAsReliable() {
-            throw new System.NotImplementedException();
+            return false;
         }
     }
 
@@ -76,7 +96,8 @@ public class Unit : MonoBehaviour, ITargetable {
         public float distTooFarToContinueAttack;
 
         public void NeverTargetTooFar() {
-            throw new System.NotImplementedException();
+            distTargetIsTooFar = float.MaxValue;
+            distTooFarToContinueAttack = float.MaxValue;
         }
     }
 
@@ -87,17 +108,18 @@ public class Unit : MonoBehaviour, ITargetable {
         public float distAttack;
         public float distTargetTooFarMoveCloser;
         public float distTooFarCancelAttack;
+        public bool runAway;
 
         public void SetAttackDistance(float distAttack) {
-            throw new System.NotImplementedException();
+            this.distAttack = distAttack;
         }
 
         public void NeverCancelAttack() {
-            throw new System.NotImplementedException();
+            distTooFarCancelAttack = float.MaxValue;
         }
 
         public void NeverRunAway() {
-            throw new System.NotImplementedException();
+            runAway = false;
         }
     }
 
@@ -105,6 +127,21 @@ public class Unit : MonoBehaviour, ITargetable {
     public delegate void DelOnKilledBy(Unit unit, ITargetable attacker);
     public delegate void DelOnKilledByObject(Unit unit, ITargetableObject attackerObject);
     public delegate bool DelValidateTarget(Unit unit, ITargetable target);
+
+    private enum State {
+        Normal,
+        Attacking,
+        Stunned,
+        Dead,
+    }
+
+    // Reach of a sword swing, and the time between swings
+    private const float MELEE_ATTACK_DISTANCE = 14f;
+    private const float MELEE_ATTACK_TIME = 1.2f;
+    private const float ARROW_ATTACK_TIME = 2f;
+    private const float STUN_TIME = 2f;
+    // A path is asked for again when the destination moved this far
+    private const float REPATH_DISTANCE = 15f;
 
 
     /// <summary>
@@ -119,22 +156,42 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     public static Transform GetPrefab(Type type) {
-        throw new System.NotImplementedException();
+        switch (type) {
+            default:
+            case Type.Minion: return GameHandler.pfEnemy_Minion;
+            case Type.Shielder: return GameHandler.pfEnemy_Shielder;
+            case Type.Arrow: return GameHandler.pfEnemy_Arrow;
+            case Type.FMinion: return GameHandler.pfFriendly_Minion;
+            case Type.FShielder: return GameHandler.pfFriendly_Shielder;
+            case Type.FArrow: return GameHandler.pfFriendly_Arrow;
+        }
     }
 
     public static Unit GetUnitWithUniqueId(ushort uniqueId) {
-        throw new System.NotImplementedException();
+        foreach (Unit unit in GetFullUnitList()) {
+            if (unit.uniqueId == uniqueId) return unit;
+        }
+        return null;
     }
 
     public static List<Unit> GetFullUnitList() {
-        throw new System.NotImplementedException();
+        List<Unit> unitList = new List<Unit>(friendlyList);
+        unitList.AddRange(enemyList);
+        return unitList;
     }
 
     /// <summary>
     /// The units of the isEnemy side within range of the position.
     /// </summary>
     public static List<ITargetable> GetUnitsInsideAoeArea(Vector3 position, float range, bool isEnemy) {
-        throw new System.NotImplementedException();
+        List<ITargetable> targetList = new List<ITargetable>();
+        foreach (Unit unit in isEnemy ? enemyList : friendlyList) {
+            if (unit.IsDead()) continue;
+            if (Vector3.Distance(position, unit.GetPosition()) < range) {
+                targetList.Add(unit);
+            }
+        }
+        return targetList;
     }
 
     /// <summary>
@@ -142,14 +199,55 @@ public class Unit : MonoBehaviour, ITargetable {
     /// the optional arguments.
     /// </summary>
     public static ITargetable GetEnemyTarget(Vector3 position, float range, Unit searcher = null, bool prioritizeUnits = false, ITargetable ignoreTarget = null) {
-        throw new System.NotImplementedException();
+        ITargetable closestUnit = GetClosest(new List<ITargetable>(enemyList.ToArray()), position, range, searcher, ignoreTarget);
+        if (prioritizeUnits && closestUnit != null) return closestUnit;
+
+        List<ITargetable> targetList = new List<ITargetable>();
+        if (closestUnit != null) targetList.Add(closestUnit);
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsEnemy()) targetList.Add(hero);
+        }
+        foreach (Building building in Building.instanceList) {
+            if (building.IsEnemy() && !building.IsNeutral()) targetList.Add(building);
+        }
+        return GetClosest(targetList, position, range, searcher, ignoreTarget);
     }
 
     /// <summary>
     /// A target on the friendly side for an enemy searcher, units before the player.
     /// </summary>
     public static ITargetable GetFriendlyTargetPrioritizeUnits(Vector3 position, float range, Unit searcher = null) {
-        throw new System.NotImplementedException();
+        List<ITargetable> targetList = new List<ITargetable>(friendlyList.ToArray());
+        foreach (Hero hero in Hero.instanceList) {
+            if (!hero.IsEnemy()) targetList.Add(hero);
+        }
+        foreach (Building building in Building.instanceList) {
+            if (!building.IsEnemy() && !building.IsNeutral()) targetList.Add(building);
+        }
+        ITargetable closest = GetClosest(targetList, position, range, searcher, null);
+        if (closest != null) return closest;
+
+        targetList = new List<ITargetable>();
+        targetList.Add(Player.instance);
+        foreach (RemotePlayer remotePlayer in RemotePlayer.instanceList) {
+            targetList.Add(remotePlayer);
+        }
+        return GetClosest(targetList, position, range, searcher, null);
+    }
+
+    private static ITargetable GetClosest(List<ITargetable> targetList, Vector3 position, float range, Unit searcher, ITargetable ignoreTarget) {
+        ITargetable closest = null;
+        float closestDistance = range;
+        foreach (ITargetable target in targetList) {
+            if (target == null || target == ignoreTarget || target.IsDead() || !target.CanBeTargeted()) continue;
+            if (searcher != null && searcher.ValidateTarget_Unit != null && !searcher.ValidateTarget_Unit(searcher, target)) continue;
+            float distance = Vector3.Distance(position, target.GetPosition());
+            if (distance < closestDistance) {
+                closest = target;
+                closestDistance = distance;
+            }
+        }
+        return closest;
     }
 
     // Network appliers for the unit messages (type bytes 48-55), handed to
@@ -198,93 +296,527 @@ public class Unit : MonoBehaviour, ITargetable {
     public DelValidateTarget ValidateTarget_Unit;
 
     private ushort uniqueId;
+    private State state;
+    private int level;
+    protected List<Player.GamepadButton> healthButtonList;
+    private BehaviourType behaviourType;
+    private BehaviourUnit behaviourUnit;
+    private Squad squad;
+    private List<Vector3> roamPositionList;
+    private Vector3 behaviourPosition;
+    private bool hasBehaviourPosition;
+    private bool firstRoamRequest;
+    private float roamWaitTimer;
+
+    private ITargetable target;
+    private float findTargetTimer;
+    private float attackTimer;
+    private bool stopFindTarget;
+
+    private float baseSpeed;
+    private float baseFrameRateMod;
+    private Vector3 moveVector;
+    private float waitTimer;
+    private float stunTimer;
+    private Vector3 knockbackVector;
+    private bool forceMove;
+    private Vector3 forceMovePosition;
+    private bool spawnStaticDeadBody;
+    private bool dieFromCombo;
+
+    private Seeker seeker;
+    private List<Vector3> pathList;
+    private int pathIndex;
+    private Vector3 pathDestination;
+    private bool pathRequested;
+
+    private void Awake() {
+        uniqueId = GameHandler.GetNextUniqueId_Unit();
+        healthButtonList = new List<Player.GamepadButton>();
+        roamPositionList = new List<Vector3>();
+        pathList = new List<Vector3>();
+        spawnStaticDeadBody = true;
+        firstRoamRequest = true;
+        baseFrameRateMod = 1f;
+        state = State.Normal;
+
+        switch (type) {
+            default:
+            case Type.Minion:
+            case Type.FMinion:
+                baseSpeed = 45f;
+                break;
+            case Type.Shielder:
+            case Type.FShielder:
+                baseSpeed = 38f;
+                break;
+            case Type.Arrow:
+            case Type.FArrow:
+                baseSpeed = 42f;
+                break;
+        }
+        if (damageInfo == null) {
+            damageInfo = new Damage_Info(8, 1, 1, 1, 1, 1);
+        }
+        unitParameters.maxFindTargetDistance = 100f;
+        unitParameters.distTargetIsTooFar = 160f;
+        unitParameters.distTooFarToContinueAttack = 200f;
+
+        if (IsEnemy()) {
+            enemyList.Add(this);
+        } else {
+            friendlyList.Add(this);
+        }
+        SetLevel(0);
+    }
+
+    private void Start() {
+        seeker = GetComponent<Seeker>();
+        if (onStart != null) onStart();
+    }
 
     public void SetBehaviourType(BehaviourType behaviourType) {
-        throw new System.NotImplementedException();
+        this.behaviourType = behaviourType;
+        hasBehaviourPosition = false;
     }
 
     public void SetBehaviourUnit(BehaviourUnit behaviourUnit) {
-        throw new System.NotImplementedException();
+        this.behaviourUnit = behaviourUnit;
     }
 
+    public void SetSquad(Squad squad) {
+        this.squad = squad;
+        SetBehaviourType(BehaviourType.Squad);
+    }
+
+    /// <summary>
+    /// The level sets the health buttons: a minion or archer has one more than its level, a
+    /// shielder two more.
+    /// </summary>
     public void SetLevel(int level) {
-        throw new System.NotImplementedException();
+        this.level = level;
+        int buttonAmount = level + 1;
+        if (type == Type.Shielder || type == Type.FShielder) {
+            buttonAmount++;
+        }
+        SetHealth(buttonAmount);
+    }
+
+    public int GetLevel() {
+        return level;
     }
 
     public void SetHealth(int health) {
-        throw new System.NotImplementedException();
+        healthButtonList.Clear();
+        for (int i = 0; i < health; i++) {
+            healthButtonList.Add(Random.Range(0, 2) == 0 ? Player.GamepadButton.X : Player.GamepadButton.Y);
+        }
     }
 
     public void SetBaseSpeed(float baseSpeed) {
-        throw new System.NotImplementedException();
+        this.baseSpeed = baseSpeed;
     }
 
     public float GetBaseSpeed() {
-        throw new System.NotImplementedException();
+        return baseSpeed;
     }
 
     public void SetBaseFrameRateMod(float baseFrameRateMod) {
-        throw new System.NotImplementedException();
+        this.baseFrameRateMod = baseFrameRateMod;
     }
 
     public void SetStopFindTarget(bool stopFindTarget) {
-        throw new System.NotImplementedException();
+        this.stopFindTarget = stopFindTarget;
+        if (stopFindTarget) target = null;
     }
 
     public void SetRoamPositionList(List<Vector3> roamPositionList, bool randomStart = false) {
-        throw new System.NotImplementedException();
+        this.roamPositionList = roamPositionList;
+        hasBehaviourPosition = false;
+        if (roamPositionList.Count > 0) {
+            behaviourPosition = randomStart ? roamPositionList[Random.Range(0, roamPositionList.Count)] : roamPositionList[0];
+            hasBehaviourPosition = true;
+        }
     }
 
     public void TeleportToBehaviourPosition() {
-        throw new System.NotImplementedException();
+        Vector3 position = GetBehaviourPosition();
+        position.z = 0f;
+        transform.position = position;
+        pathList.Clear();
     }
 
     public void MoveTo(Vector3 position) {
-        throw new System.NotImplementedException();
+        behaviourPosition = position;
+        hasBehaviourPosition = true;
+        forceMove = false;
     }
 
+    /// <summary>
+    /// Walks there before anything else, ignoring targets on the way.
+    /// </summary>
     public void ForceMoveTo(Vector3 position, string reason) {
-        throw new System.NotImplementedException();
+        forceMove = true;
+        forceMovePosition = position;
     }
 
     public void Wait(float time) {
-        throw new System.NotImplementedException();
+        waitTimer = time;
     }
 
     public void DestroySquadIcon() {
-        throw new System.NotImplementedException();
+        Transform squadIcon = transform.Find("SquadIcon");
+        if (squadIcon != null) Destroy(squadIcon.gameObject);
     }
 
     public void SetSpawnStaticDeadBody(bool spawnStaticDeadBody) {
-        throw new System.NotImplementedException();
+        this.spawnStaticDeadBody = spawnStaticDeadBody;
     }
 
     public void ChangeLayerToEffectsCamera(bool set = true) {
-        throw new System.NotImplementedException();
+        transform.Find("Sprite").gameObject.layer = set ? 13 : 0;
     }
 
     public void ChangeHealthButtonsLayerToEffectsCamera(bool set) {
-        throw new System.NotImplementedException();
+        transform.Find("HealthButtons").gameObject.layer = set ? 13 : 0;
     }
 
+    // A combo is about to kill this unit: it stops where it is
     public void PrepareToDieFromCombo() {
-        throw new System.NotImplementedException();
+        dieFromCombo = true;
+        target = null;
     }
 
     public void Suicide() {
-        throw new System.NotImplementedException();
+        Die(null, null);
     }
 
+    // Gone without a trace: no events, no dead body
     public void SuicideVisual() {
-        throw new System.NotImplementedException();
+        if (IsDead()) return;
+        state = State.Dead;
+        RemoveFromLists();
+        Destroy(gameObject);
     }
 
     public Network_UnitSpawn GetNetwork_UnitSpawn() {
-        throw new System.NotImplementedException();
+        Network_UnitSpawn networkUnitSpawn = new Network_UnitSpawn();
+        networkUnitSpawn.type = type;
+        networkUnitSpawn.uniqueId = uniqueId;
+        networkUnitSpawn.position = GetPosition();
+        networkUnitSpawn.level = level;
+        return networkUnitSpawn;
     }
 
     public Network_UnitFullState GetNetwork_UnitFullState() {
-        throw new System.NotImplementedException();
+        Network_UnitFullState networkUnitFullState = new Network_UnitFullState();
+        networkUnitFullState.uniqueId = uniqueId;
+        networkUnitFullState.position = GetPosition();
+        networkUnitFullState.healthButtons = (byte)healthButtonList.Count;
+        return networkUnitFullState;
+    }
+
+    protected virtual bool IsArcher() {
+        return false;
+    }
+
+    private float GetAttackDistance() {
+        if (IsArcher()) return GetBehaviourParameters().distAttack;
+        if (target is Building) return MELEE_ATTACK_DISTANCE + (target as Building).GetSize();
+        return MELEE_ATTACK_DISTANCE;
+    }
+
+    protected virtual BehaviourParameters GetBehaviourParameters() {
+        return new BehaviourParameters();
+    }
+
+    protected virtual Object_Arrow.BehaviourParameters GetArrowParameters() {
+        return Object_Arrow.BehaviourParameters.NewDefault(level);
+    }
+
+    private void Update() {
+        if (state == State.Dead) return;
+        float deltaTime = Time.deltaTime;
+
+        if (knockbackVector != Vector3.zero) {
+            transform.position += knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            knockbackVector -= knockbackVector * Mathf.Min(1f, 10f * deltaTime);
+            if (knockbackVector.magnitude < .1f) knockbackVector = Vector3.zero;
+        }
+
+        if (state == State.Stunned) {
+            stunTimer -= deltaTime;
+            if (stunTimer <= 0f) state = State.Normal;
+            return;
+        }
+        if (waitTimer > 0f) {
+            waitTimer -= deltaTime;
+            return;
+        }
+        if (dieFromCombo) return;
+
+        if (forceMove) {
+            if (MoveTowards(forceMovePosition, deltaTime)) forceMove = false;
+            return;
+        }
+
+        attackTimer -= deltaTime * baseFrameRateMod;
+        findTargetTimer -= deltaTime;
+
+        // A target that got away is let go: sooner when the fight has not begun yet
+        if (target != null && (target.IsDead() || !target.CanBeTargeted() || Vector3.Distance(GetPosition(), target.GetPosition()) > (state == State.Attacking ? unitParameters.distTooFarToContinueAttack : unitParameters.distTargetIsTooFar))) {
+            target = null;
+            state = State.Normal;
+        }
+        if (findTargetTimer <= 0f && !stopFindTarget) {
+            findTargetTimer = .3f;
+            ITargetable newTarget = FindTarget();
+            if (newTarget != null && (target == null || Vector3.Distance(GetPosition(), newTarget.GetPosition()) < Vector3.Distance(GetPosition(), target.GetPosition()) - 10f)) {
+                target = newTarget;
+            }
+        }
+
+        if (target != null && IsArcher() && Vector3.Distance(GetPosition(), target.GetPosition()) > GetBehaviourParameters().distTooFarCancelAttack) {
+            target = null;
+        }
+        if (target != null) {
+            float distance = Vector3.Distance(GetPosition(), target.GetPosition());
+            if (IsArcher() && GetBehaviourParameters().runAway && distance < MELEE_ATTACK_DISTANCE * 2f) {
+                // Too close to shoot: step back first
+                MoveTowards(GetPosition() + (GetPosition() - target.GetPosition()).normalized * 30f, deltaTime);
+            } else if (distance <= GetAttackDistance()) {
+                state = State.Attacking;
+                moveVector = Vector3.zero;
+                if (attackTimer <= 0f) {
+                    Attack(target);
+                }
+            } else {
+                MoveTowards(GetAttackPosition(target), deltaTime);
+            }
+        } else {
+            HandleBehaviour(deltaTime);
+        }
+    }
+
+    private ITargetable FindTarget() {
+        if (IsEnemy()) {
+            return GetFriendlyTargetPrioritizeUnits(GetPosition(), unitParameters.maxFindTargetDistance, this);
+        } else {
+            return GetEnemyTarget(GetPosition(), unitParameters.maxFindTargetDistance, this, false, null);
+        }
+    }
+
+    private Vector3 GetAttackPosition(ITargetable target) {
+        Building_Gate gate = target as Building_Gate;
+        if (gate != null) {
+            return gate.GetUnitAttackPosition(this, IsEnemy() != gate.IsEnemy());
+        }
+        return target.GetPosition();
+    }
+
+    private void Attack(ITargetable target) {
+        attackTimer = IsArcher() ? ARROW_ATTACK_TIME : MELEE_ATTACK_TIME;
+        moveVector = (target.GetPosition() - GetPosition()).normalized;
+        if (IsArcher()) {
+            Object_Arrow.Spawn(this, target, GetArrowParameters(), damageInfo);
+            return;
+        }
+        if (target.IsPlayer() && target == (ITargetable)Player.instance) {
+            if (Player.instance.CanBeDamagedBy((ITargetableObject)null)) {
+                Player.instance.Damage(damageInfo);
+            }
+        } else if (target is Building) {
+            (target as Building).Damage(this, damageInfo);
+        } else if (target is Unit) {
+            (target as Unit).Damage(this, damageInfo);
+        } else if (target is Hero) {
+            (target as Hero).Damage(this, damageInfo);
+        } else {
+            target.Damage(null, damageInfo);
+        }
+    }
+
+    private void HandleBehaviour(float deltaTime) {
+        if (roamWaitTimer > 0f) {
+            roamWaitTimer -= deltaTime;
+            moveVector = Vector3.zero;
+            return;
+        }
+        Vector3 position = GetBehaviourPosition();
+        if (MoveTowards(position, deltaTime)) {
+            switch (behaviourType) {
+                case BehaviourType.Roamer:
+                case BehaviourType.CustomBehaviour:
+                    // Arrived: rest a moment, then roam on to another place
+                    roamWaitTimer = Random.Range(1f, 3f);
+                    hasBehaviourPosition = false;
+                    break;
+            }
+        }
+    }
+
+    private Vector3 GetBehaviourPosition() {
+        IHeadquarters headquarters = Headquarters.GetHeadquarters(IsEnemy());
+        switch (behaviourType) {
+            case BehaviourType.Squad:
+                if (squad != null) return squad.GetMoveTo() + GetSquadOffset();
+                break;
+            case BehaviourType.FollowFollowable:
+                if (squad != null && squad.GetHero() != null && !squad.GetHero().IsDead()) return squad.GetHero().GetPosition() + GetSquadOffset();
+                if (squad != null) return squad.GetMoveTo() + GetSquadOffset();
+                break;
+            case BehaviourType.Defender:
+            case BehaviourType.ExtraCapturePointDefender:
+                if (headquarters != null) return headquarters.GetDefenderPosition(this);
+                break;
+            case BehaviourType.Wilderness:
+                if (headquarters != null) return headquarters.GetWildernessPosition(this);
+                break;
+        }
+        if (!hasBehaviourPosition) {
+            if (roamPositionList.Count > 0) {
+                behaviourPosition = roamPositionList[Random.Range(0, roamPositionList.Count)];
+            } else if (headquarters != null) {
+                behaviourPosition = headquarters.GetRoamPosition(this, firstRoamRequest);
+                firstRoamRequest = false;
+            } else {
+                behaviourPosition = GetPosition();
+            }
+            hasBehaviourPosition = true;
+        }
+        return behaviourPosition;
+    }
+
+    // A spot of its own around the squad's point, so the squad does not stand in one place
+    private Vector3 GetSquadOffset() {
+        float angle = (uniqueId * 47) % 360;
+        float distance = 8f + (uniqueId % 4) * 6f;
+        return Quaternion.Euler(0f, 0f, angle) * new Vector3(distance, 0f);
+    }
+
+    /// <summary>
+    /// Walks toward the position along the A* path; true once there.
+    /// </summary>
+    private bool MoveTowards(Vector3 destination, float deltaTime) {
+        destination.z = 0f;
+        if (Vector3.Distance(GetPosition(), destination) < 4f) {
+            moveVector = Vector3.zero;
+            return true;
+        }
+        if (seeker != null && !pathRequested && (pathList.Count == 0 || Vector3.Distance(pathDestination, destination) > REPATH_DISTANCE)) {
+            pathRequested = true;
+            pathDestination = destination;
+            seeker.StartPath(GetPosition(), destination, OnPathComplete);
+        }
+        Vector3 nextPosition = destination;
+        while (pathIndex < pathList.Count && Vector3.Distance(GetPosition(), pathList[pathIndex]) < 4f) {
+            pathIndex++;
+        }
+        if (pathIndex < pathList.Count) {
+            nextPosition = pathList[pathIndex];
+        }
+        moveVector = (nextPosition - GetPosition()).normalized;
+        float moveDistance = Mathf.Min(GetMoveSpeed() * deltaTime, Vector3.Distance(GetPosition(), nextPosition));
+        transform.position += moveVector * moveDistance;
+        return false;
+    }
+
+    private void OnPathComplete(Path path) {
+        pathRequested = false;
+        pathList = path.vectorPath;
+        pathIndex = 0;
+    }
+
+    /// <summary>
+    /// Hit by someone standing next to it: a soldier, a knight, the player.
+    /// </summary>
+    public void Damage(ITargetable attacker, Damage_Info damageInfo) {
+        TakeDamage(GetDamageAmount(damageInfo), attacker, null);
+    }
+
+    private int GetDamageAmount(Damage_Info damageInfo) {
+        switch (type) {
+            default:
+            case Type.Minion:
+            case Type.FMinion:
+                return damageInfo.minion;
+            case Type.Shielder:
+            case Type.FShielder:
+                return damageInfo.shielder;
+            case Type.Arrow:
+            case Type.FArrow:
+                return damageInfo.arrow;
+        }
+    }
+
+    private void TakeDamage(int amount, ITargetable attacker, ITargetableObject attackerObject) {
+        if (IsDead()) return;
+        for (int i = 0; i < amount && healthButtonList.Count > 0; i++) {
+            healthButtonList.RemoveAt(0);
+        }
+        Vector3 fromPosition = attacker != null ? attacker.GetPosition() : attackerObject != null ? GetPosition() - moveVector : GetPosition();
+        Blood_Handler.SpawnBlood(GetPosition(), (GetPosition() - fromPosition).normalized);
+        if (healthButtonList.Count <= 0) {
+            Die(attacker, attackerObject);
+        } else if (attacker != null) {
+            Knockback(attacker.GetPosition(), 3f);
+        }
+    }
+
+    /// <summary>
+    /// The player's sword: a press of the first health button (or All) takes it; false for a
+    /// wrong button.
+    /// </summary>
+    public bool DamageButton(Player.GamepadButton gamepadButton, ITargetable attacker) {
+        if (IsDead() || healthButtonList.Count == 0) return false;
+        if (healthButtonList[0] != gamepadButton && healthButtonList[0] != Player.GamepadButton.All && gamepadButton != Player.GamepadButton.All) {
+            return false;
+        }
+        TakeDamage(1, attacker, null);
+        return true;
+    }
+
+    private void Die(ITargetable attacker, ITargetableObject attackerObject) {
+        if (IsDead()) return;
+        state = State.Dead;
+        healthButtonList.Clear();
+        RemoveFromLists();
+
+        if (IsEnemy()) {
+            Window_Info.AddDeadEnemy();
+            MapResults.enemyDeaths++;
+            MapResults.friendlyKills++;
+            GameState_Stats.AddStats(GameState_Stats.Type.UnitsKilled);
+        } else {
+            Window_Info.AddDeadFriendly();
+            MapResults.friendlyDeaths++;
+            MapResults.enemyKills++;
+            GameState_Stats.AddStats(GameState_Stats.Type.UnitsLost);
+        }
+
+        if (OnStateDead != null) OnStateDead(this);
+        if (attacker != null && OnKilledBy != null) OnKilledBy(this, attacker);
+        if (attackerObject != null && OnKilledByObject != null) OnKilledByObject(this, attackerObject);
+
+        Event_Speaker.Broadcast(Event_Trigger.UnitDied, this);
+        if (attacker != null && (attacker.IsPlayer())) {
+            Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByPlayer, new object[] { this, attacker });
+        }
+        if (attacker is Hero) {
+            Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByHero, new object[] { this, attacker });
+        }
+
+        if (spawnStaticDeadBody) {
+            Vector3 fromPosition = attacker != null ? attacker.GetPosition() : GetPosition();
+            GameHandler.SpawnUnit_DeadBody(type, GetPosition(), level, fromPosition);
+        }
+        Destroy(gameObject);
+    }
+
+    private void RemoveFromLists() {
+        friendlyList.Remove(this);
+        enemyList.Remove(this);
+        if (squad != null) squad.RemoveUnit(this);
     }
 
 
@@ -294,11 +826,11 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     public Vector3 GetMoveVector() {
-        throw new System.NotImplementedException();
+        return moveVector;
     }
 
     public float GetMoveSpeed() {
-        throw new System.NotImplementedException();
+        return baseSpeed * baseFrameRateMod;
     }
 
     public Transform GetTransform() {
@@ -314,39 +846,47 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     public bool IsEnemy() {
-        throw new System.NotImplementedException();
+        return this is Enemy;
     }
 
     public bool IsDead() {
-        throw new System.NotImplementedException();
+        return state == State.Dead;
     }
 
     public bool CanBeTargeted() {
-        throw new System.NotImplementedException();
+        return !IsDead();
     }
 
     public bool CanBeDamagedBy(ITargetableObject attacker) {
-        throw new System.NotImplementedException();
+        return !IsDead();
     }
 
     public void Damage(ITargetableObject attacker, Damage_Info damageInfo) {
-        throw new System.NotImplementedException();
+        TakeDamage(GetDamageAmount(damageInfo), null, attacker);
     }
 
+    /// <summary>
+    /// A combo kills a soldier outright.
+    /// </summary>
     public void DamagePlayerCombo(Player.Combo combo) {
-        throw new System.NotImplementedException();
+        TakeDamage(healthButtonList.Count, Player.instance, null);
     }
 
     public List<Player.GamepadButton> GetHealthButtonList() {
-        throw new System.NotImplementedException();
+        return healthButtonList;
     }
 
     public void GetStunned() {
-        throw new System.NotImplementedException();
+        if (IsDead()) return;
+        state = State.Stunned;
+        stunTimer = STUN_TIME;
+        moveVector = Vector3.zero;
+        GameState_Stats.AddStats(GameState_Stats.Type.UnitsStunned);
     }
 
     public void Knockback(Vector3 knockbackFrom, float knockbackAmount) {
-        throw new System.NotImplementedException();
+        Vector3 dir = (GetPosition() - knockbackFrom).normalized;
+        knockbackVector += dir * knockbackAmount;
     }
     /* END: ITargetable */
 }

@@ -116,7 +116,9 @@ namespace Host
             info.goldGenerateTimerMax = new OvermapNode_Info.UpgradeInfoFloat { _0 = 2f, _1 = 1.75f, _2 = 1.5f, _3 = 1.25f };
             info.soldierSpawnTimerMax = new OvermapNode_Info.UpgradeInfoFloat { _0 = .5f, _1 = .4f, _2 = .3f, _3 = .2f };
             info.presetUpgradeLevel = 0;
+            // A village is held by its captain, a knight of the enemy's when the village is.
             info.nodeHeroes = new OvermapNode_Info.UpgradeInfoHeroes { _All = new List<Hero_Info.Preset_Hero>() };
+            if (type == OvermapNode.Type.Village) info.nodeHeroes._All.Add(Hero_Info.Preset_Hero.VillageCaptain);
             info.upgradeLevelCost = new OvermapNode_Info.UpgradeLevelCost { _0_1 = 100, _1_2 = 200, _2_3 = 300 };
             if (type == OvermapNode.Type.Castle)
             {

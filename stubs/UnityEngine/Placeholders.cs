@@ -16,6 +16,10 @@ namespace UnityEngine
         // scene being built, once its blanks are filled and before its Awake.
         public static Action<MonoBehaviour> SceneData;
 
+        // Prefab data that the host holds for Resources.Load (the battle maps): called with the path and the blank
+        // prefab before it is handed out.
+        public static Action<string, Transform> ResourceData;
+
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         private static bool IsEngineType(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }

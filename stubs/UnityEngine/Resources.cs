@@ -13,6 +13,7 @@ namespace UnityEngine
             if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
             {
                 GameObject asset = new GameObject(name, true, true);
+                if (Placeholders.ResourceData != null) Placeholders.ResourceData(path, asset.transform);
                 return systemTypeInstance == typeof(GameObject) ? (Object)asset : asset.GetComponent(systemTypeInstance);
             }
             return Placeholders.Blank(systemTypeInstance, name);

@@ -1,0 +1,138 @@
+// Stand-in for the battle map prefabs that are not here (Maps/pfMap_<NodeMap>): the plainest layout of markers, areas and specials that lets each battle run.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+    // Every map is a field of 800 x 600 around the origin (the convoy's 1000 x 1000, as its attackers come from a ring
+    // of 450), attackers in the south and defenders in the north, with roam points spread over it. Capture point maps
+    // (Village, Outpost, Nodes_N_M) have their points across the middle, each linked to the attackers and to its
+    // neighbours. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
+    // throne room.
+    public static class BattleMaps
+    {
+        private const string PREFIX = "Maps/pfMap_";
+
+        public static void Apply(string path, Transform map)
+        {
+            if (!path.StartsWith(PREFIX)) return;
+            string nodeMap = path.Substring(PREFIX.Length);
+            bool isConvoy = nodeMap.StartsWith("Convoy");
+            bool isCastle = nodeMap.StartsWith("Castle");
+            float halfWidth = isConvoy ? 500f : 400f;
+            float halfHeight = isConvoy ? 500f : 300f;
+
+            Transform info = Child(map, "Info", Vector3.zero);
+            Child(info, "MapAreas_Min", new Vector3(-halfWidth, -halfHeight));
+            Child(info, "MapAreas_Max", new Vector3(halfWidth, halfHeight));
+            if (isConvoy)
+            {
+                // The convoy waits in the middle; its attackers close in from all sides.
+                Child(info, "HQ_Attacker", Vector3.zero);
+                Child(info, "HQ_Defender", Vector3.zero);
+                Child(info, "AttackerStart", new Vector3(0f, -300f));
+                Child(info, "DefenderStart", new Vector3(0f, 40f));
+            }
+            else
+            {
+                Child(info, "HQ_Attacker", new Vector3(0f, -250f));
+                Child(info, "HQ_Defender", new Vector3(0f, 250f));
+                Child(info, "AttackerStart", new Vector3(0f, -220f));
+                Child(info, "DefenderStart", new Vector3(0f, 220f));
+            }
+
+            Transform capturePoints = Child(info, "CapturePoints", Vector3.zero);
+            int pointCount = GetCapturePointCount(nodeMap);
+            for (int i = 0; i < pointCount; i++)
+            {
+                float x = pointCount == 1 ? 0f : -250f + 500f * i / (pointCount - 1);
+                Transform point = Child(capturePoints, "CapturePoint_" + i, new Vector3(x, 60f));
+                CapturePoint_Info capturePointInfo = point.gameObject.AddComponent<CapturePoint_Info>();
+                capturePointInfo.Name = "CapturePoint_" + i;
+                capturePointInfo.links = "HA" + (i > 0 ? ",CapturePoint_" + (i - 1) : "") + (i < pointCount - 1 ? ",CapturePoint_" + (i + 1) : "");
+            }
+
+            Child(map, "WallContainer", Vector3.zero);
+
+            Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
+            List<Vector3> roamPositions = new List<Vector3>();
+            for (float x = -halfWidth + 100f; x < halfWidth; x += 150f)
+            {
+                for (float y = -halfHeight + 100f; y < halfHeight; y += 150f)
+                {
+                    roamPositions.Add(new Vector3(x, y));
+                }
+            }
+            Area(mapAreas, "RoamPositions", roamPositions.ToArray());
+
+            Transform specials = Child(map, "Specials", Vector3.zero);
+            if (isConvoy)
+            {
+                Child(specials, "Convoy_1", new Vector3(-25f, 0f));
+                Child(specials, "Convoy_2", new Vector3(25f, 0f));
+            }
+            if (isCastle) AddCastle(nodeMap, mapAreas, specials);
+        }
+
+        // Nodes_3_1 has 3 points; the villages and outposts 2; the open field, convoy and castle none.
+        private static int GetCapturePointCount(string nodeMap)
+        {
+            if (nodeMap.StartsWith("Nodes_")) return int.Parse(nodeMap.Substring(6, 1));
+            if (nodeMap.StartsWith("Village") || nodeMap.StartsWith("Outpost")) return 2;
+            return 0;
+        }
+
+        private static void AddCastle(string nodeMap, Transform mapAreas, Transform specials)
+        {
+            bool hasInnerCity = nodeMap == "Castle_1";
+            // Gate rows from south to north, and the ground between them.
+            Child(specials, "Gate_11", new Vector3(-20f, -150f));
+            Child(specials, "Gate_12", new Vector3(20f, -150f));
+            if (hasInnerCity)
+            {
+                Child(specials, "Gate_21", new Vector3(-20f, -30f));
+                Child(specials, "Gate_22", new Vector3(20f, -30f));
+            }
+            Child(specials, "Gate_31", new Vector3(0f, 90f));
+            Child(specials, "Throne", new Vector3(0f, 250f));
+            Child(specials, "Shields", Vector3.zero);
+            Child(specials, "CastleSidePassages", Vector3.zero);
+            Child(specials, "PlayerWallPathBlockers", Vector3.zero);
+            foreach (string passage in new string[] { "ThroneRoom-Courtyard", "Courtyard-ThroneRoom", "Courtyard-InnerCastle", "InnerCastle-Courtyard", "InnerCastle-OuterCastle", "OuterCastle-InnerCastle" })
+            {
+                Child(specials, "SidePasage_" + passage, Vector3.zero);
+            }
+
+            Area(mapAreas, "OuterCityAttack", new Vector3(-30f, -180f), new Vector3(30f, -180f), new Vector3(0f, -190f));
+            Area(mapAreas, "OuterCity", new Vector3(-150f, -100f), new Vector3(150f, -100f), new Vector3(0f, -80f));
+            Area(mapAreas, "DefenderSpawnOuterCity", new Vector3(-100f, -90f), new Vector3(100f, -90f));
+            if (hasInnerCity)
+            {
+                Area(mapAreas, "InnerCityAttack", new Vector3(-30f, -60f), new Vector3(30f, -60f));
+                Area(mapAreas, "InnerCity", new Vector3(-150f, 30f), new Vector3(150f, 30f), new Vector3(0f, 20f));
+                Area(mapAreas, "DefenderSpawnInnerCity", new Vector3(-100f, 40f), new Vector3(100f, 40f));
+            }
+            Area(mapAreas, "CourtyardAttack", new Vector3(-30f, 60f), new Vector3(30f, 60f));
+            Area(mapAreas, "Courtyard", new Vector3(-150f, 150f), new Vector3(150f, 150f), new Vector3(0f, 140f));
+            Area(mapAreas, "DefenderSpawnCourtyard", new Vector3(-100f, 160f), new Vector3(100f, 160f));
+            Area(mapAreas, "ThroneRoomAttack", new Vector3(-30f, 220f), new Vector3(30f, 220f));
+        }
+
+        private static void Area(Transform mapAreas, string name, params Vector3[] positions)
+        {
+            Transform area = Child(mapAreas, name, Vector3.zero);
+            foreach (Vector3 position in positions)
+            {
+                Child(area, "Point", position);
+            }
+        }
+
+        private static Transform Child(Transform parent, string name, Vector3 localPosition)
+        {
+            GameObject child = new GameObject(name, true, false);
+            child.transform.SetParent(parent, false);
+            child.transform.localPosition = localPosition;
+            return child.transform;
+        }
+    }
+}

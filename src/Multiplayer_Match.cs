@@ -20,6 +20,11 @@ public class Multiplayer_Match {
     private static DelSetUnitData onUnitTeleportTo;
     private static DelSetUnitData onUnitTargetAttack;
 
+    // The player snapshot (GetSaveStringAllPlayers) joins players and their fields with these; neither is in a
+    // name from the keyboard or in a skeleton string.
+    private const string SEPARATOR_PLAYER = "#PLAYER#";
+    private const string SEPARATOR_FIELD = "#FIELD#";
+
     public MatchInfo matchInfo;
     public string matchName;
     public string matchPassword;
@@ -32,82 +37,126 @@ public class Multiplayer_Match {
 
     // Client side: adds the local player before the host has given it an id.
     public Multiplayer_Player AddPlayer(string name, string skeletonString, bool isServer, bool isMe) {
-        throw new System.NotImplementedException();
+        Multiplayer_Player player = new Multiplayer_Player() { id = -1, name = name, skeletonString = skeletonString, isServer = isServer, isMe = isMe };
+        playerList.Add(player);
+        return player;
     }
 
     // Server side: adds a player for a connection (0 is the host itself) and gives it an id.
     public Multiplayer_Player AddPlayer(int connectionId, bool isServer, bool isMe, string name, string skeletonString) {
-        throw new System.NotImplementedException();
+        // The lowest id no player holds, so the host (the first) is 0.
+        int id = 0;
+        while (GetPlayer(playerList, id) != null) id++;
+        Multiplayer_Player player = AddPlayer(name, skeletonString, isServer, isMe);
+        player.id = id;
+        player.connectionId = connectionId;
+        return player;
+    }
+
+    private static Multiplayer_Player GetPlayer(List<Multiplayer_Player> playerList, int id) {
+        return playerList.Find(player => player.id == id);
     }
 
     public static List<Multiplayer_Player> GetPlayerList() {
-        throw new System.NotImplementedException();
+        return Multiplayer.activeMultiplayerMatch.playerList;
     }
 
     public static int GetPlayerCount() {
-        throw new System.NotImplementedException();
+        return GetPlayerList().Count;
     }
 
     public static Multiplayer_Player GetPlayer(int id) {
-        throw new System.NotImplementedException();
+        return GetPlayer(GetPlayerList(), id);
     }
 
     public static Multiplayer_Player GetPlayerMe() {
-        throw new System.NotImplementedException();
+        return GetPlayerList().Find(player => player.isMe);
     }
 
     public static Multiplayer_Player GetPlayerOther() {
-        throw new System.NotImplementedException();
+        return GetPlayerList().Find(player => !player.isMe);
     }
 
     public static int GetPlayerIndexMe() {
-        throw new System.NotImplementedException();
+        return GetPlayerList().FindIndex(player => player.isMe);
     }
 
     public static int GetPlayerIndex(RemotePlayer remotePlayer) {
-        throw new System.NotImplementedException();
+        return GetPlayerList().FindIndex(player => player.remotePlayer == remotePlayer);
     }
 
     public static int GetId(int connectionId) {
-        throw new System.NotImplementedException();
+        Multiplayer_Player player = GetPlayerList().Find(p => p.connectionId == connectionId);
+        return player != null ? player.id : -1;
     }
 
     public static void SetMyId(int id) {
-        throw new System.NotImplementedException();
+        GetPlayerMe().id = id;
     }
 
     public static void SetReadyState(int id, bool ready) {
-        throw new System.NotImplementedException();
+        Multiplayer_Player player = GetPlayer(id);
+        if (player != null) player.lobbyReadyState = ready;
     }
 
     public static void RemovePlayer(int id) {
-        throw new System.NotImplementedException();
+        GetPlayerList().RemoveAll(player => player.id == id);
     }
 
     public static void SetPlayerName_ConnectionId(int connectionId, string name) {
-        throw new System.NotImplementedException();
+        GetPlayerList().Find(player => player.connectionId == connectionId).name = name;
     }
 
     public static void SetPlayerSkeletonString_ConnectionId(int connectionId, string skeletonString) {
-        throw new System.NotImplementedException();
+        GetPlayerList().Find(player => player.connectionId == connectionId).skeletonString = skeletonString;
     }
 
     // Every player as text, sent by the server as type 3 so each client can rebuild the list.
     public static string GetSaveStringAllPlayers() {
-        throw new System.NotImplementedException();
+        List<string> playerStrings = new List<string>();
+        foreach (Multiplayer_Player player in GetPlayerList()) {
+            playerStrings.Add(string.Join(SEPARATOR_FIELD, new string[] { player.id + "", player.connectionId + "", player.name, player.skeletonString, player.isServer ? "1" : "0", player.lobbyReadyState ? "1" : "0" }));
+        }
+        return string.Join(SEPARATOR_PLAYER, playerStrings.ToArray());
     }
 
     public static void LoadSaveStringAllPlayers(string saveString) {
-        throw new System.NotImplementedException();
+        // The list is rebuilt from the server's; the player with my id stays mine.
+        int myId = GetPlayerMe().id;
+        List<Multiplayer_Player> playerList = GetPlayerList();
+        playerList.Clear();
+        foreach (string playerString in MyUtils.SplitString(saveString, SEPARATOR_PLAYER)) {
+            string[] fields = MyUtils.SplitString(playerString, SEPARATOR_FIELD);
+            Multiplayer_Player player = new Multiplayer_Player();
+            player.id = int.Parse(fields[0]);
+            player.connectionId = int.Parse(fields[1]);
+            player.name = fields[2];
+            player.skeletonString = fields[3];
+            player.isServer = fields[4] == "1";
+            player.lobbyReadyState = fields[5] == "1";
+            player.isMe = player.id == myId;
+            playerList.Add(player);
+        }
     }
 
     // Must give the same order on every peer: the player index is used as an array index everywhere.
     public static void SortPlayerList() {
-        throw new System.NotImplementedException();
+        GetPlayerList().Sort((a, b) => a.id.CompareTo(b.id));
     }
 
     public static List<string> GetAllWorkshopInUse() {
-        throw new System.NotImplementedException();
+        List<string> spriteNames = new List<string>();
+        foreach (Multiplayer_Player player in GetPlayerList()) {
+            ISkeleton skeleton = Skeleton.LoadSkeleton(player.skeletonString, Skeleton.SaveType.SpriteName, Skeleton.SeparatorType.SingleCharacter);
+            if (skeleton is SkeletonFullKnight) {
+                spriteNames.Add(((SkeletonFullKnight)skeleton).fullKnightSpriteName);
+            } else {
+                foreach (GameSettings.SpriteType spriteType in new GameSettings.SpriteType[] { GameSettings.SpriteType.Weapon, GameSettings.SpriteType.Secondary, GameSettings.SpriteType.Body_Down, GameSettings.SpriteType.Helmet_Down }) {
+                    spriteNames.Add(((Skeleton)skeleton).GetSpriteName(spriteType));
+                }
+            }
+        }
+        return spriteNames;
     }
 
     public static void SetupGameSceneDelegates(

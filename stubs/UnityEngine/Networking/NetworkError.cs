@@ -4,6 +4,9 @@ namespace UnityEngine.Networking
     public enum NetworkError
     {
         Ok = 0,
+        WrongHost = 1,
+        WrongConnection = 2,
         Timeout = 6,
+        MessageToLong = 7,
     }
 }

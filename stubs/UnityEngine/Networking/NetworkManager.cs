@@ -1,4 +1,4 @@
-// Stand-in for Unity's UNet NetworkManager (the scene object that owns the matchmaker).
+// Stand-in for Unity's UNet NetworkManager (the Multiplayer scene's object that owns the matchmaker; it lives on through scene loads, and a copy in a later load removes itself).
 using UnityEngine.Networking.Match;
 
 namespace UnityEngine.Networking
@@ -9,9 +9,20 @@ namespace UnityEngine.Networking
 
         public NetworkMatch matchMaker;
 
+        private void Awake()
+        {
+            if (singleton != null)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            singleton = this;
+            DontDestroyOnLoad(gameObject);
+        }
+
         public void StartMatchMaker()
         {
-            throw new System.NotImplementedException();
+            matchMaker = gameObject.AddComponent<NetworkMatch>();
         }
     }
 }

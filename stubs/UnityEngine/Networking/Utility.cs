@@ -1,4 +1,5 @@
-// Stand-in for Unity's UNet Utility (this machine's source id for the relay).
+// Stand-in for Unity's UNet Utility (this game's source id for the relay: its process).
+using System.Diagnostics;
 using UnityEngine.Networking.Types;
 
 namespace UnityEngine.Networking
@@ -7,7 +8,7 @@ namespace UnityEngine.Networking
     {
         public static SourceID GetSourceID()
         {
-            throw new System.NotImplementedException();
+            return (SourceID)Process.GetCurrentProcess().Id;
         }
     }
 }

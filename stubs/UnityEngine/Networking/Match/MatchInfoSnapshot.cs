@@ -7,5 +7,11 @@ namespace UnityEngine.Networking.Match
     {
         public string name { get; private set; }
         public NetworkID networkId { get; private set; }
+
+        internal MatchInfoSnapshot(string name, NetworkID networkId)
+        {
+            this.name = name;
+            this.networkId = networkId;
+        }
     }
 }

@@ -323,6 +323,7 @@ public class Unit : MonoBehaviour, ITargetable {
     private Vector3 forceMovePosition;
     private bool spawnStaticDeadBody;
     private bool dieFromCombo;
+    private bool suicide;
 
     private Seeker seeker;
     private List<Vector3> pathList;
@@ -487,8 +488,9 @@ public class Unit : MonoBehaviour, ITargetable {
         target = null;
     }
 
+    // Dies on its next frame: the callers walk the unit lists while they order it
     public void Suicide() {
-        Die(null, null);
+        suicide = true;
     }
 
     // Gone without a trace: no events, no dead body
@@ -536,6 +538,10 @@ public class Unit : MonoBehaviour, ITargetable {
 
     private void Update() {
         if (state == State.Dead) return;
+        if (suicide) {
+            Die(null, null);
+            return;
+        }
         float deltaTime = Time.deltaTime;
 
         if (knockbackVector != Vector3.zero) {

@@ -162,4 +162,145 @@ public class BattleTests : BattleTest
         Assert.True(CapturePoint.instanceList.TrueForAll(c => c.IsEnemy()));
         NoExceptions();
     }
+
+    [Fact]
+    public void ThePlayerMovesDashesAndKillsBySwordButtons()
+    {
+        if (RunFresh()) return;
+        ToVillageBattle();
+        Vector3 start = Player.instance.GetPosition();
+        Command("hold RightArrow 15");
+        Vector3 moved = Player.instance.GetPosition();
+        Assert.True(moved.x - start.x > 20f);
+        // The dash goes on the way the player last moved, faster than walking.
+        Press("Space");
+        Frames(6);
+        Assert.True(Player.instance.GetPosition().x - moved.x > 40f);
+
+        // The right buttons kill a soldier, counting the hits.
+        int kills = MapResults.playerKills;
+        Unit unit = null;
+        Assert.True(FightUntil(() => { unit = Unit.enemyList.Find(u => Vector3.Distance(u.GetPosition(), Player.instance.GetPosition()) < 20f); return unit != null; }, 400));
+        for (int i = 0; i < 10 && !unit.IsDead(); i++) Press(Key(unit.GetHealthButtonList()[0]));
+        Assert.True(unit.IsDead());
+        Assert.True(MapResults.playerKills > kills);
+        Assert.False(Shows("Window_HitCounter/HitCounterText: 0"));
+
+        // A wrong button takes nothing and breaks the run of hits (on the captain, whom only the
+        // sword's buttons touch).
+        Hero captain = Hero.instanceList.Find(h => h.IsEnemy());
+        Assert.True(FightUntil(() => Vector3.Distance(captain.GetPosition(), Player.instance.GetPosition()) < 20f, 400));
+        int buttons = captain.GetHealthButtonList().Count;
+        Player.GamepadButton first = captain.GetHealthButtonList()[0];
+        Press(Key(first == Player.GamepadButton.X ? Player.GamepadButton.Y : Player.GamepadButton.X));
+        Assert.Equal(buttons, captain.GetHealthButtonList().Count);
+        Assert.True(Shows("Window_HitCounter/HitCounterText: 0"));
+        Press(Key(first));
+        // The last button of a row brings up the next row.
+        Assert.Equal(buttons > 1 ? buttons - 1 : captain.heroInfo.heroHealthSize, captain.GetHealthButtonList().Count);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheMapSendsTheSquadAndKnightsOfBothSidesFight()
+    {
+        if (RunFresh()) return;
+        ToVillageBattle();
+        // The village's captain fights for the enemy; the player's sword takes his rows of
+        // buttons, each full row a part of his health.
+        Hero captain = Hero.instanceList.Find(h => h.IsEnemy());
+        Assert.NotNull(captain);
+        Assert.True(FightUntil(() => captain.IsDead(), 2000));
+        Assert.True(MapResults.playerKills >= 0);
+
+        // The map: its cursor sends squad X where it stands.
+        Squad squad = Squad.GetSquadWithButton(Player.GamepadButton.X);
+        Vector3 before = squad.GetMoveTo();
+        Press("Backspace");
+        Assert.True(Window_Map.IsVisible_Static());
+        Press("F");
+        Command("hold RightArrow 20");
+        Press("C");
+        Vector3 sent = squad.GetMoveTo();
+        Assert.NotEqual(before, sent);
+        Press("Backspace");
+        Assert.False(Window_Map.IsVisible_Static());
+        Frames(300);
+        Assert.Contains(Unit.friendlyList, u => Vector3.Distance(u.GetPosition(), sent) < 40f);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void DestroyingAPointsBuildingsCapturesItAndWinningEndsTheBattle()
+    {
+        if (RunFresh()) return;
+        ToVillageBattle();
+        int gold = GameState.GetGold();
+        CapturePoint point = CapturePoint.instanceList[0];
+        Assert.True(FightUntil(() => point.innerBuildingList.TrueForAll(b => b.IsDead()), 3000));
+        Assert.True(point.IsEnemy());
+        // Two seconds after its last building falls the point changes hands; a village's point
+        // is not rebuilt.
+        Frames(62);
+        Assert.False(point.IsEnemy());
+        Assert.True(point.innerBuildingList.TrueForAll(b => b.IsDead()));
+
+        Assert.True(FightUntil(() => MapResults.IsMapOver(), 4000));
+        Assert.True(MapResults.friendlyWin);
+        Assert.True(Shows("Window_MapResults/TitleText: VICTORY"));
+        Assert.True(Shows("Window_MapResults/FriendlyContainer/Player/KillsText: " + MapResults.playerKills));
+        Assert.True(Shows("Window_MapResults/Info/GoldScavenged/Text: +" + MapResults.goldScavengedAmount));
+        Assert.True(MapResults.experienceGained > 0);
+        int armyEnd = MapResults.friendlyArmyEnd;
+
+        // Holding the counter button goes back to the overmap, which saves the campaign.
+        Command("hold Z 20");
+        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
+        Frames(2);
+        OvermapNode village = Overmap.nodeList.Find(n => n.type == OvermapNode.Type.Village);
+        Assert.True(village.IsDead());
+        Assert.Equal(armyEnd, GameState.playerInfo.GetArmy().soldierAmount);
+        Assert.True(GameState.GetGold() >= gold + MapResults.goldScavengedAmount);
+        Assert.True(GameState.playerInfo.experience > 0 || GameState.playerInfo.level > 0);
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataFolder, "Saves", "Autosave.sav")));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheGameMenuPausesResumesOpensTheOptionsAndRetreats()
+    {
+        if (RunFresh()) return;
+        ToVillageBattle();
+        Press("Escape");
+        Assert.True(Find("Window_GameMenu").activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Vector3 position = Player.instance.GetPosition();
+        Command("hold RightArrow 10");
+        Assert.Equal(position, Player.instance.GetPosition());
+        Press("Escape");
+        Assert.False(Find("Window_GameMenu").activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+
+        // Options, and back to the menu.
+        Press("Escape");
+        Press("DownArrow");
+        Press("Space");
+        Assert.True(Window_Options.IsVisible());
+        Press("Z");
+        Assert.True(Find("Window_GameMenu").activeSelf);
+
+        // Retreat gives the battle up: the army is gone and the results show the defeat.
+        Press("DownArrow");
+        Press("DownArrow");
+        Press("Space");
+        Assert.True(RunUntil(() => MapResults.IsMapOver(), 30));
+        Assert.False(MapResults.friendlyWin);
+        Assert.True(Shows("Window_MapResults/TitleText: DEFEAT"));
+        Command("hold Z 20");
+        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
+        Frames(2);
+        Assert.Equal(0, GameState.playerInfo.GetArmy().soldierAmount);
+        Assert.True(Overmap.nodeList.Find(n => n.type == OvermapNode.Type.Village).IsEnemy());
+        NoExceptions();
+    }
 }

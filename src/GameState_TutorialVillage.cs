@@ -5,10 +5,34 @@ using UnityEngine;
 /// </summary>
 public static class GameState_TutorialVillage {
 
+    private enum Step {
+        VillageNode,
+        OpenMap,
+        EnableCursor,
+        SendSquad,
+        CloseMap,
+        TakeOver,
+    }
+
+    // Seconds the village's first hint stays before the map's
+    private const float VILLAGE_NODE_TIME = 6f;
+
     public static bool active;
 
+    private static Step step;
+    private static float timer;
+    private static bool hintShown;
+
+    /// <summary>
+    /// The first village battle teaches the map: open it, send the squad with its cursor, close
+    /// it and take the camp.
+    /// </summary>
     public static void Begin() {
-        throw new System.NotImplementedException();
+        active = true;
+        step = Step.VillageNode;
+        timer = VILLAGE_NODE_TIME;
+        hintShown = false;
+        Event_Speaker.Add_Listener(Event_Callback, "GameState_TutorialVillage");
     }
 
     // Begin turns it on, after this
@@ -16,16 +40,59 @@ public static class GameState_TutorialVillage {
         active = false;
     }
 
+    private static void Event_Callback(myNameSpace.Event_Trigger trigger, object obj) {
+        if (trigger == myNameSpace.Event_Trigger.SquadSetMoveTo && step == Step.SendSquad) {
+            Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_MapSendSquad);
+            Window_Tutorial.Show(Window_Tutorial.State.VillageNode_CloseMap);
+            step = Step.CloseMap;
+        }
+    }
+
     public static void Update() {
         if (!active) return;
-        throw new System.NotImplementedException();
+        switch (step) {
+            case Step.VillageNode:
+                if (!hintShown) {
+                    hintShown = true;
+                    Window_Tutorial.Show(Window_Tutorial.State.VillageNode);
+                }
+                timer -= Time.deltaTime;
+                if (timer <= 0f) {
+                    Window_Tutorial.Hide(Window_Tutorial.State.VillageNode);
+                    Window_Tutorial.Show(Window_Tutorial.State.VillageNode_OpenMap);
+                    step = Step.OpenMap;
+                }
+                break;
+            case Step.OpenMap:
+                if (Window_Map.IsVisible_Static()) {
+                    Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_OpenMap);
+                    Window_Tutorial.Show(Window_Tutorial.State.VillageNode_Map);
+                    step = Step.EnableCursor;
+                }
+                break;
+            case Step.EnableCursor:
+                if (Window_Map.IsCursorEnabled()) {
+                    Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_Map);
+                    Window_Tutorial.Show(Window_Tutorial.State.VillageNode_MapSendSquad);
+                    step = Step.SendSquad;
+                }
+                break;
+            case Step.CloseMap:
+                if (!Window_Map.IsVisible_Static()) {
+                    Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_CloseMap);
+                    Window_Tutorial.Show(Window_Tutorial.State.VillageNode_TakeOver);
+                    step = Step.TakeOver;
+                }
+                break;
+        }
     }
 
     public static bool IsActive() {
         return active;
     }
 
+    // The map stays open until the squad has been sent
     public static bool CanPlayerCloseMap() {
-        throw new System.NotImplementedException();
+        return step >= Step.CloseMap;
     }
 }

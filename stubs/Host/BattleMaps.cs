@@ -7,7 +7,7 @@ namespace Host
     // Every map is a field of 800 x 600 around the origin (the convoy's 1000 x 1000, as its attackers come from a ring
     // of 450), attackers in the south and defenders in the north, with roam points spread over it. Capture point maps
     // (Village, Outpost, Nodes_N_M) have their points across the middle, each linked to the attackers and to its
-    // neighbours. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
+    // neighbours. Walls close it on its four sides. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
     // throne room.
     public static class BattleMaps
     {
@@ -52,7 +52,12 @@ namespace Host
                 capturePointInfo.links = "HA" + (i > 0 ? ",CapturePoint_" + (i - 1) : "") + (i < pointCount - 1 ? ",CapturePoint_" + (i + 1) : "");
             }
 
-            Child(map, "WallContainer", Vector3.zero);
+            // Walls close the field on its four sides: wall sprites with their obstacle colliders.
+            Transform wallContainer = Child(map, "WallContainer", Vector3.zero);
+            Wall(wallContainer, new Vector3(0f, halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(0f, -halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(-halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
+            Wall(wallContainer, new Vector3(halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
 
             Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
             List<Vector3> roamPositions = new List<Vector3>();
@@ -116,6 +121,20 @@ namespace Host
             Area(mapAreas, "Courtyard", new Vector3(-150f, 150f), new Vector3(150f, 150f), new Vector3(0f, 140f));
             Area(mapAreas, "DefenderSpawnCourtyard", new Vector3(-100f, 160f), new Vector3(100f, 160f));
             Area(mapAreas, "ThroneRoomAttack", new Vector3(-30f, 220f), new Vector3(30f, 220f));
+        }
+
+        // A wall sprite is 1.94 x 8.195 units at scale 1 (as Generic_Mesh_Walls measures it); it stands on the
+        // obstacle layer.
+        private const float WALL_THICKNESS = 8.195f;
+        private static readonly Vector2 WALL_SPRITE_SIZE = new Vector2(1.94f, 8.195f);
+
+        private static void Wall(Transform wallContainer, Vector3 position, Vector2 size)
+        {
+            Transform wall = Child(wallContainer, "Wall", position);
+            wall.localScale = new Vector3(size.x / WALL_SPRITE_SIZE.x, size.y / WALL_SPRITE_SIZE.y, 1f);
+            wall.gameObject.layer = 8;
+            wall.gameObject.AddComponent<SpriteRenderer>();
+            wall.gameObject.AddComponent<BoxCollider2D>().size = WALL_SPRITE_SIZE;
         }
 
         private static void Area(Transform mapAreas, string name, params Vector3[] positions)

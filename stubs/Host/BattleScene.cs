@@ -1,4 +1,4 @@
-// Stand-in for the battle scene's data that is not here: GameHandler's containers (walls, map areas, specials, map camera), its soldier and building prefabs with their scripts, and its MapAreas reference, the MapAreas/Camera child.
+// Stand-in for the battle scene's data that is not here: GameHandler's containers (walls, map areas, specials, map camera), its soldier and building prefabs with their scripts, its MapAreas reference (the MapAreas/Camera child), and the wall mesh maker's wall container.
 using System;
 using UnityEngine;
 
@@ -19,6 +19,9 @@ namespace Host
 
         public static void Apply(MonoBehaviour mb)
         {
+            // The wall mesh maker takes the walls BuildMap moved into GameHandler's container.
+            Generic_Mesh_Walls meshWalls = mb as Generic_Mesh_Walls;
+            if (meshWalls != null) meshWalls.wallContainer = UnityEngine.Object.FindObjectOfType<GameHandler>().transform.Find("WallContainer");
             GameHandler gameHandler = mb as GameHandler;
             if (gameHandler == null) return;
             for (int i = 0; i < soldierPrefabs.GetLength(0); i++)

@@ -163,6 +163,21 @@ public class BattleTests : BattleTest
         NoExceptions();
     }
 
+    // Issue 17, job 2: the map's walls go into one mesh, a quad a wall, and lose their sprites.
+    [Fact]
+    public void TheBattlesWallsAreBuiltIntoOneMesh()
+    {
+        if (RunFresh()) return;
+        ToVillageBattle();
+        Transform walls = Find("GameHandler/WallContainer").transform;
+        Assert.Equal(4, walls.childCount);
+        foreach (Transform wall in walls) Assert.Null(wall.GetComponent<SpriteRenderer>());
+        Mesh mesh = GameObject.Find("Mesh_Wall").GetComponent<MeshFilter>().mesh;
+        Assert.Equal(4 * 4, mesh.vertices.Length);
+        Assert.Equal(4 * 6, mesh.triangles.Length);
+        NoExceptions();
+    }
+
     [Fact]
     public void ThePlayerMovesDashesAndKillsBySwordButtons()
     {

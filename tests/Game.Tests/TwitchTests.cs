@@ -4,12 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using UnityEngine;
 using Xunit;
 
 // Issue 15: Twitch chat, with the stand-in chat server (stubs/TwitchChatServer) that each test starts on a free port.
-// The overmap's reminder (OvermapWindow_TwitchUsed) and the battle's votes, screamer and the results' drops wait
-// for the overmap's map in the host and for the battles.
-public class TwitchTests : GameTest
+public class TwitchTests : BattleTest
 {
     private Process server;
     private readonly List<string> serverLines = new List<string>();
@@ -70,11 +69,49 @@ public class TwitchTests : GameTest
     private void ConnectTo(string channel)
     {
         OpenTwitchRow();
+        TypeChannel(channel);
+    }
+
+    // On the Twitch row: the channel typed on the on-screen keyboard, and joined.
+    private void TypeChannel(string channel)
+    {
         Press("Space");
         Command("type " + channel);
         Press("Return");
         Assert.True(WaitFor(TwitchIrc_Single.IsEnabled));
         Frames(1);
+    }
+
+    // The village's battle, with the chat joined from the overmap's menu (its Options) before the fight; the
+    // battle then paused in its menu, where the game's time stands but the chat's timers, in unscaled time, run.
+    private void ToVillageBattleWithTwitch()
+    {
+        StartServer();
+        ToVillageBattleWindow();
+        Press("Z");
+        Press("Escape");
+        Press("DownArrow");
+        Press("DownArrow");
+        Press("Space");
+        Press("UpArrow");
+        Press("UpArrow");
+        TypeChannel("mychannel");
+        Press("Z");
+        Press("Z");
+        Press("Space");
+        Frames(1);
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
+        RunUntil(() => Hero_Intro.IsActive(), 30);
+        if (Hero_Intro.IsActive()) Press("Space");
+        Press("Escape");
+        Assert.Equal(0f, Time.timeScale);
+    }
+
+    // Runs the paused battle until the window shows (the chat's timers go up to 800 s, with a retry 120 s later).
+    private void UntilShown(string window)
+    {
+        Assert.True(RunUntil(() => Find(window).activeSelf, 30 * 1000));
     }
 
     [Fact]
@@ -149,14 +186,137 @@ public class TwitchTests : GameTest
         Assert.Equal(new[] { "help Alice True", "hurt Bob False", "gold bob", "experience bob", "screamer carol" }, events);
     }
 
+    // Job 1's reminder: the next time on the overmap, Twitch used before and not connected now.
+    [Fact]
+    public void TheOvermapRemindsOfTwitchUsedBeforeAndNotConnected()
+    {
+        if (RunFresh()) return;
+        StartServer();
+        ConnectTo("mychannel");
+        StopServer();
+        Assert.True(WaitFor(() => !TwitchIrc_Single.IsEnabled()));
+        // Back to the menu, and a new campaign.
+        Press("Z");
+        Press("UpArrow");
+        Press("Space");
+        Press("Space");
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
+        Frames(1);
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
+        Frames(2);
+        Assert.True(Shows("OvermapWindow_TwitchUsed/Text: Twitch is not connected."));
+        // It goes by itself after a few seconds.
+        Frames(30 * 9);
+        Assert.False(Find("OvermapWindow_TwitchUsed").activeSelf);
+    }
+
+    // Job 2: both votes of a battle, in their turn while the battle stands paused; a subscriber's vote counts
+    // twice, and !hurt wins: the enemy gets reinforcements and the meteor shower falls on the player's side.
+    [Fact]
+    public void TheBattlesVotesCountTheChatAndHelpOrHurt()
+    {
+        if (RunFresh()) return;
+        ToVillageBattleWithTwitch();
+        List<string> votes = new List<string>();
+        for (int i = 0; i < 2; i++)
+        {
+            UntilShown("Window_TwitchVotes");
+            votes.Add(Find("Window_TwitchVotes/Text").GetComponent<UnityEngine.UI.Text>().text);
+            int enemies = GameHandler.mapArmiesFighting.GetSoldierAmount(true);
+            int friendlies = GameHandler.mapArmiesFighting.GetSoldierAmount(false) + GameHandler.GetAliveUnitCount(false);
+            Chat("+Alice: !hurt");
+            Chat("Bob: !help");
+            Assert.True(WaitFor(() => Shows("Window_TwitchVotes/OptionB_Count: 2") && Shows("Window_TwitchVotes/OptionA_Count: 1")));
+            Assert.True(RunUntil(() => !Find("Window_TwitchVotes").activeSelf, 30 * 25));
+            if (votes[i] == "Reinforcements")
+            {
+                // Two thirds of the player's army, at least 20.
+                int reinforcements = Mathf.Max(20, Mathf.RoundToInt(friendlies * .66f));
+                Assert.Equal(enemies + reinforcements, GameHandler.mapArmiesFighting.GetSoldierAmount(true));
+                Assert.True(Shows("Window_Info/MessageText: EnemiesReinforcedWith " + reinforcements));
+            }
+        }
+        Assert.Contains("Reinforcements", votes);
+        Assert.Contains("Meteor Shower", votes);
+
+        // The shower waits for the game's time: rocks fall from above, the first on the player, and kill the
+        // player's soldiers for ten seconds of it (slower while the player lies dead).
+        Assert.NotNull(Twitch_MeteorShower.instance);
+        int friendlyDeaths = MapResults.friendlyDeaths;
+        Vector3 player = Player.instance.GetPosition();
+        Press("Escape");
+        Assert.True(RunUntil(() => Object_Twitch_MeteorShower_Rock.instanceList.Count > 0, 10));
+        Assert.True(Object_Twitch_MeteorShower_Rock.instanceList[0].GetPosition().y > player.y + 400f);
+        Assert.True(RunUntil(() => Twitch_MeteorShower.instance == null, 30 * 60));
+        Assert.True(MapResults.friendlyDeaths - friendlyDeaths > 10);
+        NoExceptions();
+    }
+
+    // Job 3: the screamer's number shows; the first chatter to type it sends a screamer with their name across.
+    [Fact]
+    public void TheFirstChatterToTypeTheScreamersNumberSendsAScreamer()
+    {
+        if (RunFresh()) return;
+        ToVillageBattleWithTwitch();
+        UntilShown("Window_TwitchScreamer");
+        string command = Find("Window_TwitchScreamer/Text").GetComponent<UnityEngine.UI.Text>().text;
+        Assert.Equal("!screamer" + TwitchIrc_Single.GetScreamerRandom(), command);
+        Chat("Bob: !screamer" + (TwitchIrc_Single.GetScreamerRandom() + 1));
+        Chat("Carol: " + command);
+        Chat("Dave: " + command);
+        Assert.True(WaitFor(() => UnityEngine.Object.FindObjectsOfType<Screamer>().Length > 0));
+        // Time for Dave's line to come in too.
+        Thread.Sleep(300);
+        Frames(2);
+        Screamer[] screamers = UnityEngine.Object.FindObjectsOfType<Screamer>();
+        Assert.Single(screamers);
+        Assert.Equal("Carol", screamers[0].transform.Find("Text").GetComponent<TextMesh>().text);
+        Assert.False(Find("Window_TwitchScreamer").activeSelf);
+        // Back in the game's time it runs across the view and goes.
+        Press("Escape");
+        Vector3 start = screamers[0].transform.position;
+        Frames(10);
+        Assert.True(Vector3.Distance(start, screamers[0].transform.position) > 20f);
+        Assert.True(RunUntil(() => screamers[0] == null, 30 * 10));
+        NoExceptions();
+    }
+
+    // Job 5: on the results, each chatter's first !gold or !exp gives gold or experience (twice for a subscriber).
+    [Fact]
+    public void TheResultsDropGoldAndExperienceFromChat()
+    {
+        if (RunFresh()) return;
+        ToVillageBattleWithTwitch();
+        // Retreat.
+        Press("DownArrow");
+        Press("DownArrow");
+        Press("Space");
+        Assert.True(RunUntil(() => MapResults.IsMapOver(), 30));
+        Assert.True(Find("Window_MapResults/Twitch_GoldDrop").activeSelf);
+        int gold = GameState.GetGold();
+        Chat("+Alice: !gold");
+        Chat("Bob: !exp");
+        Chat("Bob: !gold");
+        Assert.True(WaitFor(() => Shows("Window_MapResults/Twitch_ExperienceDrop/pfUIPopup(Clone): +1 Bob")));
+        Assert.Equal(gold + 2, GameState.GetGold());
+        Assert.True(RunUntil(() => Shows("BONUS GOLD\n+2") && Shows("BONUS EXPERIENCE\n+1"), 30 * 50));
+        NoExceptions();
+    }
+
+    private void StopServer()
+    {
+        if (server == null) return;
+        server.Kill();
+        server.WaitForExit();
+        server.Dispose();
+        server = null;
+    }
+
     public override void Dispose()
     {
-        if (server != null)
-        {
-            server.Kill();
-            server.WaitForExit();
-            server.Dispose();
-        }
+        StopServer();
         Environment.SetEnvironmentVariable("TWITCH_IRC_SERVER", null);
         base.Dispose();
     }

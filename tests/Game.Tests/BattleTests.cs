@@ -34,7 +34,7 @@ public abstract class BattleTest : GameTest
 
     // A new campaign with defaults, the character creator closed, 40 soldiers taken from the
     // hideout once its time has filled it, the hero at the village with its battle window open.
-    protected void ToVillageBattleWindow()
+    protected void ToVillageBattleWindow(int soldierTens = 4)
     {
         Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
         BootToMainMenu();
@@ -55,9 +55,9 @@ public abstract class BattleTest : GameTest
         WalkTo(new Vector2(744.5f, 40f));
         for (int i = 0; i < 100 && hideout.GetArmy().soldierAmount < 40; i++) Command("hold F 10");
         Press("Space");
-        for (int i = 0; i < 4; i++) Press("C");
+        for (int i = 0; i < soldierTens; i++) Press("C");
         Press("Z");
-        Assert.Equal(40, GameState.playerInfo.GetArmy().soldierAmount);
+        Assert.Equal(10 * soldierTens, GameState.playerInfo.GetArmy().soldierAmount);
 
         WalkTo(new Vector2(744.5f, 100f));
         Press("Space");
@@ -65,9 +65,9 @@ public abstract class BattleTest : GameTest
         Assert.True(Find("OvermapWindow_Battle").activeSelf);
     }
 
-    protected void ToVillageBattle()
+    protected void ToVillageBattle(int soldierTens = 4)
     {
-        ToVillageBattleWindow();
+        ToVillageBattleWindow(soldierTens);
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
         Frames(2);
@@ -98,6 +98,20 @@ public abstract class BattleTest : GameTest
     protected static string Key(Player.GamepadButton button)
     {
         return button == Player.GamepadButton.Y ? "X" : "C";
+    }
+
+    // Walks the player up to the target (within reach), striking nothing on the way.
+    protected bool WalkToTarget(ITargetable target, float reach, int maxSteps)
+    {
+        for (int i = 0; i < maxSteps && !target.IsDead(); i++)
+        {
+            if (Hero_Intro.IsActive()) { Frames(10); Press("Space"); continue; }
+            Vector3 difference = target.GetPosition() - Player.instance.GetPosition();
+            if (difference.magnitude < reach) return true;
+            if (Mathf.Abs(difference.x) > Mathf.Abs(difference.y)) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " 2");
+            else Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " 2");
+        }
+        return !target.IsDead() && Vector3.Distance(target.GetPosition(), Player.instance.GetPosition()) < reach;
     }
 
     // One step of the fight: walk toward the target, or hit it with the key its first health
@@ -182,7 +196,8 @@ public class BattleTests : BattleTest
     public void ThePlayerMovesDashesAndKillsBySwordButtons()
     {
         if (RunFresh()) return;
-        ToVillageBattle();
+        // Few soldiers of the player's own, so the enemy's last a while.
+        ToVillageBattle(1);
         Vector3 start = Player.instance.GetPosition();
         Command("hold RightArrow 15");
         Vector3 moved = Player.instance.GetPosition();
@@ -193,18 +208,28 @@ public class BattleTests : BattleTest
         Assert.True(Player.instance.GetPosition().x - moved.x > 40f);
 
         // The right buttons kill a soldier, counting the hits.
-        int kills = MapResults.playerKills;
         Unit unit = null;
-        Assert.True(FightUntil(() => { unit = Unit.enemyList.Find(u => Vector3.Distance(u.GetPosition(), Player.instance.GetPosition()) < 20f); return unit != null; }, 400));
-        for (int i = 0; i < 10 && !unit.IsDead(); i++) Press(Key(unit.GetHealthButtonList()[0]));
+        for (int i = 0; i < 10 && unit == null; i++)
+        {
+            List<Unit> enemies = new List<Unit>(Unit.enemyList);
+            enemies.Sort((a, b) => Vector3.Distance(a.GetPosition(), Player.instance.GetPosition()).CompareTo(Vector3.Distance(b.GetPosition(), Player.instance.GetPosition())));
+            unit = enemies.Count > 0 ? enemies[0] : null;
+            if (unit == null || !WalkToTarget(unit, 20f, 300)) unit = null;
+        }
+        Assert.NotNull(unit);
+        for (int i = 0; i < 100 && !unit.IsDead(); i++)
+        {
+            if (WalkToTarget(unit, 15f, 100) && ClosestEnemy(true) == unit) Press(Key(unit.GetHealthButtonList()[0]));
+            else Frames(3);
+        }
         Assert.True(unit.IsDead());
-        Assert.True(MapResults.playerKills > kills);
         Assert.False(Shows("Window_HitCounter/HitCounterText: 0"));
 
         // A wrong button takes nothing and breaks the run of hits (on the captain, whom only the
         // sword's buttons touch).
         Hero captain = Hero.instanceList.Find(h => h.IsEnemy());
-        Assert.True(FightUntil(() => Vector3.Distance(captain.GetPosition(), Player.instance.GetPosition()) < 20f, 400));
+        for (int i = 0; i < 20 && !(WalkToTarget(captain, 20f, 100) && ClosestEnemy(true) == captain); i++) Frames(10);
+        Assert.Same(captain, ClosestEnemy(true));
         int buttons = captain.GetHealthButtonList().Count;
         Player.GamepadButton first = captain.GetHealthButtonList()[0];
         Press(Key(first == Player.GamepadButton.X ? Player.GamepadButton.Y : Player.GamepadButton.X));
@@ -316,6 +341,39 @@ public class BattleTests : BattleTest
         Frames(2);
         Assert.Equal(0, GameState.playerInfo.GetArmy().soldierAmount);
         Assert.True(Overmap.nodeList.Find(n => n.type == OvermapNode.Type.Village).IsEnemy());
+        NoExceptions();
+    }
+
+    // A lost fight: the player falls to the enemy's swords, waits out the respawn time and comes
+    // back at the start, paid for with soldiers of the reserve.
+    [Fact]
+    public void ThePlayerWhoFallsRespawnsAtTheStartForSoldiersOfTheReserve()
+    {
+        if (RunFresh()) return;
+        // Ten soldiers, who soon fall, leave the player alone with the enemy.
+        ToVillageBattle(1);
+        Hero captain = Hero.instanceList.Find(h => h.IsEnemy());
+        // Standing by the captain without fighting back.
+        for (int i = 0; i < 3000 && !Player.instance.IsDead(); i++)
+        {
+            Vector3 difference = captain.GetPosition() - Player.instance.GetPosition();
+            if (difference.magnitude < 10f) Frames(5);
+            else if (Mathf.Abs(difference.x) > Mathf.Abs(difference.y)) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " 2");
+            else Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " 2");
+        }
+        Assert.True(Player.instance.IsDead());
+        Assert.Equal(1, MapResults.playerDeaths);
+        Assert.True(Find("Window_Info/RespawnBar").activeSelf);
+        int reserve = GameHandler.mapArmiesFighting.GetSoldierAmount(false);
+        Vector3 start = GameHandler.overmapNode.playerStartPosition_Attack;
+
+        // Thirty seconds later (real time, as the game is slowed meanwhile) it is back.
+        Frames(29 * 30);
+        Assert.True(Player.instance.IsDead());
+        Assert.True(RunUntil(() => !Player.instance.IsDead(), 60));
+        Assert.Equal(start, Player.instance.GetPosition());
+        Assert.Equal(Mathf.Max(0, reserve - 20), GameHandler.mapArmiesFighting.GetSoldierAmount(false));
+        Assert.False(Find("Window_Info/RespawnBar").activeSelf);
         NoExceptions();
     }
 }

@@ -276,6 +276,10 @@ public class BattleTests : BattleTest
         if (RunFresh()) return;
         ToVillageBattle();
         int gold = GameState.GetGold();
+        // With five enemy soldiers or fewer left, arrows point at the last of them.
+        Assert.True(FightUntil(() => MapResults.enemyDeaths > 0, 2000));
+        Frames(1);
+        Assert.True(Find("Window_ObjectiveArrow").GetComponentsInChildren<Window_ObjectiveArrow_Single>().Length > 0);
         CapturePoint point = CapturePoint.instanceList[0];
         Assert.True(FightUntil(() => point.innerBuildingList.TrueForAll(b => b.IsDead()), 3000));
         Assert.True(point.IsEnemy());

@@ -394,6 +394,8 @@ public class Player : MonoBehaviour, ITargetable {
 
     // Back at the start after the respawn time, paid for with soldiers of the army
     private void HandleRespawn(float deltaTime) {
+        // The wait runs in real time, as the game is slowed meanwhile, but not while it is paused
+        if (Time.timeScale == 0f) return;
         respawnTimer -= Time.unscaledDeltaTime;
         Window_Info.UpdateRespawnBar(respawnTimer);
         if (respawnTimer > 0f || GameHandler.IsMapOver()) return;

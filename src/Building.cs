@@ -21,20 +21,32 @@ public class Building : MonoBehaviour, ITargetable {
         bool DoSendAsReliable();
     }
 
+    // Each building message starts with its kind and goes with type byte 112 + its kind
+    public enum Network_BuildingData_Type {
+        Spawn,
+        SimpleAction,
+        DamagePlayer,
+    }
+
     public struct Network_BuildingSpawn : Network_BuildingData {
         public Building building;
         public Multiplayer.Network_ExtraData extraData;
 
+        // kind, building type, id (2 bytes), position (4 bytes), then the extra data (an upgrade box's upgrade)
         public byte[] Save() {
-            throw new System.NotImplementedException();
+            List<byte> byteList = new List<byte>() { (byte)Network_BuildingData_Type.Spawn, (byte)building.type };
+            byteList.AddRange(MyUtils.Save_ByteUShort(building.uniqueId));
+            byteList.AddRange(MyUtils.Save_BytePos(building.GetPosition()));
+            if (extraData != null) byteList.AddRange(extraData.Save());
+            return byteList.ToArray();
         }
 
         public byte GetNetworkTypeByte() {
-            throw new System.NotImplementedException();
+            return 112 + (byte)Network_BuildingData_Type.Spawn;
         }
 
         public bool DoSendAsReliable() {
-            throw new System.NotImplementedException();
+            return true;
         }
     }
 
@@ -46,20 +58,49 @@ public class Building : MonoBehaviour, ITargetable {
             this.type = type;
         }
 
+        // kind, id (2 bytes), action
         public byte[] Save() {
-            throw new System.NotImplementedException();
+            List<byte> byteList = new List<byte>() { (byte)Network_BuildingData_Type.SimpleAction };
+            byteList.AddRange(MyUtils.Save_ByteUShort(building.uniqueId));
+            byteList.Add((byte)type);
+            return byteList.ToArray();
         }
 
         public byte GetNetworkTypeByte() {
-            throw new System.NotImplementedException();
+            return 112 + (byte)Network_BuildingData_Type.SimpleAction;
         }
 
         public bool DoSendAsReliable() {
-            throw new System.NotImplementedException();
+            return true;
         }
 
         public enum Type {
             Demolish,
+        }
+    }
+
+    /// <summary>
+    /// A building the server placed, without the kind byte: an upgrade box with its upgrade, or a
+    /// tent (the Defense mode places no other); it keeps the server's id.
+    /// </summary>
+    public static void SetBuildingSpawn(byte[] byteArr) {
+        Vector3 position = MyUtils.Load_BytePos(byteArr, 3);
+        Building building;
+        if ((Type)byteArr[0] == Type.UpgradeBox) {
+            Building_UpgradeBox.Network_ExtraData_UpgradeBoxSpawn extraData = new Building_UpgradeBox.Network_ExtraData_UpgradeBoxSpawn(Multiplayer.Network_ExtraData.StoreByteArr_Static(byteArr, 7));
+            building = GameHandlerLogic_Multiplayer_Defense.SpawnUpgradeBox(position, extraData.upgrade, null, false);
+        } else {
+            building = GameHandlerLogic_Multiplayer_Defense.Client_SpawnTent(position);
+        }
+        building.uniqueId = MyUtils.Load_ByteUShort(byteArr, 1);
+    }
+
+    // Without the kind byte
+    public static void SetBuildingSimpleAction(byte[] byteArr) {
+        Building building = GetInstanceWithUniqueId(MyUtils.Load_ByteUShort(byteArr, 0));
+        if (building == null) return;
+        switch ((Network_BuildingSimpleAction.Type)byteArr[2]) {
+            case Network_BuildingSimpleAction.Type.Demolish: building.Demolish(); break;
         }
     }
 

@@ -61,11 +61,12 @@ public class Damage_Info {
         return new Damage_Info(int.Parse(content[0]), int.Parse(content[1]), int.Parse(content[2]), int.Parse(content[3]), int.Parse(content[4]), int.Parse(content[5]));
     }
 
+    // The six amounts as one byte each, in the constructor's order (the arrow spawn message carries them)
     public byte[] Save_Byte() {
-        throw new System.NotImplementedException();
+        return new byte[] { (byte)player, (byte)minion, (byte)shielder, (byte)arrow, (byte)hero, (byte)building };
     }
 
     public static Damage_Info Load_Byte(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        return new Damage_Info(byteArr[0], byteArr[1], byteArr[2], byteArr[3], byteArr[4], byteArr[5]);
     }
 }

@@ -302,6 +302,8 @@ public class GameHandlerLogic_Multiplayer_Defense : IGameHandlerLogic {
 			dicUnitRatioFriendly[type] += ratioForEachType;
 		}
 
+		// Nothing calls OnDestroy (this is no MonoBehaviour): the last area's subscription goes here
+		Multiplayer.OnAddChat -= Window_Multiplayer_Defense_Chat.AddChat;
 		Multiplayer.OnAddChat += Window_Multiplayer_Defense_Chat.AddChat;
 	}
 

@@ -25,6 +25,10 @@ public class Multiplayer_Match {
     private const string SEPARATOR_PLAYER = "#PLAYER#";
     private const string SEPARATOR_FIELD = "#FIELD#";
 
+    // Unit, game and building data that came while this game was on its way to the match's scene: the server's
+    // scene may start (and spawn) a few frames before this one does. It is handed on once the scene is here.
+    private static List<MyUtils.DelVoid> heldDataList = new List<MyUtils.DelVoid>();
+
     public MatchInfo matchInfo;
     public string matchName;
     public string matchPassword;
@@ -33,6 +37,7 @@ public class Multiplayer_Match {
     public Multiplayer_Match(string matchName, string matchPassword) {
         this.matchName = matchName;
         this.matchPassword = matchPassword;
+        heldDataList.Clear();
     }
 
     // Client side: adds the local player before the host has given it an id.
@@ -140,8 +145,11 @@ public class Multiplayer_Match {
     }
 
     // Must give the same order on every peer: the player index is used as an array index everywhere.
+    // A sorted copy takes the list's place: the server sorts while it still walks the list to send the start (type 7).
     public static void SortPlayerList() {
-        GetPlayerList().Sort((a, b) => a.id.CompareTo(b.id));
+        List<Multiplayer_Player> playerList = new List<Multiplayer_Player>(GetPlayerList());
+        playerList.Sort((a, b) => a.id.CompareTo(b.id));
+        Multiplayer.activeMultiplayerMatch.playerList = playerList;
     }
 
     public static List<string> GetAllWorkshopInUse() {
@@ -174,23 +182,70 @@ public class Multiplayer_Match {
         Multiplayer_Match.onUnitTargetAttack = onUnitTargetAttack;
     }
 
-    // Player data (types 16-23) for the player with this id, without the id byte.
-    public static void SetPlayerData(int id, byte[] byteArr) {
-        throw new System.NotImplementedException();
+    // The scene is here when it has loaded and every other player's handlers are set up (GameHandlerLogic_Multiplayer_Defense
+    // sets them in its Awake and clears them before the next area).
+    private static bool IsGameSceneReady() {
+        return !Loader.loadAsync && !GetPlayerList().Exists(player => !player.isMe && !player.HasGameSceneDelegates());
     }
 
-    // Unit data (types 48-55).
+    private static void HandOn(MyUtils.DelVoid setData) {
+        if (!IsGameSceneReady()) {
+            heldDataList.Add(setData);
+            return;
+        }
+        List<MyUtils.DelVoid> heldData = heldDataList;
+        heldDataList = new List<MyUtils.DelVoid>();
+        foreach (MyUtils.DelVoid held in heldData) held();
+        setData();
+    }
+
+    // Player data (types 16-23) for the player with this id, without the id byte: the data-type byte, then the data.
+    // Held data goes first; player data that comes before the scene is dropped, as newer comes all the time.
+    public static void SetPlayerData(int id, byte[] byteArr) {
+        Multiplayer_Player player = GetPlayer(id);
+        if (player != null && IsGameSceneReady()) HandOn(() => player.SetPlayerData(byteArr));
+    }
+
+    // Unit data (types 48-55): the data-type byte (Unit.Network_UnitData_Type), then the data.
     public static void SetUnitData(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        HandOn(() => {
+            DelSetUnitData onUnitData = null;
+            switch ((Unit.Network_UnitData_Type)byteArr[0]) {
+                case Unit.Network_UnitData_Type.Spawn: onUnitData = onUnitSpawn; break;
+                case Unit.Network_UnitData_Type.FullState: onUnitData = onUnitFullState; break;
+                case Unit.Network_UnitData_Type.Death: onUnitData = onUnitDeath; break;
+                case Unit.Network_UnitData_Type.SimpleAction: onUnitData = onUnitSimpleAction; break;
+                case Unit.Network_UnitData_Type.Target: onUnitData = onUnitTarget; break;
+                case Unit.Network_UnitData_Type.MoveTo: onUnitData = onUnitMoveTo; break;
+                case Unit.Network_UnitData_Type.TeleportTo: onUnitData = onUnitTeleportTo; break;
+                case Unit.Network_UnitData_Type.TargetAttack: onUnitData = onUnitTargetAttack; break;
+            }
+            if (onUnitData != null) onUnitData(MyUtils.SubstringByteArr(byteArr, 1));
+        });
     }
 
     // Game data (types 80-83), handed on to GameHandler.SetGame*.
     public static void SetGameData(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        byte[] data = MyUtils.SubstringByteArr(byteArr, 1);
+        HandOn(() => {
+            switch ((GameHandler.Network_GameData_Type)byteArr[0]) {
+                case GameHandler.Network_GameData_Type.FlyingDeadBody: GameHandler.SetGameFlyingDeadBody(GameHandler.Network_GameFlyingDeadBody.Load(data)); break;
+                case GameHandler.Network_GameData_Type.SimpleAction: GameHandler.SetGameSimpleAction(GameHandler.Network_GameSimpleAction.Load(data)); break;
+                case GameHandler.Network_GameData_Type.ObjectArrowSpawn: GameHandler.SetGameObjectArrowSpawn(GameHandler.Network_GameObjectArrowSpawn.Load(data)); break;
+                case GameHandler.Network_GameData_Type.ObjectStunRockSpawn: GameHandler.SetGameObjectStunRockSpawn(GameHandler.Network_GameObjectStunRockSpawn.Load(data)); break;
+            }
+        });
     }
 
-    // Building data (types 112-115).
+    // Building data (types 112-115): the data-type byte (Building.Network_BuildingData_Type), then the data.
     public static void SetBuildingData(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        byte[] data = MyUtils.SubstringByteArr(byteArr, 1);
+        HandOn(() => {
+            switch ((Building.Network_BuildingData_Type)byteArr[0]) {
+                case Building.Network_BuildingData_Type.Spawn: Building.SetBuildingSpawn(data); break;
+                case Building.Network_BuildingData_Type.SimpleAction: Building.SetBuildingSimpleAction(data); break;
+                case Building.Network_BuildingData_Type.DamagePlayer: Network_BuildingDamagePlayer.SetBuildingDamagePlayer(data); break;
+            }
+        });
     }
 }

@@ -62,6 +62,25 @@ public class Multiplayer_Player {
         this.onPlayerAttackTarget = onPlayerAttackTarget;
     }
 
+    // Player data: the data-type byte (Player.Network_PlayerData_Type), then the data, for the handler set up for it.
+    public void SetPlayerData(byte[] byteArr) {
+        DelSetPlayerData onPlayerData = null;
+        switch ((Player.Network_PlayerData_Type)byteArr[0]) {
+            case Player.Network_PlayerData_Type.FullState: onPlayerData = onPlayerFullState; break;
+            case Player.Network_PlayerData_Type.Dash: onPlayerData = onPlayerDash; break;
+            case Player.Network_PlayerData_Type.Attack: onPlayerData = onPlayerAttack; break;
+            case Player.Network_PlayerData_Type.Combo: onPlayerData = onPlayerCombo; break;
+            case Player.Network_PlayerData_Type.Damage: onPlayerData = onPlayerDamage; break;
+            case Player.Network_PlayerData_Type.SimpleAction: onPlayerData = onPlayerSimpleAction; break;
+            case Player.Network_PlayerData_Type.AttackTarget: onPlayerData = onPlayerAttackTarget; break;
+        }
+        if (onPlayerData != null) onPlayerData(MyUtils.SubstringByteArr(byteArr, 1));
+    }
+
+    public bool HasGameSceneDelegates() {
+        return onPlayerFullState != null;
+    }
+
     public void ClearGameSceneDelegates() {
         onPlayerFullState = null;
         onPlayerDash = null;

@@ -39,17 +39,98 @@ public class Player : MonoBehaviour, ITargetable {
         bool DoSendAsReliable();
     }
 
+    // Each player message starts with its kind and goes with type byte 16 + its kind (16, the full state, unreliable)
+    public enum Network_PlayerData_Type {
+        FullState,
+        Dash,
+        Attack,
+        Combo,
+        Damage,
+        SimpleAction,
+        AttackTarget,
+    }
+
+    // Where the player is and how it fares, sent many times a second
     public struct Network_PlayerFullState : Network_PlayerData {
+        public Vector3 position;
+        public Vector3 moveVector;
+        public int health;
+        public int healthMax;
+        public bool dead;
+
+        // kind, position (4 bytes), move vector in hundredths (4 bytes), health, health max, dead
         public byte[] Save() {
-            throw new System.NotImplementedException();
+            List<byte> byteList = new List<byte>() { (byte)Network_PlayerData_Type.FullState };
+            byteList.AddRange(MyUtils.Save_BytePos(position));
+            byteList.AddRange(MyUtils.Save_BytePos(moveVector * 100f));
+            byteList.Add((byte)health);
+            byteList.Add((byte)healthMax);
+            byteList.Add((byte)(dead ? 1 : 0));
+            return byteList.ToArray();
+        }
+
+        // Without the kind byte
+        public static Network_PlayerFullState Load(byte[] byteArr) {
+            Network_PlayerFullState fullState = new Network_PlayerFullState();
+            fullState.position = MyUtils.Load_BytePos(byteArr, 0);
+            fullState.moveVector = (Vector3)MyUtils.Load_BytePos(byteArr, 4) / 100f;
+            fullState.health = byteArr[8];
+            fullState.healthMax = byteArr[9];
+            fullState.dead = byteArr[10] == 1;
+            return fullState;
         }
 
         public byte GetNetworkTypeByte() {
-            throw new System.NotImplementedException();
+            return 16;
         }
 
         public bool DoSendAsReliable() {
-            throw new System.NotImplementedException();
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// One thing the player did: a dash or a swing (dir), a combo on a target (value: the combo), a hit taken
+    /// (value: the health left), died or respawned (value: SimpleAction), a sword hit on a target (value: the button).
+    /// </summary>
+    public struct Network_PlayerAction : Network_PlayerData {
+        public enum SimpleAction {
+            Died,
+            Respawned,
+        }
+
+        public Network_PlayerData_Type type;
+        public ITargetable target;
+        public Vector3 dir;
+        public byte value;
+
+        public Network_PlayerAction(Network_PlayerData_Type type, ITargetable target, Vector3 dir, int value) {
+            this.type = type;
+            this.target = target;
+            this.dir = dir;
+            this.value = (byte)value;
+        }
+
+        // kind, target id (2 bytes, 0 for none), dir in hundredths (4 bytes), value
+        public byte[] Save() {
+            List<byte> byteList = new List<byte>() { (byte)type };
+            byteList.AddRange(MyUtils.Save_ByteUShort(target != null ? target.GetUniqueId() : 0));
+            byteList.AddRange(MyUtils.Save_BytePos(dir * 100f));
+            byteList.Add(value);
+            return byteList.ToArray();
+        }
+
+        // Without the kind byte
+        public static Network_PlayerAction Load(Network_PlayerData_Type type, byte[] byteArr) {
+            return new Network_PlayerAction(type, GameHandler.GetITargetableWithUniqueId(MyUtils.Load_ByteUShort(byteArr, 0)), (Vector3)MyUtils.Load_BytePos(byteArr, 2) / 100f, byteArr[6]);
+        }
+
+        public byte GetNetworkTypeByte() {
+            return (byte)(16 + (int)type);
+        }
+
+        public bool DoSendAsReliable() {
+            return true;
         }
     }
 
@@ -79,7 +160,18 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public static Network_PlayerFullState GetNetwork_PlayerFullState() {
-        throw new System.NotImplementedException();
+        Network_PlayerFullState fullState = new Network_PlayerFullState();
+        fullState.position = instance.GetPosition();
+        fullState.moveVector = instance.moveVector;
+        fullState.health = instance.health;
+        fullState.healthMax = instance.healthMax;
+        fullState.dead = instance.dead;
+        return fullState;
+    }
+
+    // Tells the other games in a match what this player did
+    private static void SendAction(Network_PlayerData_Type type, ITargetable target, Vector3 dir, int value) {
+        Multiplayer_Both.Send_PlayerData(new Network_PlayerAction(type, target, dir, value));
     }
 
     /// <summary>
@@ -147,6 +239,8 @@ public class Player : MonoBehaviour, ITargetable {
         passiveComboTimerMax = playerInfo.GetPassiveCombo(playerInfo.GetUpgradeLevelPassiveCombo());
         passiveComboTimer = passiveComboTimerMax;
         dead = false;
+        // In a match the other games know this player by 1 + its id, as their RemotePlayer
+        if (Multiplayer.IsActive()) uniqueId = (ushort)(1 + Multiplayer_Match.GetPlayerMe().id);
     }
 
     // The HUD wakes after the battle's Awake that calls Init
@@ -257,6 +351,7 @@ public class Player : MonoBehaviour, ITargetable {
         dashDir = lastMoveDir;
         dashTimer = DASH_TIME;
         StopHarvesting();
+        SendAction(Network_PlayerData_Type.Dash, null, dashDir, 0);
         Sound_Manager.PlaySound(myNameSpace.Sound.Dash, GetPosition());
         RefreshHUD();
     }
@@ -290,6 +385,7 @@ public class Player : MonoBehaviour, ITargetable {
         ITargetable target = GetAttackTarget();
         if (target == null) return;
         lastMoveDir = (target.GetPosition() - GetPosition()).normalized;
+        SendAction(Network_PlayerData_Type.Attack, null, lastMoveDir, (int)gamepadButton);
 
         bool hit;
         if (target is Unit) {
@@ -306,10 +402,12 @@ public class Player : MonoBehaviour, ITargetable {
             Juicy_ComboCounter.Add(1);
             if (OnJuicyComboCounter_Add != null) OnJuicyComboCounter_Add(1);
             AddSpecialsCounter(1);
+            if (Multiplayer.IsActive()) GameHandlerLogic_Multiplayer_Defense.UpdateHitCounter_One(1);
         } else {
             Sound_Manager.PlaySound(myNameSpace.Sound.Sword_Wrong, GetPosition());
             Window_HitCounter.ResetHitCounter();
             Juicy_ComboCounter.Reset();
+            if (Multiplayer.IsActive()) GameHandlerLogic_Multiplayer_Defense.ResetHitCounter_One();
         }
     }
 
@@ -373,6 +471,8 @@ public class Player : MonoBehaviour, ITargetable {
         health -= amount;
         Window_HitCounter.ResetHitCounter();
         Juicy_ComboCounter.Reset();
+        SendAction(Network_PlayerData_Type.Damage, null, Vector3.zero, Mathf.Max(0, health));
+        if (Multiplayer.IsActive()) GameHandlerLogic_Multiplayer_Defense.ResetHitCounter_One();
         if (health <= 0) {
             Die();
         }
@@ -389,6 +489,7 @@ public class Player : MonoBehaviour, ITargetable {
         TimeScaleManager.AddEffect(TimeScaleManager.Effect.Player_Dead);
         respawnTimer = GameHandler.GetPlayerRespawnTimer();
         Window_Info.ShowRespawnBar();
+        SendAction(Network_PlayerData_Type.SimpleAction, null, Vector3.zero, (int)Network_PlayerAction.SimpleAction.Died);
         if (OnPlayerDeath != null) OnPlayerDeath(this);
     }
 
@@ -407,6 +508,7 @@ public class Player : MonoBehaviour, ITargetable {
         health = healthMax;
         OvermapNode overmapNode = GameHandler.overmapNode;
         TeleportTo(overmapNode.IsAttacking() ? overmapNode.playerStartPosition_Attack : overmapNode.playerStartPosition_Defend);
+        SendAction(Network_PlayerData_Type.SimpleAction, null, Vector3.zero, (int)Network_PlayerAction.SimpleAction.Respawned);
         RefreshHUD();
     }
 

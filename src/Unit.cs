@@ -41,18 +41,48 @@ public class Unit : MonoBehaviour, ITargetable {
         bool DoSendAsReliable();
     }
 
+    // Each unit message starts with its kind and goes with type byte 48 + its kind (49, the full state, unreliable)
+    public enum Network_UnitData_Type {
+        Spawn,
+        FullState,
+        Death,
+        SimpleAction,
+        Target,
+        MoveTo,
+        TeleportTo,
+        TargetAttack,
+    }
+
     public struct Network_UnitSpawn : Network_UnitData {
         public Type type;
         public ushort uniqueId;
         public Vector3 position;
         public int level;
+        public List<Player.GamepadButton> healthButtonList;
 
-        // type, level, id (2 bytes), position (4 bytes)
+        // kind, type, level, id (2 bytes), position (4 bytes), then one byte a health button
         public byte[] Save() {
-            List<byte> byteList = new List<byte>() { (byte)type, (byte)level };
+            List<byte> byteList = new List<byte>() { (byte)Network_UnitData_Type.Spawn, (byte)type, (byte)level };
             byteList.AddRange(MyUtils.Save_ByteUShort(uniqueId));
             byteList.AddRange(MyUtils.Save_BytePos(position));
+            foreach (Player.GamepadButton gamepadButton in healthButtonList) {
+                byteList.Add((byte)gamepadButton);
+            }
             return byteList.ToArray();
+        }
+
+        // Without the kind byte
+        public static Network_UnitSpawn Load(byte[] byteArr) {
+            Network_UnitSpawn networkUnitSpawn = new Network_UnitSpawn();
+            networkUnitSpawn.type = (Type)byteArr[0];
+            networkUnitSpawn.level = byteArr[1];
+            networkUnitSpawn.uniqueId = MyUtils.Load_ByteUShort(byteArr, 2);
+            networkUnitSpawn.position = MyUtils.Load_BytePos(byteArr, 4);
+            networkUnitSpawn.healthButtonList = new List<Player.GamepadButton>();
+            for (int i = 8; i < byteArr.Length; i++) {
+                networkUnitSpawn.healthButtonList.Add((Player.GamepadButton)byteArr[i]);
+            }
+            return networkUnitSpawn;
         }
 
         public byte GetNetworkTypeByte() {
@@ -69,13 +99,22 @@ public class Unit : MonoBehaviour, ITargetable {
         public Vector3 position;
         public byte healthButtons;
 
-        // id (2 bytes), position (4 bytes), health buttons left
+        // kind, id (2 bytes), position (4 bytes), health buttons left
         public byte[] Save() {
-            List<byte> byteList = new List<byte>();
+            List<byte> byteList = new List<byte>() { (byte)Network_UnitData_Type.FullState };
             byteList.AddRange(MyUtils.Save_ByteUShort(uniqueId));
             byteList.AddRange(MyUtils.Save_BytePos(position));
             byteList.Add(healthButtons);
             return byteList.ToArray();
+        }
+
+        // Without the kind byte
+        public static Network_UnitFullState Load(byte[] byteArr) {
+            Network_UnitFullState networkUnitFullState = new Network_UnitFullState();
+            networkUnitFullState.uniqueId = MyUtils.Load_ByteUShort(byteArr, 0);
+            networkUnitFullState.position = MyUtils.Load_BytePos(byteArr, 2);
+            networkUnitFullState.healthButtons = byteArr[6];
+            return networkUnitFullState;
         }
 
         public byte GetNetworkTypeByte() {
@@ -84,6 +123,46 @@ public class Unit : MonoBehaviour, ITargetable {
 
         public bool DoSendAsReliable() {
             return false;
+        }
+    }
+
+    /// <summary>
+    /// What a unit of the server does: dies (target: its killer), is stunned (SimpleAction), takes a
+    /// target, walks to or is put at a position, attacks its target.
+    /// </summary>
+    public struct Network_UnitAction : Network_UnitData {
+        public Network_UnitData_Type type;
+        public Unit unit;
+        public ITargetable target;
+        public Vector3 position;
+
+        public Network_UnitAction(Network_UnitData_Type type, Unit unit, ITargetable target, Vector3 position) {
+            this.type = type;
+            this.unit = unit;
+            this.target = target;
+            this.position = position;
+        }
+
+        // kind, unit id (2 bytes), target id (2 bytes, 0 for none), position (4 bytes, where it walks or is put)
+        public byte[] Save() {
+            List<byte> byteList = new List<byte>() { (byte)type };
+            byteList.AddRange(MyUtils.Save_ByteUShort(unit.GetUniqueId()));
+            byteList.AddRange(MyUtils.Save_ByteUShort(target != null ? target.GetUniqueId() : 0));
+            byteList.AddRange(MyUtils.Save_BytePos(position));
+            return byteList.ToArray();
+        }
+
+        // Without the kind byte; unit is null when this game has no unit with that id
+        public static Network_UnitAction Load(Network_UnitData_Type type, byte[] byteArr) {
+            return new Network_UnitAction(type, GetUnitWithUniqueId(MyUtils.Load_ByteUShort(byteArr, 0)), GameHandler.GetITargetableWithUniqueId(MyUtils.Load_ByteUShort(byteArr, 2)), MyUtils.Load_BytePos(byteArr, 4));
+        }
+
+        public byte GetNetworkTypeByte() {
+            return (byte)(48 + (int)type);
+        }
+
+        public bool DoSendAsReliable() {
+            return true;
         }
     }
 
@@ -251,37 +330,67 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     // Network appliers for the unit messages (type bytes 48-55), handed to
-    // Multiplayer_Match.SetupGameSceneDelegates
+    // Multiplayer_Match.SetupGameSceneDelegates: a client's units follow the server's
     public static void SetUnitSpawn(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitSpawn networkUnitSpawn = Network_UnitSpawn.Load(byteArr);
+        Unit unit = GameHandler.SpawnUnit(networkUnitSpawn.type, networkUnitSpawn.position, BehaviourType.Roamer, networkUnitSpawn.level);
+        unit.uniqueId = networkUnitSpawn.uniqueId;
+        unit.healthButtonList = networkUnitSpawn.healthButtonList;
     }
 
+    // Put where the server has it, with as many health buttons as it has there
     public static void SetUnitFullState(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitFullState networkUnitFullState = Network_UnitFullState.Load(byteArr);
+        Unit unit = GetUnitWithUniqueId(networkUnitFullState.uniqueId);
+        if (unit == null) return;
+        unit.transform.position = networkUnitFullState.position;
+        while (unit.healthButtonList.Count > networkUnitFullState.healthButtons) {
+            unit.healthButtonList.RemoveAt(0);
+        }
     }
 
+    // Its dead body comes from the server (GameHandler.SetGameFlyingDeadBody)
     public static void SetUnitDeath(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.Death, byteArr);
+        if (action.unit == null) return;
+        action.unit.spawnStaticDeadBody = false;
+        action.unit.Die(action.target, null);
     }
 
     public static void SetUnitSimpleAction(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.SimpleAction, byteArr);
+        if (action.unit != null) action.unit.GetStunned();
     }
 
     public static void SetUnitTarget(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.Target, byteArr);
+        if (action.unit != null) action.unit.target = action.target;
     }
 
     public static void SetUnitMoveTo(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.MoveTo, byteArr);
+        if (action.unit != null) action.unit.MoveTo(action.position);
     }
 
     public static void SetUnitTeleportTo(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.TeleportTo, byteArr);
+        if (action.unit == null) return;
+        action.unit.transform.position = action.position;
+        action.unit.pathList.Clear();
     }
 
+    // The attack lands here only on what this game runs itself: its player and its buildings
     public static void SetUnitTargetAttack(byte[] byteArr) {
-        throw new System.NotImplementedException();
+        Network_UnitAction action = Network_UnitAction.Load(Network_UnitData_Type.TargetAttack, byteArr);
+        if (action.unit == null || action.target == null) return;
+        Unit unit = action.unit;
+        unit.moveVector = (action.target.GetPosition() - unit.GetPosition()).normalized;
+        if (unit.IsArcher()) return;
+        if (action.target == (ITargetable)Player.instance) {
+            if (Player.instance.CanBeDamagedBy((ITargetableObject)null)) Player.instance.Damage(unit.damageInfo);
+        } else if (action.target is Building) {
+            (action.target as Building).Damage(unit, unit.damageInfo);
+        }
     }
 
 
@@ -330,6 +439,9 @@ public class Unit : MonoBehaviour, ITargetable {
     private int pathIndex;
     private Vector3 pathDestination;
     private bool pathRequested;
+    // What the server last told the clients of this unit
+    private ITargetable sentTarget;
+    private Vector3 sentBehaviourPosition;
 
     private void Awake() {
         uniqueId = GameHandler.GetNextUniqueId_Unit();
@@ -445,6 +557,7 @@ public class Unit : MonoBehaviour, ITargetable {
         position.z = 0f;
         transform.position = position;
         pathList.Clear();
+        Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.TeleportTo, this, null, position));
     }
 
     public void MoveTo(Vector3 position) {
@@ -507,6 +620,7 @@ public class Unit : MonoBehaviour, ITargetable {
         networkUnitSpawn.uniqueId = uniqueId;
         networkUnitSpawn.position = GetPosition();
         networkUnitSpawn.level = level;
+        networkUnitSpawn.healthButtonList = healthButtonList;
         return networkUnitSpawn;
     }
 
@@ -565,6 +679,10 @@ public class Unit : MonoBehaviour, ITargetable {
             if (MoveTowards(forceMovePosition, deltaTime)) forceMove = false;
             return;
         }
+        if (!Multiplayer.InactiveOrHasAuthority()) {
+            Update_Client(deltaTime);
+            return;
+        }
 
         attackTimer -= deltaTime * baseFrameRateMod;
         findTargetTimer -= deltaTime;
@@ -585,6 +703,10 @@ public class Unit : MonoBehaviour, ITargetable {
         if (target != null && IsArcher() && Vector3.Distance(GetPosition(), target.GetPosition()) > GetBehaviourParameters().distTooFarCancelAttack) {
             target = null;
         }
+        if (target != sentTarget) {
+            sentTarget = target;
+            Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.Target, this, target, Vector3.zero));
+        }
         if (target != null) {
             float distance = Vector3.Distance(GetPosition(), target.GetPosition());
             if (IsArcher() && GetBehaviourParameters().runAway && distance < MELEE_ATTACK_DISTANCE * 2f) {
@@ -601,6 +723,19 @@ public class Unit : MonoBehaviour, ITargetable {
             }
         } else {
             HandleBehaviour(deltaTime);
+        }
+    }
+
+    // A client's unit walks after the target or to the place the server gave it
+    private void Update_Client(float deltaTime) {
+        if (target != null && !target.IsDead()) {
+            if (Vector3.Distance(GetPosition(), target.GetPosition()) > GetAttackDistance()) {
+                MoveTowards(GetAttackPosition(target), deltaTime);
+            } else {
+                moveVector = Vector3.zero;
+            }
+        } else if (hasBehaviourPosition) {
+            MoveTowards(behaviourPosition, deltaTime);
         }
     }
 
@@ -623,8 +758,10 @@ public class Unit : MonoBehaviour, ITargetable {
     private void Attack(ITargetable target) {
         attackTimer = IsArcher() ? ARROW_ATTACK_TIME : MELEE_ATTACK_TIME;
         moveVector = (target.GetPosition() - GetPosition()).normalized;
+        Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.TargetAttack, this, target, Vector3.zero));
         if (IsArcher()) {
-            Object_Arrow.Spawn(this, target, GetArrowParameters(), damageInfo);
+            Object_Arrow arrow = Object_Arrow.Spawn(this, target, GetArrowParameters(), damageInfo);
+            Multiplayer_Both.Send_GameData_ServerOnly(new GameHandler.Network_GameObjectArrowSpawn(arrow.GetUniqueId(), this, target, level, damageInfo));
             return;
         }
         if (target.IsPlayer() && target == (ITargetable)Player.instance) {
@@ -649,6 +786,10 @@ public class Unit : MonoBehaviour, ITargetable {
             return;
         }
         Vector3 position = GetBehaviourPosition();
+        if (position != sentBehaviourPosition) {
+            sentBehaviourPosition = position;
+            Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.MoveTo, this, null, position));
+        }
         if (MoveTowards(position, deltaTime)) {
             switch (behaviourType) {
                 case BehaviourType.Roamer:
@@ -737,7 +878,7 @@ public class Unit : MonoBehaviour, ITargetable {
     /// Hit by someone standing next to it: a soldier, a knight, the player.
     /// </summary>
     public void Damage(ITargetable attacker, Damage_Info damageInfo) {
-        TakeDamage(GetDamageAmount(damageInfo), attacker, null);
+        if (Multiplayer.CanDamageUnits()) TakeDamage(GetDamageAmount(damageInfo), attacker, null);
     }
 
     private int GetDamageAmount(Damage_Info damageInfo) {
@@ -762,8 +903,10 @@ public class Unit : MonoBehaviour, ITargetable {
         }
         Vector3 fromPosition = attacker != null ? attacker.GetPosition() : attackerObject != null ? GetPosition() - moveVector : GetPosition();
         Blood_Handler.SpawnBlood(GetPosition(), (GetPosition() - fromPosition).normalized);
+        Multiplayer_Both.Send_UnitData_ServerOnly(GetNetwork_UnitFullState());
         if (healthButtonList.Count <= 0) {
-            Die(attacker, attackerObject);
+            // A client's unit dies when the server's does
+            if (Multiplayer.CanDamageUnits()) Die(attacker, attackerObject);
         } else if (attacker != null) {
             Knockback(attacker.GetPosition(), 3f);
         }
@@ -778,6 +921,8 @@ public class Unit : MonoBehaviour, ITargetable {
         if (healthButtonList[0] != gamepadButton && healthButtonList[0] != Player.GamepadButton.All && gamepadButton != Player.GamepadButton.All) {
             return false;
         }
+        // A client's hit counts where the units are run: the server takes it too
+        if (!Multiplayer.CanDamageUnits()) Multiplayer_Both.Send_PlayerData(new Player.Network_PlayerAction(Player.Network_PlayerData_Type.AttackTarget, this, Vector3.zero, (int)gamepadButton));
         TakeDamage(1, attacker, null);
         return true;
     }
@@ -787,6 +932,7 @@ public class Unit : MonoBehaviour, ITargetable {
         state = State.Dead;
         healthButtonList.Clear();
         RemoveFromLists();
+        Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.Death, this, attacker, Vector3.zero));
 
         if (IsEnemy()) {
             Window_Info.AddDeadEnemy();
@@ -808,6 +954,7 @@ public class Unit : MonoBehaviour, ITargetable {
         if (attacker != null && (attacker.IsPlayer())) {
             Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByPlayer, new object[] { this, attacker });
         }
+        if (attacker == (ITargetable)Player.instance) GameHandlerLogic_Multiplayer_Defense.AddPlayerKill_One(1);
         if (attacker is Hero) {
             Event_Speaker.Broadcast(Event_Trigger.UnitDied_ByHero, new object[] { this, attacker });
         }
@@ -868,13 +1015,14 @@ public class Unit : MonoBehaviour, ITargetable {
     }
 
     public void Damage(ITargetableObject attacker, Damage_Info damageInfo) {
-        TakeDamage(GetDamageAmount(damageInfo), null, attacker);
+        if (Multiplayer.CanDamageUnits()) TakeDamage(GetDamageAmount(damageInfo), null, attacker);
     }
 
     /// <summary>
     /// A combo kills a soldier outright.
     /// </summary>
     public void DamagePlayerCombo(Player.Combo combo) {
+        if (!Multiplayer.CanDamageUnits()) Multiplayer_Both.Send_PlayerData(new Player.Network_PlayerAction(Player.Network_PlayerData_Type.Combo, this, Vector3.zero, (int)combo));
         TakeDamage(healthButtonList.Count, Player.instance, null);
     }
 
@@ -888,6 +1036,7 @@ public class Unit : MonoBehaviour, ITargetable {
         stunTimer = STUN_TIME;
         moveVector = Vector3.zero;
         GameState_Stats.AddStats(GameState_Stats.Type.UnitsStunned);
+        Multiplayer_Both.Send_UnitData_ServerOnly(new Network_UnitAction(Network_UnitData_Type.SimpleAction, this, null, Vector3.zero));
     }
 
     public void Knockback(Vector3 knockbackFrom, float knockbackAmount) {

@@ -8,7 +8,9 @@ namespace Host
     // of 450), attackers in the south and defenders in the north, with roam points spread over it. Capture point maps
     // (Village, Outpost, Nodes_N_M) have their points across the middle, each linked to the attackers and to its
     // neighbours. Walls close it on its four sides. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
-    // throne room.
+    // throne room. The multiplayer Defense maps are a field of 900 x 900 around the players' camp at (0, 400), where
+    // GameHandlerLogic_Multiplayer_Defense puts the tents and rings it with the waves' spawn points; their units roam
+    // a ring around the camp.
     public static class BattleMaps
     {
         private const string PREFIX = "Maps/pfMap_";
@@ -19,13 +21,22 @@ namespace Host
             string nodeMap = path.Substring(PREFIX.Length);
             bool isConvoy = nodeMap.StartsWith("Convoy");
             bool isCastle = nodeMap.StartsWith("Castle");
-            float halfWidth = isConvoy ? 500f : 400f;
-            float halfHeight = isConvoy ? 500f : 300f;
+            bool isDefense = nodeMap.StartsWith("Multiplayer_Defense");
+            Vector3 center = isDefense ? new Vector3(0f, 400f) : Vector3.zero;
+            float halfWidth = isConvoy ? 500f : isDefense ? 450f : 400f;
+            float halfHeight = isConvoy ? 500f : isDefense ? 450f : 300f;
 
             Transform info = Child(map, "Info", Vector3.zero);
-            Child(info, "MapAreas_Min", new Vector3(-halfWidth, -halfHeight));
-            Child(info, "MapAreas_Max", new Vector3(halfWidth, halfHeight));
-            if (isConvoy)
+            Child(info, "MapAreas_Min", center - new Vector3(halfWidth, halfHeight));
+            Child(info, "MapAreas_Max", center + new Vector3(halfWidth, halfHeight));
+            if (isDefense)
+            {
+                Child(info, "HQ_Attacker", center);
+                Child(info, "HQ_Defender", center + new Vector3(0f, -350f));
+                Child(info, "AttackerStart", center);
+                Child(info, "DefenderStart", center);
+            }
+            else if (isConvoy)
             {
                 // The convoy waits in the middle; its attackers close in from all sides.
                 Child(info, "HQ_Attacker", Vector3.zero);
@@ -54,19 +65,23 @@ namespace Host
 
             // Walls close the field on its four sides: wall sprites with their obstacle colliders.
             Transform wallContainer = Child(map, "WallContainer", Vector3.zero);
-            Wall(wallContainer, new Vector3(0f, halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
-            Wall(wallContainer, new Vector3(0f, -halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
-            Wall(wallContainer, new Vector3(-halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
-            Wall(wallContainer, new Vector3(halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
+            Wall(wallContainer, center + new Vector3(0f, halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, center + new Vector3(0f, -halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, center + new Vector3(-halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
+            Wall(wallContainer, center + new Vector3(halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
 
             Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
             List<Vector3> roamPositions = new List<Vector3>();
-            for (float x = -halfWidth + 100f; x < halfWidth; x += 150f)
+            for (float x = -halfWidth + 100f; x < halfWidth && !isDefense; x += 150f)
             {
                 for (float y = -halfHeight + 100f; y < halfHeight; y += 150f)
                 {
                     roamPositions.Add(new Vector3(x, y));
                 }
+            }
+            for (int i = 0; i < 8 && isDefense; i++)
+            {
+                roamPositions.Add(center + Quaternion.Euler(0f, 0f, 45f * i) * new Vector3(120f, 0f));
             }
             Area(mapAreas, "RoamPositions", roamPositions.ToArray());
 

@@ -100,6 +100,8 @@ public class Window_GameMenu : MonoBehaviour {
         gameObject.SetActive(false);
         Window_QuestionDialog.Show(Localization.GetString(Localization.Key.QuitToMainMenu), Window_QuestionDialog.Buttons.YesNo, delegate () {
             Time.timeScale = 1f;
+            // A match is left as its game-over window leaves it
+            if (Multiplayer.IsActive()) Multiplayer_Both.Send_Disconnect();
             Loader.Load("MainMenu");
         }, delegate () {
             Show_Instance();

@@ -12,4 +12,9 @@ public class BehaviourHero_Challenge_ProvideSupport : BehaviourHero {
     public BehaviourHero_Challenge_ProvideSupport(Func<Vector3> getMoveToPosition) {
         this.getMoveToPosition = getMoveToPosition;
     }
+
+    public override bool GetMoveToPosition(out Vector3 moveToPosition) {
+        moveToPosition = getMoveToPosition();
+        return true;
+    }
 }

@@ -12,4 +12,9 @@ public class BehaviourUnit_Challenge_Bleeding_LocationInfo : BehaviourUnit {
     public BehaviourUnit_Challenge_Bleeding_LocationInfo(GameHandlerLogic_Challenge_Bleeding.LocationInfo locationInfo) {
         this.locationInfo = locationInfo;
     }
+
+    public override void SetUnit(Unit unit) {
+        base.SetUnit(unit);
+        unit.SetRoamPositionList(locationInfo.roamPositionList, true);
+    }
 }

@@ -14,4 +14,9 @@ public class BehaviourUnit_Challenge_ProvideSupport_Bodyguard : BehaviourUnit {
         this.getConvoyPosition = getConvoyPosition;
         this.positionRelativeToConvoy = positionRelativeToConvoy;
     }
+
+    public override bool GetMoveToPosition(out Vector3 moveToPosition) {
+        moveToPosition = getConvoyPosition() + positionRelativeToConvoy;
+        return true;
+    }
 }

@@ -12,4 +12,9 @@ public class BehaviourUnit_Challenge_ProvideSupport_Enemy : BehaviourUnit {
     public BehaviourUnit_Challenge_ProvideSupport_Enemy(Func<Vector3> getMoveToPosition) {
         this.getMoveToPosition = getMoveToPosition;
     }
+
+    public override bool GetMoveToPosition(out Vector3 moveToPosition) {
+        moveToPosition = getMoveToPosition();
+        return true;
+    }
 }

@@ -12,6 +12,6 @@ public class CustomComboInfo : ComboInfo {
     public event DelCustomGetEffect CustomGetEffect;
 
     public override object GetEffect(Player.Combo combo) {
-        throw new System.NotImplementedException();
+        return CustomGetEffect(combo);
     }
 }

@@ -30,4 +30,37 @@ public class CustomPlayerInfo : PlayerInfo {
         this.specialsCounterMax = specialsCounterMax;
         this.specialsBarsMax = specialsBarsMax;
     }
+
+    // The values stand whatever the upgrade level Player.Init asks with.
+    public override float GetCameraOrthographicSize() {
+        return viewDistance;
+    }
+
+    public override int GetSpecialsBarsMax() {
+        return specialsBarsMax;
+    }
+
+    public override float GetMovementSpeed(int level) {
+        return movementSpeed;
+    }
+
+    public override int GetHealth(int level) {
+        return health;
+    }
+
+    public override float GetDashRecharge(int level) {
+        return dashRecharge;
+    }
+
+    public override int GetSpecialsCounterMax(int level) {
+        return specialsCounterMax;
+    }
+
+    public override float GetPassiveCombo(int level) {
+        return passiveCombo;
+    }
+
+    public override int GetStartingCombo(int level) {
+        return startingCombo;
+    }
 }

@@ -7,6 +7,11 @@ using System.Collections.Generic;
 public partial class GameHandlerLogic_Challenge_ProvideSupport {
 
 	private object Combo_CustomGetEffect(Player.Combo combo) {
-		throw new System.NotImplementedException();
+		switch (combo) {
+		// The shield grows with its upgrade; the other combos keep their effect at the level
+		// Awake_Before gave them.
+		case Player.Combo.Shield: return challengeUpgrades.GetLevelEffect_Object(GameMode_Challenge_ProvideSupport.Upgrades.Type.ComboShield);
+		default: return comboInfo.GetEffect(combo, comboInfo.GetLevel(combo));
+		}
 	}
 }

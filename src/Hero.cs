@@ -117,6 +117,7 @@ public class Hero : MonoBehaviour, ITargetable {
 
     public void SetBehaviourHero(BehaviourHero behaviourHero) {
         this.behaviourHero = behaviourHero;
+        behaviourHero.SetHero(this);
     }
 
     public int GetSquadUnitMaxAmount() {
@@ -260,12 +261,16 @@ public class Hero : MonoBehaviour, ITargetable {
         b_CanRespawn = false;
     }
 
-    // Gone without a trace: no events
+    // Gone without a trace: no events; it leaves the list as it goes (the callers walk the list
+    // while they order it)
     public void SuicideVisual() {
         dead = true;
         b_CanRespawn = false;
-        instanceList.Remove(this);
         Destroy(gameObject);
+    }
+
+    private void OnDestroy() {
+        instanceList.Remove(this);
     }
 
     private void Update() {
@@ -331,6 +336,8 @@ public class Hero : MonoBehaviour, ITargetable {
 
     // With no one to fight: its squad's orders, else toward the other side's headquarters
     private Vector3 GetDestination() {
+        Vector3 moveToPosition;
+        if (behaviourHero != null && behaviourHero.GetMoveToPosition(out moveToPosition)) return moveToPosition;
         if (playerSquad != null) return playerSquad.GetMoveTo();
         IHeadquarters opponent = Headquarters.GetHeadquarters(!IsEnemy());
         if (opponent != null) return opponent.GetPosition();

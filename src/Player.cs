@@ -174,6 +174,10 @@ public class Player : MonoBehaviour, ITargetable {
         return specialsBars;
     }
 
+    public int GetSpecialsCounter() {
+        return specialsCounter;
+    }
+
     public void TestEnoughComboBars(Combo combo) {
         throw new System.NotImplementedException();
     }
@@ -336,7 +340,8 @@ public class Player : MonoBehaviour, ITargetable {
         return closest;
     }
 
-    private void AddSpecialsCounter(int amount) {
+    // Hits, and the SuperSelf challenge's pickups
+    public void AddSpecialsCounter(int amount) {
         if (specialsBars >= specialsBarsMax) return;
         specialsCounter += amount;
         if (specialsCounter >= specialsCounterMax) {

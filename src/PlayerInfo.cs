@@ -120,20 +120,20 @@ public class PlayerInfo : IArmyHolder {
 
     // ------ Stats ------
 
-    public float GetCameraOrthographicSize() {
+    public virtual float GetCameraOrthographicSize() {
         return 100f;
     }
 
     // Combo bars the knight can fill: one, two once the two-bar combos unlock (level 11), four
     // once the four-bar ones do (level 19); upgradeLevelSpecialsBarsMax adds bars of its own.
-    public int GetSpecialsBarsMax() {
+    public virtual int GetSpecialsBarsMax() {
         int levelBars = 1;
         if (level >= 11) levelBars = 2;
         if (level >= 19) levelBars = 4;
         return Mathf.Max(levelBars, 1 + upgradeLevelSpecialsBarsMax);
     }
 
-    public float GetMovementSpeed(int level) {
+    public virtual float GetMovementSpeed(int level) {
         switch (level) {
             default:
             case 0: return 70f;
@@ -143,7 +143,7 @@ public class PlayerInfo : IArmyHolder {
         }
     }
 
-    public int GetHealth(int level) {
+    public virtual int GetHealth(int level) {
         switch (level) {
             default:
             case 0: return 100;
@@ -154,7 +154,7 @@ public class PlayerInfo : IArmyHolder {
     }
 
     // Seconds for the dash to recharge.
-    public float GetDashRecharge(int level) {
+    public virtual float GetDashRecharge(int level) {
         switch (level) {
             default:
             case 0: return 1.5f;
@@ -165,7 +165,7 @@ public class PlayerInfo : IArmyHolder {
     }
 
     // Hits that fill one combo bar.
-    public int GetSpecialsCounterMax(int level) {
+    public virtual int GetSpecialsCounterMax(int level) {
         switch (level) {
             default:
             case 0: return 20;
@@ -176,7 +176,7 @@ public class PlayerInfo : IArmyHolder {
     }
 
     // Seconds for a combo bar to fill by itself in battle; 0: it never does.
-    public float GetPassiveCombo(int level) {
+    public virtual float GetPassiveCombo(int level) {
         switch (level) {
             default:
             case 0: return 0f;
@@ -188,7 +188,7 @@ public class PlayerInfo : IArmyHolder {
     }
 
     // Combo bars full when a battle begins.
-    public int GetStartingCombo(int level) {
+    public virtual int GetStartingCombo(int level) {
         switch (level) {
             default:
             case 0: return 0;

@@ -305,6 +305,7 @@ public class Unit : MonoBehaviour, ITargetable {
     private List<Vector3> roamPositionList;
     private Vector3 behaviourPosition;
     private bool hasBehaviourPosition;
+    private bool keepBehaviourPosition;
     private bool firstRoamRequest;
     private float roamWaitTimer;
 
@@ -447,9 +448,11 @@ public class Unit : MonoBehaviour, ITargetable {
         pathList.Clear();
     }
 
+    // Walks there and stays, roamer or not
     public void MoveTo(Vector3 position) {
         behaviourPosition = position;
         hasBehaviourPosition = true;
+        keepBehaviourPosition = true;
         forceMove = false;
     }
 
@@ -493,12 +496,16 @@ public class Unit : MonoBehaviour, ITargetable {
         suicide = true;
     }
 
-    // Gone without a trace: no events, no dead body
+    // Gone without a trace: no events, no dead body; it leaves the lists as it goes (the callers
+    // walk the lists while they order it)
     public void SuicideVisual() {
         if (IsDead()) return;
         state = State.Dead;
-        RemoveFromLists();
         Destroy(gameObject);
+    }
+
+    private void OnDestroy() {
+        RemoveFromLists();
     }
 
     public Network_UnitSpawn GetNetwork_UnitSpawn() {
@@ -543,6 +550,7 @@ public class Unit : MonoBehaviour, ITargetable {
             return;
         }
         float deltaTime = Time.deltaTime;
+        if (behaviourUnit != null) behaviourUnit.Update();
 
         if (knockbackVector != Vector3.zero) {
             transform.position += knockbackVector * Mathf.Min(1f, 10f * deltaTime);
@@ -653,6 +661,7 @@ public class Unit : MonoBehaviour, ITargetable {
             switch (behaviourType) {
                 case BehaviourType.Roamer:
                 case BehaviourType.CustomBehaviour:
+                    if (keepBehaviourPosition) break;
                     // Arrived: rest a moment, then roam on to another place
                     roamWaitTimer = Random.Range(1f, 3f);
                     hasBehaviourPosition = false;
@@ -677,6 +686,10 @@ public class Unit : MonoBehaviour, ITargetable {
                 break;
             case BehaviourType.Wilderness:
                 if (headquarters != null) return headquarters.GetWildernessPosition(this);
+                break;
+            case BehaviourType.CustomBehaviour:
+                Vector3 moveToPosition;
+                if (behaviourUnit != null && behaviourUnit.GetMoveToPosition(out moveToPosition)) return moveToPosition;
                 break;
         }
         if (!hasBehaviourPosition) {

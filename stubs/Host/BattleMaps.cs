@@ -17,6 +17,11 @@ namespace Host
         {
             if (!path.StartsWith(PREFIX)) return;
             string nodeMap = path.Substring(PREFIX.Length);
+            if (nodeMap.StartsWith("Challenge_"))
+            {
+                AddChallenge(nodeMap, map);
+                return;
+            }
             bool isConvoy = nodeMap.StartsWith("Convoy");
             bool isCastle = nodeMap.StartsWith("Castle");
             float halfWidth = isConvoy ? 500f : 400f;
@@ -116,6 +121,60 @@ namespace Host
             Area(mapAreas, "Courtyard", new Vector3(-150f, 150f), new Vector3(150f, 150f), new Vector3(0f, 140f));
             Area(mapAreas, "DefenderSpawnCourtyard", new Vector3(-100f, 160f), new Vector3(100f, 160f));
             Area(mapAreas, "ThroneRoomAttack", new Vector3(-30f, 220f), new Vector3(30f, 220f));
+        }
+
+        // The challenges have no capture points or buildings; the player starts where the logic fights. ArcherSurround
+        // and SuperSelf ring the player at the middle of the field. Bleeding's four camps stand in the corners of a wide
+        // field (Specials Firepit_1 to 4, each with its roam points around it), and the wilderness roams over all of it,
+        // so some of its points are always more than 400 from the player. ProvideSupport's convoy walks the stops its
+        // logic names, from (-265, -110) to (720, 680), and its waves come from as far as (-360, 275) and (900, 969).
+        private static void AddChallenge(string nodeMap, Transform map)
+        {
+            Vector3 min = new Vector3(-400f, -300f);
+            Vector3 max = new Vector3(400f, 300f);
+            Vector3 start = Vector3.zero;
+            if (nodeMap == "Challenge_Bleeding")
+            {
+                min = new Vector3(-900f, -700f);
+                max = new Vector3(900f, 700f);
+            }
+            if (nodeMap == "Challenge_ProvideSupport")
+            {
+                min = new Vector3(-450f, -350f);
+                max = new Vector3(1000f, 1050f);
+                start = new Vector3(-265f, -50f);
+            }
+            Transform info = Child(map, "Info", Vector3.zero);
+            Child(info, "MapAreas_Min", min);
+            Child(info, "MapAreas_Max", max);
+            Child(info, "HQ_Attacker", new Vector3(0f, min.y + 50f));
+            Child(info, "HQ_Defender", new Vector3(0f, max.y - 50f));
+            Child(info, "AttackerStart", start);
+            Child(info, "DefenderStart", start);
+            Child(map, "WallContainer", Vector3.zero);
+            Transform specials = Child(map, "Specials", Vector3.zero);
+
+            Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
+            List<Vector3> roamPositions = new List<Vector3>();
+            for (float x = min.x + 100f; x < max.x; x += 300f)
+            {
+                for (float y = min.y + 100f; y < max.y; y += 300f)
+                {
+                    roamPositions.Add(new Vector3(x, y));
+                }
+            }
+            Area(mapAreas, "RoamPositions", roamPositions.ToArray());
+            if (nodeMap == "Challenge_Bleeding")
+            {
+                Area(mapAreas, "Wilderness_RoamPositions", roamPositions.ToArray());
+                Child(specials, "Wilderness", Vector3.zero);
+                Vector3[] firepits = { new Vector3(-550f, 400f), new Vector3(550f, 400f), new Vector3(-550f, -400f), new Vector3(550f, -400f) };
+                for (int i = 0; i < firepits.Length; i++)
+                {
+                    Child(specials, "Firepit_" + (i + 1), firepits[i]);
+                    Area(mapAreas, "Firepit_" + (i + 1) + "_RoamPositions", firepits[i] + new Vector3(-60f, 0f), firepits[i] + new Vector3(60f, 0f), firepits[i] + new Vector3(0f, -60f), firepits[i] + new Vector3(0f, 60f));
+                }
+            }
         }
 
         private static void Area(Transform mapAreas, string name, params Vector3[] positions)

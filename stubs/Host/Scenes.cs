@@ -32,12 +32,17 @@ namespace Host
             { "AzureBlobTest", new Type[] { typeof(Dont_Destroy_Creator), typeof(Window_DebugMessages) } },
         };
 
-        // What a development scene holds beyond its scripts: CameraSaveFrames' inspector time (one second of frames),
-        // and AzureBlobTest, a plain class that is made once Dont_Destroy_Creator.instance exists.
+        // What a scene holds beyond its scripts: CameraSaveFrames' inspector time (one second of frames), AzureBlobTest,
+        // a plain class that is made once Dont_Destroy_Creator.instance exists, and GameScene's medal countdowns.
         private static readonly Dictionary<string, Action> setups = new Dictionary<string, Action>
         {
             { "CameraSaveFrames", () => UnityEngine.Object.FindObjectOfType<CameraSaveFrames>().timerMax = 1f },
             { "AzureBlobTest", () => new AzureBlobTest() },
+            // The challenges' medal countdowns: one panel per challenge, found by its object's name.
+            { "GameScene", () => {
+                foreach (string challenge in new string[] { "ArcherSurround", "Bleeding", "ProvideSupport" })
+                    new GameObject("Window_Challenge_" + challenge + "_MedalCountdown", false, true).AddComponent<Window_Challenge_MedalCountdown>();
+            } },
         };
 
         // Scripts that the code places under a parent: UICanvas finds the UI camera as its sibling.

@@ -7,7 +7,7 @@ namespace Host
     // Every map is a field of 800 x 600 around the origin (the convoy's 1000 x 1000, as its attackers come from a ring
     // of 450), attackers in the south and defenders in the north, with roam points spread over it. Capture point maps
     // (Village, Outpost, Nodes_N_M) have their points across the middle, each linked to the attackers and to its
-    // neighbours. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
+    // neighbours. Walls close it on its four sides. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
     // throne room.
     public static class BattleMaps
     {
@@ -57,7 +57,12 @@ namespace Host
                 capturePointInfo.links = "HA" + (i > 0 ? ",CapturePoint_" + (i - 1) : "") + (i < pointCount - 1 ? ",CapturePoint_" + (i + 1) : "");
             }
 
-            Child(map, "WallContainer", Vector3.zero);
+            // Walls close the field on its four sides: wall sprites with their obstacle colliders.
+            Transform wallContainer = Child(map, "WallContainer", Vector3.zero);
+            Wall(wallContainer, new Vector3(0f, halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(0f, -halfHeight), new Vector2(2f * halfWidth, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(-halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
+            Wall(wallContainer, new Vector3(halfWidth, 0f), new Vector2(WALL_THICKNESS, 2f * halfHeight));
 
             Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
             List<Vector3> roamPositions = new List<Vector3>();
@@ -151,7 +156,14 @@ namespace Host
             Child(info, "HQ_Defender", new Vector3(0f, max.y - 50f));
             Child(info, "AttackerStart", start);
             Child(info, "DefenderStart", start);
-            Child(map, "WallContainer", Vector3.zero);
+            // Walls close the field, as on the other maps.
+            Transform wallContainer = Child(map, "WallContainer", Vector3.zero);
+            Vector3 center = (min + max) / 2f;
+            Vector3 size = max - min;
+            Wall(wallContainer, new Vector3(center.x, max.y), new Vector2(size.x, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(center.x, min.y), new Vector2(size.x, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(min.x, center.y), new Vector2(WALL_THICKNESS, size.y));
+            Wall(wallContainer, new Vector3(max.x, center.y), new Vector2(WALL_THICKNESS, size.y));
             Transform specials = Child(map, "Specials", Vector3.zero);
 
             Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
@@ -175,6 +187,20 @@ namespace Host
                     Area(mapAreas, "Firepit_" + (i + 1) + "_RoamPositions", firepits[i] + new Vector3(-60f, 0f), firepits[i] + new Vector3(60f, 0f), firepits[i] + new Vector3(0f, -60f), firepits[i] + new Vector3(0f, 60f));
                 }
             }
+        }
+
+        // A wall sprite is 1.94 x 8.195 units at scale 1 (as Generic_Mesh_Walls measures it); it stands on the
+        // obstacle layer.
+        private const float WALL_THICKNESS = 8.195f;
+        private static readonly Vector2 WALL_SPRITE_SIZE = new Vector2(1.94f, 8.195f);
+
+        private static void Wall(Transform wallContainer, Vector3 position, Vector2 size)
+        {
+            Transform wall = Child(wallContainer, "Wall", position);
+            wall.localScale = new Vector3(size.x / WALL_SPRITE_SIZE.x, size.y / WALL_SPRITE_SIZE.y, 1f);
+            wall.gameObject.layer = 8;
+            wall.gameObject.AddComponent<SpriteRenderer>();
+            wall.gameObject.AddComponent<BoxCollider2D>().size = WALL_SPRITE_SIZE;
         }
 
         private static void Area(Transform mapAreas, string name, params Vector3[] positions)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -14,8 +13,9 @@ public class ChallengeTests : BattleTest
 
     private string SaveFile { get { return Path.Combine(dataFolder, "challenges.chb"); } }
 
-    // Play, New Game, Challenges; on the first visit the curated Workshop question, answered No.
-    private void ToChallenges(bool ownsDlc)
+    // Play, New Game, Challenges; on the first visit the curated Workshop question, answered No
+    // unless Yes is asked for.
+    private void ToChallenges(bool ownsDlc, bool answerYes = false)
     {
         Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); else log.Add(message); };
         if (ownsDlc) Steamworks.SteamApps.SetDlcInstalledForTest(new Steamworks.AppId_t(694200));
@@ -27,11 +27,9 @@ public class ChallengeTests : BattleTest
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "Challenges", 5));
         Frames(2);
-        if (Shows("DoYouWantAutoSubWorkshop"))
-        {
-            Press("DownArrow");
-            Press("Space");
-        }
+        Assert.True(Shows("DoYouWantAutoSubWorkshop"));
+        if (!answerYes) Press("DownArrow");
+        Press("Space");
         Frames(1);
     }
 
@@ -98,6 +96,22 @@ public class ChallengeTests : BattleTest
         for (int i = 0; i < 4; i++) Press("DownArrow");
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "MainMenu", 5));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheWorkshopQuestionAnsweredYesTriesTheCuratedListThenShowsTheList()
+    {
+        if (RunFresh()) return;
+        ToChallenges(false, true);
+
+        // Steam is not running: the subscription fails at once and the scene loads again, without
+        // the question.
+        Assert.Contains("Analytics.CustomEvent: workshopAutoSub_Yes", log);
+        Assert.Contains(log, line => line.StartsWith("WebAPI: not logged on to Steam"));
+        Assert.True(RunUntil(() => Shows("Container_Main/BtnBleeding/Label"), 5));
+        Assert.False(Shows("DoYouWantAutoSubWorkshop"));
+        Assert.Equal(1, PlayerPrefs.GetInt("AlreadySawAutoSubWorkshopQuestionDialog", 0));
         NoExceptions();
     }
 

@@ -268,6 +268,10 @@ public class Player : MonoBehaviour, ITargetable {
         return specialsBars;
     }
 
+    public int GetSpecialsCounter() {
+        return specialsCounter;
+    }
+
     public void TestEnoughComboBars(Combo combo) {
         throw new System.NotImplementedException();
     }
@@ -434,7 +438,8 @@ public class Player : MonoBehaviour, ITargetable {
         return closest;
     }
 
-    private void AddSpecialsCounter(int amount) {
+    // Hits, and the SuperSelf challenge's pickups
+    public void AddSpecialsCounter(int amount) {
         if (specialsBars >= specialsBarsMax) return;
         specialsCounter += amount;
         if (specialsCounter >= specialsCounterMax) {

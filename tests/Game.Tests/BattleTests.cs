@@ -36,6 +36,8 @@ public abstract class BattleTest : GameTest
     // hideout once its time has filled it, the hero at the village with its battle window open.
     protected void ToVillageBattleWindow(int soldierTens = 4)
     {
+        // The same fight on every run: the battle's chances come from the engine's seeded Random.
+        Random.InitState(1);
         Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
         BootToMainMenu();
         Press("Space");
@@ -217,27 +219,36 @@ public class BattleTests : BattleTest
             if (unit == null || !WalkToTarget(unit, 20f, 300)) unit = null;
         }
         Assert.NotNull(unit);
+        int taken = 0;
         for (int i = 0; i < 100 && !unit.IsDead(); i++)
         {
-            if (WalkToTarget(unit, 15f, 100) && ClosestEnemy(true) == unit) Press(Key(unit.GetHealthButtonList()[0]));
+            if (WalkToTarget(unit, 15f, 100) && ClosestEnemy(true) == unit)
+            {
+                int before = unit.GetHealthButtonList().Count;
+                Press(Key(unit.GetHealthButtonList()[0]));
+                if (unit.IsDead() || unit.GetHealthButtonList().Count < before) taken++;
+            }
             else Frames(3);
         }
         Assert.True(unit.IsDead());
-        Assert.False(Shows("Window_HitCounter/HitCounterText: 0"));
+        Assert.True(taken > 0);
 
-        // A wrong button takes nothing and breaks the run of hits (on the captain, whom only the
-        // sword's buttons touch).
+        // On the captain, whom only the sword's buttons touch: a right button takes one and counts
+        // a hit, a wrong one takes nothing and breaks the run of hits.
         Hero captain = Hero.instanceList.Find(h => h.IsEnemy());
         for (int i = 0; i < 20 && !(WalkToTarget(captain, 20f, 100) && ClosestEnemy(true) == captain); i++) Frames(10);
         Assert.Same(captain, ClosestEnemy(true));
         int buttons = captain.GetHealthButtonList().Count;
         Player.GamepadButton first = captain.GetHealthButtonList()[0];
-        Press(Key(first == Player.GamepadButton.X ? Player.GamepadButton.Y : Player.GamepadButton.X));
-        Assert.Equal(buttons, captain.GetHealthButtonList().Count);
-        Assert.True(Shows("Window_HitCounter/HitCounterText: 0"));
         Press(Key(first));
         // The last button of a row brings up the next row.
         Assert.Equal(buttons > 1 ? buttons - 1 : captain.heroInfo.heroHealthSize, captain.GetHealthButtonList().Count);
+        Assert.False(Shows("Window_HitCounter/HitCounterText: 0"));
+        buttons = captain.GetHealthButtonList().Count;
+        first = captain.GetHealthButtonList()[0];
+        Press(Key(first == Player.GamepadButton.X ? Player.GamepadButton.Y : Player.GamepadButton.X));
+        Assert.Equal(buttons, captain.GetHealthButtonList().Count);
+        Assert.True(Shows("Window_HitCounter/HitCounterText: 0"));
         NoExceptions();
     }
 

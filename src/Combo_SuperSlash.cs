@@ -7,7 +7,7 @@ using UnityEngine;
 public class Combo_SuperSlash {
 
     /// <summary>
-    /// Cleared only at the end of DamageAllTargets.
+    /// Cleared at the end of DamageAllTargets, and by Init_Static for each battle.
     /// </summary>
     public static Combo_SuperSlash instance;
 
@@ -74,6 +74,10 @@ public class Combo_SuperSlash {
 
     public static bool IsActive() {
         return instance != null;
+    }
+
+    public static void Init_Static() {
+        instance = null;
     }
 
     private void Update() {

@@ -216,6 +216,7 @@ public class GameHandler : MonoBehaviour
         Combo_Refresh.Init_Static();
         Combo_SuperSelf.Init_Static();
         Combo_Bolt.Init_Static();
+        Combo_SuperSlash.Init_Static();
         RemotePlayer.Init_Static();
 
         InitUnitTypeSpawnLevelDic();

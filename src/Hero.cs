@@ -4,7 +4,8 @@ using myNameSpace;
 
 /*
  * Battle knight on either side, built from a Hero_Info
- * Fights with the Hero_Actions its info holds; the player's knights join the hero squad
+ * Fights with its sword and the Hero_Actions its info holds, the passive ones all the time; the
+ * player's knights join the hero squad
 **/
 public class Hero : MonoBehaviour, ITargetable {
 
@@ -22,6 +23,8 @@ public class Hero : MonoBehaviour, ITargetable {
     private const float ATTACK_TIME = 1f;
     private const float FIND_TARGET_DISTANCE = 150f;
     private const float STUN_TIME = 1.5f;
+    // Reach within which a knight uses its actions on its target
+    private const float ACTION_DISTANCE = 100f;
 
     /// <summary>
     /// Every hero in the battle, dead ones too; Init_Static creates it for every battle.
@@ -80,6 +83,8 @@ public class Hero : MonoBehaviour, ITargetable {
     private float attackTimer;
     private float findTargetTimer;
     private Hero_Action activeHeroAction;
+    private List<Hero_Action> passiveHeroActionList;
+    private UnitAnimation_Hero unitAnimation;
     private float stunTimer;
     private Vector3 moveVector;
     private Vector3 knockbackVector;
@@ -89,6 +94,8 @@ public class Hero : MonoBehaviour, ITargetable {
         heroParameters.showHeroIntro = true;
         b_CanRespawn = true;
         healthButtonList = new List<Player.GamepadButton>();
+        passiveHeroActionList = new List<Hero_Action>();
+        unitAnimation = new UnitAnimation_Hero();
         instanceList.Add(this);
     }
 
@@ -105,6 +112,7 @@ public class Hero : MonoBehaviour, ITargetable {
         this.heroInfo = heroInfo;
         health = heroInfo.health;
         RefreshHealthButtons();
+        passiveHeroActionList = heroInfo.GetPassiveHeroActionList(this);
     }
 
     public void SetPlayerSquad(Squad squad) {
@@ -167,6 +175,19 @@ public class Hero : MonoBehaviour, ITargetable {
         transform.position = position;
     }
 
+    public void Heal(int amount) {
+        if (IsDead()) return;
+        health = Mathf.Min(heroInfo.health, health + amount);
+    }
+
+    // An action that is not passive and whose wait is over
+    private bool CanSpawnHeroAction() {
+        foreach (Hero_ActionInfo heroActionInfo in heroInfo.actionInfoList) {
+            if (!heroActionInfo.IsPassive() && heroActionInfo.CanUse()) return true;
+        }
+        return false;
+    }
+
     public void AddKill() {
         foreach (MapResults.HeroStats heroStats in MapResults.heroStatsList) {
             if (overmapHero != null && heroStats.overmapHero == overmapHero) heroStats.kills++;
@@ -194,6 +215,9 @@ public class Hero : MonoBehaviour, ITargetable {
     public bool DamageButton(Player.GamepadButton gamepadButton, ITargetable attacker) {
         if (IsDead() || healthButtonList.Count == 0) return false;
         if (healthButtonList[0] != gamepadButton && healthButtonList[0] != Player.GamepadButton.All && gamepadButton != Player.GamepadButton.All) {
+            foreach (Hero_Action heroAction in passiveHeroActionList) {
+                heroAction.WrongButton(attacker);
+            }
             return false;
         }
         healthButtonList.RemoveAt(0);
@@ -292,6 +316,14 @@ public class Hero : MonoBehaviour, ITargetable {
             stunTimer -= deltaTime;
             return;
         }
+        foreach (Hero_Action heroAction in passiveHeroActionList) {
+            heroAction.Update(deltaTime);
+        }
+        if (activeHeroAction != null) {
+            moveVector = Vector3.zero;
+            if (activeHeroAction.Update(deltaTime)) activeHeroAction = null;
+            return;
+        }
 
         attackTimer -= deltaTime;
         findTargetTimer -= deltaTime;
@@ -306,7 +338,11 @@ public class Hero : MonoBehaviour, ITargetable {
         if (target != null) {
             stopMoving = false;
             float distance = Vector3.Distance(GetPosition(), target.GetPosition());
-            if (distance > ATTACK_DISTANCE + (target is Building ? (target as Building).GetSize() : 0f)) {
+            if (attackTimer <= 0f && distance < ACTION_DISTANCE && !(target is Building) && CanSpawnHeroAction()) {
+                attackTimer = ATTACK_TIME;
+                moveVector = Vector3.zero;
+                activeHeroAction = heroInfo.SpawnHeroAction(this, unitAnimation, target);
+            } else if (distance > ATTACK_DISTANCE + (target is Building ? (target as Building).GetSize() : 0f)) {
                 MoveTowards(target.GetPosition(), deltaTime);
             } else {
                 moveVector = Vector3.zero;

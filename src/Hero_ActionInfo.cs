@@ -106,6 +106,8 @@ public class Hero_ActionInfo {
 
 
     public Type type;
+    // Time.time from which the action can be used again
+    private float useTime;
 
     // Hero_Info.SetupAll passes the hero's level plus its defense or attack level (0 to 18); the
     // kinds with level-scaled settings set them up from it, the others have none.
@@ -127,11 +129,24 @@ public class Hero_ActionInfo {
         }
     }
 
+    // Seconds before a knight uses the action again
+    public float GetCooldown() {
+        switch (type) {
+            default:                return 10f;
+            case Type.FovAttack:    return 3f;
+            case Type.Inspire:      return 20f;
+            case Type.Healing:      return 15f;
+            case Type.Mortars:      return 12f;
+            case Type.Earthshatter: return 15f;
+            case Type.ThrowTraps:   return 12f;
+        }
+    }
+
     public bool CanUse() {
-        throw new System.NotImplementedException();
+        return Time.time >= useTime;
     }
 
     public void ActionSpawned(Hero_Action heroAction) {
-        throw new System.NotImplementedException();
+        useTime = Time.time + GetCooldown();
     }
 }

@@ -149,6 +149,12 @@ public class Player : MonoBehaviour, ITargetable {
     private const int DASH_MAX = 4;
     private const float STUN_TIME = 1f;
     private const float HARVEST_DISTANCE = 20f;
+    private const float BODY_RADIUS = 3f;
+    // A combo's damage to a building, the share of health a second chance gives back, how much
+    // faster inspired soldiers act
+    private const int COMBO_BUILDING_DAMAGE = 10;
+    private const float SECOND_CHANCE_HEALTH = .5f;
+    private const float INSPIRE_FRAME_RATE_MOD = 1.5f;
 
     public static void StopSoundFootsteps() {
         GameHandler.FootstepsSoundPause();
@@ -179,7 +185,7 @@ public class Player : MonoBehaviour, ITargetable {
     /// activated.
     /// </summary>
     public static void ComboCompleted(Combo? combo) {
-        throw new System.NotImplementedException();
+        instance.ComboCompleted_Instance(combo);
     }
 
 
@@ -218,6 +224,10 @@ public class Player : MonoBehaviour, ITargetable {
     private float passiveComboTimerMax;
 
     private Building_Resources harvesting;
+    private bool secondChance;
+    // Enemy deaths when the Super Slash began, and the kills during the Super Self
+    private int superSlashEnemyDeaths;
+    private int superSelfKills;
 
     private void Awake() {
         instance = this;
@@ -272,36 +282,242 @@ public class Player : MonoBehaviour, ITargetable {
         return specialsCounter;
     }
 
+    // Flashes the "requires bars" message when the combo costs more bars than are filled
     public void TestEnoughComboBars(Combo combo) {
-        throw new System.NotImplementedException();
+        if (specialsBars < ComboInfo.GetComboBarCost(combo)) {
+            Window_HitCounter.ShowInsufficientBars(ComboInfo.GetComboBarCost(combo));
+        }
     }
 
     public bool CanActivateCombo(Combo combo) {
-        throw new System.NotImplementedException();
+        return !dead && specialsBars >= ComboInfo.GetComboBarCost(combo);
     }
 
+    // Combo_SuperSlash carries the player from enemy to enemy; it faces the way it slides
     public void SuperSlash_Slide(Vector3 dir) {
-        throw new System.NotImplementedException();
+        lastMoveDir = dir;
+        moveVector = dir;
     }
 
     public void SuperSlash_BackToInitialPosition() {
-        throw new System.NotImplementedException();
+        moveVector = Vector3.zero;
+        GameHandler.SetCameraMoveSpeedModifier(1f);
+        GameHandler.SetZoomReset();
     }
 
     public void SuperSlash_EnemiesDamaged() {
-        throw new System.NotImplementedException();
+        TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Combo_Slowdown);
+        ComboKills(Combo.SuperSlash, MapResults.enemyDeaths - superSlashEnemyDeaths, false);
     }
 
+    // Combo_SuperSelf is over: the enemies' buttons come back
     public void Combo_SuperSelf_End() {
-        throw new System.NotImplementedException();
+        foreach (Unit unit in Unit.enemyList) {
+            (unit as Enemy).SetHealthButtonsAsAny(false);
+            unit.ChangeLayerToEffectsCamera(false);
+            unit.ChangeHealthButtonsLayerToEffectsCamera(false);
+        }
+        ComboKills(Combo.SuperSelf, superSelfKills, true);
+    }
+
+    /// <summary>
+    /// Window_Combo's four buttons are in: a known combo the bars pay for takes effect, else the
+    /// window fails with the wrong sound.
+    /// </summary>
+    private void ComboCompleted_Instance(Combo? combo) {
+        if (combo == null) {
+            Sound_Manager.PlaySound(myNameSpace.Sound.Sword_Wrong, GetPosition());
+            TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Combo_Slowdown);
+            if (OnPlayerComboComplete != null) OnPlayerComboComplete(this, null);
+            return;
+        }
+        specialsBars -= ComboInfo.GetComboBarCost(combo.Value);
+        RefreshHUD();
+        GameState_Stats.AddStats(GameState_Stats.Type.ComboUsedCount, (GameState_Stats.Type)System.Enum.Parse(typeof(GameState_Stats.Type), "Combo_" + combo.Value));
+        // The Super Slash keeps the slowdown until its last dash is over
+        if (combo != Combo.SuperSlash) TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Combo_Slowdown);
+
+        Vector3 aimDir = lastMoveDir;
+        object effect = comboInfo.GetEffect(combo.Value);
+        switch (combo.Value) {
+            case Combo.Spike:
+                // Spikes burst from the ground ahead: range and the width of the cone
+                ComboKills(combo.Value, ComboDamageArea(combo.Value, ((float[])effect)[0], ((float[])effect)[1], aimDir), true);
+                break;
+            case Combo.Whirlwind:
+                ComboKills(combo.Value, ComboDamageArea(combo.Value, (float)effect, 360f, aimDir), true);
+                break;
+            case Combo.Healing:
+                health = Mathf.Min(healthMax, health + (int)effect);
+                RefreshHUD();
+                if (OnPlayerHealed != null) OnPlayerHealed(this, (int)effect);
+                break;
+            case Combo.Shield:
+                // Lasts the first value, as wide as the second
+                Transform shieldTransform = Instantiate(SpriteHolder.instance.t_pfCombo_Shield, GetPosition(), Quaternion.identity);
+                shieldTransform.localScale = Vector3.one * ((float[])effect)[1];
+                shieldTransform.GetComponent<Combo_Shield>().SetTimer(((float[])effect)[0]);
+                break;
+            case Combo.Flurry:
+                // A quick run of strikes, each on the closest enemy in reach
+                int kills = 0;
+                for (int i = 0; i < (int)effect; i++) {
+                    ITargetable target = GetAttackTarget();
+                    if (target == null) break;
+                    target.DamagePlayerCombo(combo.Value);
+                    SendAction(Network_PlayerData_Type.Combo, target, lastMoveDir, (int)combo.Value);
+                    if (target.IsDead()) kills++;
+                }
+                ComboKills(combo.Value, kills, true);
+                break;
+            case Combo.Inspire:
+                // The friendly soldiers around act faster for a while
+                foreach (ITargetable target in Unit.GetUnitsInsideAoeArea(GetPosition(), ((float[])effect)[0], false)) {
+                    Unit unit = target as Unit;
+                    unit.SetBaseFrameRateMod(INSPIRE_FRAME_RATE_MOD);
+                    FunctionTimer.NewTimer(() => { if (unit != null) unit.SetBaseFrameRateMod(1f); }, ((float[])effect)[1]);
+                }
+                break;
+            case Combo.Earthshatter:
+                // Stuns every enemy around and breaks the buildings near
+                List<ITargetable> stunList = Unit.GetUnitsInsideAoeArea(GetPosition(), ((float[])effect)[0], true);
+                stunList.AddRange(Hero.GetHeroesInsideAoeArea_Alive(GetPosition(), ((float[])effect)[0], true));
+                foreach (ITargetable target in stunList) {
+                    target.GetStunned();
+                    target.Knockback(GetPosition(), 10f);
+                }
+                foreach (ITargetable target in Building.GetTargetsInsideAoeArea_Alive(GetPosition(), ((float[])effect)[0], true)) {
+                    (target as Building).Damage(this, new Damage_Info(0, 0, 0, 0, 0, (int)((float[])effect)[1]));
+                }
+                GameHandler.ShakeCamera(3f, .3f);
+                break;
+            case Combo.Refresh:
+                dashCount = DASH_MAX;
+                new Combo_Refresh(GetMaterial(), comboInfo);
+                RefreshHUD();
+                break;
+            case Combo.Bolt:
+                Combo_Bolt comboBolt = new Combo_Bolt(this, aimDir, comboInfo);
+                comboBolt.OnTargetKilled += (Combo_Bolt bolt, ITargetable target) => ComboKills(Combo.Bolt, 1, false);
+                break;
+            case Combo.SuperSlash:
+                superSlashEnemyDeaths = MapResults.enemyDeaths;
+                StopSoundFootsteps();
+                new Combo_SuperSlash(comboInfo);
+                break;
+            case Combo.SuperSelf:
+                // The world slows down around the player, and any button takes an enemy's
+                superSelfKills = 0;
+                Combo_SuperSelf comboSuperSelf = new Combo_SuperSelf(GetMaterial(), ((float[])effect)[0]);
+                comboSuperSelf.OnAddKill += (int amount) => superSelfKills += amount;
+                TimeScaleManager.AddEffect(TimeScaleManager.Effect.Combo_SuperSelf);
+                foreach (Unit unit in Unit.enemyList) {
+                    (unit as Enemy).SetHealthButtonsAsAny(true);
+                    (unit as Enemy).SetHealthButtonsToNMaximum(2);
+                    unit.ChangeLayerToEffectsCamera(true);
+                    unit.ChangeHealthButtonsLayerToEffectsCamera(true);
+                }
+                break;
+        }
+        if (OnPlayerComboComplete != null) OnPlayerComboComplete(this, combo);
+        Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Combo_Complete, combo.Value);
+    }
+
+    // Every enemy within range, and within the cone of that angle around dir, takes the combo
+    private int ComboDamageArea(Combo combo, float range, float angle, Vector3 dir) {
+        List<ITargetable> targetList = Unit.GetUnitsInsideAoeArea(GetPosition(), range, true);
+        targetList.AddRange(Hero.GetHeroesInsideAoeArea_Alive(GetPosition(), range, true));
+        targetList.AddRange(Building.GetTargetsInsideAoeArea_Alive(GetPosition(), range, true));
+        int kills = 0;
+        foreach (ITargetable target in targetList) {
+            if (!target.CanBeTargeted()) continue;
+            if (angle < 360f && Vector3.Dot(dir, (target.GetPosition() - GetPosition()).normalized) < Mathf.Cos(angle * .5f * Mathf.Deg2Rad)) continue;
+            if (target is Building) {
+                (target as Building).Damage(this, new Damage_Info(0, 0, 0, 0, 0, COMBO_BUILDING_DAMAGE));
+            } else {
+                target.DamagePlayerCombo(combo);
+                SendAction(Network_PlayerData_Type.Combo, target, dir, (int)combo);
+            }
+            if (target.IsDead()) kills++;
+        }
+        return kills;
+    }
+
+    // Combo_Bolt and Combo_SuperSlash count their kills in the stats themselves
+    private void ComboKills(Combo combo, int kills, bool addStats) {
+        if (kills <= 0) return;
+        if (addStats) GameState_Stats.AddStats(GameState_Stats.Type.ComboKills, kills);
+        GameState_Stats.ReplaceStatsIfBetter(GameState_Stats.Type.BestKillCountWithSingleCombo, kills);
+        if (OnPlayerComboKill != null) OnPlayerComboKill(this, combo, kills);
+    }
+
+    private Material GetMaterial() {
+        return transform.Find("Sprite").GetComponent<SpriteRenderer>().material;
+    }
+
+    // The combo window's buttons: the sword buttons, dash (A) and counter (B); the combo key again
+    // cancels it. The movement keys aim, as the window's arrow shows.
+    private void HandleComboWindow() {
+        if (InputHandler.GetMovementVectorNormalized() != Vector3.zero) lastMoveDir = InputHandler.GetMovementVectorNormalized();
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.ComboWindow)) {
+            Window_Combo.CancelCombo();
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_X)) {
+            Window_Combo.AddGamepadButton(GamepadButton.X);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) {
+            Window_Combo.AddGamepadButton(GamepadButton.Y);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Dash)) {
+            Window_Combo.AddGamepadButton(GamepadButton.A);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) {
+            Window_Combo.AddGamepadButton(GamepadButton.B);
+        }
+    }
+
+    /// <summary>
+    /// Parry: of the enemy projectiles within their counter reach, the one of the highest priority,
+    /// then the nearest, is countered.
+    /// </summary>
+    private void Counter() {
+        ICounterable best = null;
+        float bestDistance = 0f;
+        foreach (ICounterable counterable in GameHandler.counterList) {
+            if (!counterable.CanBeCountered()) continue;
+            float distance = Vector3.Distance(GetPosition(), counterable.GetPosition());
+            if (distance > counterable.GetMaxCounterDistance()) continue;
+            if (best == null || counterable.GetCounterPriority() > best.GetCounterPriority() ||
+                (counterable.GetCounterPriority() == best.GetCounterPriority() && distance < bestDistance)) {
+                best = counterable;
+                bestDistance = distance;
+            }
+        }
+        if (best == null) return;
+        lastMoveDir = (best.GetPosition() - GetPosition()).normalized;
+        best.GetCountered();
+    }
+
+    public bool IsInSecondChance() {
+        return secondChance;
+    }
+
+    // SecondChance is over: a success gets up again, a failure is the death held back
+    public void SecondChance_End(bool success) {
+        secondChance = false;
+        TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Player_Dead);
+        if (success) {
+            health = Mathf.RoundToInt(healthMax * SECOND_CHANCE_HEALTH);
+            RefreshHUD();
+        } else {
+            Die();
+        }
     }
 
     private void Update() {
-        float deltaTime = Time.deltaTime;
+        // The player keeps its own pace through the Super Self's slowdown
+        float deltaTime = Combo_SuperSelf.IsActive() ? Time.unscaledDeltaTime : Time.deltaTime;
         if (dead) {
             HandleRespawn(deltaTime);
             return;
         }
+        if (secondChance || Combo_SuperSlash.IsActive()) return;
 
         HandleDashRecharge(deltaTime);
         HandlePassiveCombo(deltaTime);
@@ -317,10 +533,15 @@ public class Player : MonoBehaviour, ITargetable {
         }
         if (dashTimer > 0f) {
             dashTimer -= deltaTime;
-            transform.position += dashDir * (DASH_DISTANCE / DASH_TIME) * deltaTime;
+            Move(dashDir * (DASH_DISTANCE / DASH_TIME) * deltaTime);
             return;
         }
-        if (!GameHandler.activeControls || GameHandler.IsMapOver() || Window_Map.IsVisible_Static() || Window_Combo.IsActive()) {
+        if (Window_Combo.IsActive()) {
+            moveVector = Vector3.zero;
+            HandleComboWindow();
+            return;
+        }
+        if (!GameHandler.activeControls || GameHandler.IsMapOver() || Window_Map.IsVisible_Static()) {
             moveVector = Vector3.zero;
             StopHarvesting();
             return;
@@ -337,6 +558,12 @@ public class Player : MonoBehaviour, ITargetable {
             Attack(GamepadButton.X);
         } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) {
             Attack(GamepadButton.Y);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.ComboWindow)) {
+            StopHarvesting();
+            moveVector = Vector3.zero;
+            Window_Combo.Show();
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) {
+            Counter();
         }
     }
 
@@ -344,7 +571,14 @@ public class Player : MonoBehaviour, ITargetable {
         moveVector = InputHandler.GetMovementVectorNormalized();
         if (moveVector != Vector3.zero) {
             lastMoveDir = moveVector;
-            transform.position += moveVector * moveSpeed * deltaTime;
+            Move(moveVector * moveSpeed * deltaTime);
+        }
+    }
+
+    // Walls and the castle's gates stop the player
+    private void Move(Vector3 delta) {
+        if (Physics2D.OverlapCircle(transform.position + delta, BODY_RADIUS, GameHandler.layerMaskPathBlockers) == null) {
+            transform.position += delta;
         }
     }
 
@@ -402,6 +636,7 @@ public class Player : MonoBehaviour, ITargetable {
 
         if (hit) {
             Sound_Manager.PlaySound(target.IsDead() ? myNameSpace.Sound.Sword_Kill : myNameSpace.Sound.Sword_Hit, GetPosition());
+            if (target.IsDead() && target is Unit && Combo_SuperSelf.IsActive()) Combo_SuperSelf.AddKill(1);
             Window_HitCounter.AddHitCounter(1);
             Juicy_ComboCounter.Add(1);
             if (OnJuicyComboCounter_Add != null) OnJuicyComboCounter_Add(1);
@@ -472,14 +707,24 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     private void TakeDamage(int amount) {
-        if (dead || dashTimer > 0f) return;
+        if (dead || secondChance || dashTimer > 0f || Combo_SuperSlash.IsActive()) return;
         health -= amount;
         Window_HitCounter.ResetHitCounter();
         Juicy_ComboCounter.Reset();
         SendAction(Network_PlayerData_Type.Damage, null, Vector3.zero, Mathf.Max(0, health));
         if (Multiplayer.IsActive()) GameHandlerLogic_Multiplayer_Defense.ResetHitCounter_One();
         if (health <= 0) {
-            Die();
+            health = 0;
+            if (Window_Combo.IsActive()) Window_Combo.CancelCombo(true);
+            if ((CanTriggerSecondChance == null || CanTriggerSecondChance()) && SecondChance.TryTrigger()) {
+                // Down, fighting for its life while the world slows
+                secondChance = true;
+                moveVector = Vector3.zero;
+                StopHarvesting();
+                TimeScaleManager.AddEffect(TimeScaleManager.Effect.Player_Dead);
+            } else {
+                Die();
+            }
         }
         RefreshHUD();
     }
@@ -561,9 +806,9 @@ public class Player : MonoBehaviour, ITargetable {
         return !dead;
     }
 
-    // Nothing hurts it while it dashes
+    // Nothing hurts it while it dashes, slashes or fights for its life
     public bool CanBeDamagedBy(ITargetableObject attacker) {
-        return !dead && dashTimer <= 0f;
+        return !dead && !secondChance && dashTimer <= 0f && !Combo_SuperSlash.IsActive();
     }
 
     public void Damage(ITargetableObject attacker, Damage_Info damageInfo) {

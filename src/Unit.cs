@@ -874,6 +874,10 @@ public class Unit : MonoBehaviour, ITargetable {
         }
         if (pathIndex < pathList.Count) {
             nextPosition = pathList[pathIndex];
+        } else if (pathList.Count > 0 && Vector3.Distance(pathList[pathList.Count - 1], pathDestination) > 1f) {
+            // The path ends short of a destination out of reach, behind a wall or a gate: it waits
+            moveVector = Vector3.zero;
+            return false;
         }
         moveVector = (nextPosition - GetPosition()).normalized;
         float moveDistance = Mathf.Min(GetMoveSpeed() * deltaTime, Vector3.Distance(GetPosition(), nextPosition));

@@ -8,7 +8,7 @@ namespace Host
     // of 450), attackers in the south and defenders in the north, with roam points spread over it. Capture point maps
     // (Village, Outpost, Nodes_N_M) have their points across the middle, each linked to the attackers and to its
     // neighbours. Walls close it on its four sides. The castle is a column of walls crossed by its gates: outer city, inner city (Castle_1), courtyard,
-    // throne room. The multiplayer Defense maps are a field of 900 x 900 around the players' camp at (0, 400), where
+    // throne room; the gates' bodies (BattleScene) close the walls' gaps. The multiplayer Defense maps are a field of 900 x 900 around the players' camp at (0, 400), where
     // GameHandlerLogic_Multiplayer_Defense puts the tents and rings it with the waves' spawn points; their units roam
     // a ring around the camp.
     public static class BattleMaps
@@ -77,9 +77,11 @@ namespace Host
 
             Transform mapAreas = Child(map, "MapAreas", Vector3.zero);
             List<Vector3> roamPositions = new List<Vector3>();
+            // A castle's are before its outer wall, where the attackers gather.
+            float roamTop = isCastle ? -150f : halfHeight;
             for (float x = -halfWidth + 100f; x < halfWidth && !isDefense; x += 150f)
             {
-                for (float y = -halfHeight + 100f; y < halfHeight; y += 150f)
+                for (float y = -halfHeight + 100f; y < roamTop; y += 150f)
                 {
                     roamPositions.Add(new Vector3(x, y));
                 }
@@ -96,7 +98,7 @@ namespace Host
                 Child(specials, "Convoy_1", new Vector3(-25f, 0f));
                 Child(specials, "Convoy_2", new Vector3(25f, 0f));
             }
-            if (isCastle) AddCastle(nodeMap, mapAreas, specials);
+            if (isCastle) AddCastle(nodeMap, mapAreas, specials, map.Find("WallContainer"));
         }
 
         // Nodes_3_1 has 3 points; the villages and outposts 2; the open field, convoy and castle none.
@@ -107,18 +109,22 @@ namespace Host
             return 0;
         }
 
-        private static void AddCastle(string nodeMap, Transform mapAreas, Transform specials)
+        private static void AddCastle(string nodeMap, Transform mapAreas, Transform specials, Transform walls)
         {
             bool hasInnerCity = nodeMap == "Castle_1";
-            // Gate rows from south to north, and the ground between them.
+            // Gate rows from south to north, each in a wall across the map with a gap of 80 that its gates close, and the
+            // ground between them.
             Child(specials, "Gate_11", new Vector3(-20f, -150f));
             Child(specials, "Gate_12", new Vector3(20f, -150f));
+            CastleWall(walls, -150f);
             if (hasInnerCity)
             {
                 Child(specials, "Gate_21", new Vector3(-20f, -30f));
                 Child(specials, "Gate_22", new Vector3(20f, -30f));
+                CastleWall(walls, -30f);
             }
             Child(specials, "Gate_31", new Vector3(0f, 90f));
+            CastleWall(walls, 90f);
             Child(specials, "Throne", new Vector3(0f, 250f));
             Child(specials, "Shields", Vector3.zero);
             Child(specials, "CastleSidePassages", Vector3.zero);
@@ -216,6 +222,13 @@ namespace Host
             wall.gameObject.layer = 8;
             wall.gameObject.AddComponent<SpriteRenderer>();
             wall.gameObject.AddComponent<BoxCollider2D>().size = WALL_SPRITE_SIZE;
+        }
+
+        // Two pieces from the map's sides to the gap of 80 around x 0.
+        private static void CastleWall(Transform wallContainer, float y)
+        {
+            Wall(wallContainer, new Vector3(-220f, y), new Vector2(360f, WALL_THICKNESS));
+            Wall(wallContainer, new Vector3(220f, y), new Vector2(360f, WALL_THICKNESS));
         }
 
         private static void Area(Transform mapAreas, string name, params Vector3[] positions)

@@ -1,4 +1,4 @@
-// Stand-in for the battle scene's data that is not here: GameHandler's containers (walls, map areas, specials, map camera), its soldier and building prefabs with their scripts, its MapAreas reference (the MapAreas/Camera child), and the wall mesh maker's wall container.
+// Stand-in for the battle scene's data that is not here: GameHandler's containers (walls, map areas, specials, map camera), its soldier and building prefabs with their scripts (the gates with their bodies), its MapAreas reference (the MapAreas/Camera child), the wall mesh maker's wall container, and the shield combo's body.
 using System;
 using UnityEngine;
 
@@ -22,6 +22,15 @@ namespace Host
             // The wall mesh maker takes the walls BuildMap moved into GameHandler's container.
             Generic_Mesh_Walls meshWalls = mb as Generic_Mesh_Walls;
             if (meshWalls != null) meshWalls.wallContainer = UnityEngine.Object.FindObjectOfType<GameHandler>().transform.Find("WallContainer");
+            SpriteHolder spriteHolder = mb as SpriteHolder;
+            if (spriteHolder != null)
+            {
+                // The shield combo's body, which stops the enemies' arrows and rocks (layer 14), its size the shield's scale.
+                GameObject body = new GameObject("Body", true, false);
+                body.transform.SetParent(spriteHolder.t_pfCombo_Shield, false);
+                body.layer = 14;
+                body.AddComponent<CircleCollider2D>().radius = 1f;
+            }
             GameHandler gameHandler = mb as GameHandler;
             if (gameHandler == null) return;
             for (int i = 0; i < soldierPrefabs.GetLength(0); i++)
@@ -34,9 +43,14 @@ namespace Host
             {
                 Prefab(gameHandler, "m_pfBuilding_" + building, Type.GetType("Building_" + building));
             }
-            foreach (string gate in new string[] { "Gate_L", "Gate_R", "Gate_Double" })
+            // A gate's body closes its gap in the castle's wall (BattleMaps): an obstacle as wide as the gap.
+            string[] gates = new string[] { "Gate_L", "Gate_R", "Gate_Double" };
+            for (int i = 0; i < gates.Length; i++)
             {
-                Prefab(gameHandler, "m_pfBuilding_" + gate, typeof(Building_Gate));
+                Building_Gate gate = (Building_Gate)Prefab(gameHandler, "m_pfBuilding_" + gates[i], typeof(Building_Gate));
+                gate.gateType = (Building_Gate.GateType)i;
+                gate.gameObject.layer = 8;
+                gate.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(i == 2 ? 80f : 40f, 10f);
             }
             // The scene's containers that BuildMap fills from the map, and its map camera.
             Container(gameHandler.transform, "WallContainer");

@@ -222,6 +222,8 @@ public class BattleTests : BattleTest
         int taken = 0;
         for (int i = 0; i < 100 && !unit.IsDead(); i++)
         {
+            // Another soldier come closer is the one the sword takes.
+            if (ClosestEnemy(true) is Unit && ClosestEnemy(true) != unit && Vector3.Distance(ClosestEnemy(true).GetPosition(), Player.instance.GetPosition()) < 15f) unit = (Unit)ClosestEnemy(true);
             if (WalkToTarget(unit, 15f, 100) && ClosestEnemy(true) == unit)
             {
                 int before = unit.GetHealthButtonList().Count;

@@ -40,12 +40,20 @@ public static class GameState_TutorialVillage {
         active = false;
     }
 
+    // The squad sent, whichever hint was up: next, close the map
     private static void Event_Callback(myNameSpace.Event_Trigger trigger, object obj) {
-        if (trigger == myNameSpace.Event_Trigger.SquadSetMoveTo && step == Step.SendSquad) {
-            Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_MapSendSquad);
+        if (trigger == myNameSpace.Event_Trigger.SquadSetMoveTo && step < Step.CloseMap) {
+            HideMapHints();
             Window_Tutorial.Show(Window_Tutorial.State.VillageNode_CloseMap);
             step = Step.CloseMap;
         }
+    }
+
+    private static void HideMapHints() {
+        Window_Tutorial.Hide(Window_Tutorial.State.VillageNode);
+        Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_OpenMap);
+        Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_Map);
+        Window_Tutorial.Hide(Window_Tutorial.State.VillageNode_MapSendSquad);
     }
 
     public static void Update() {
@@ -57,7 +65,8 @@ public static class GameState_TutorialVillage {
                     Window_Tutorial.Show(Window_Tutorial.State.VillageNode);
                 }
                 timer -= Time.deltaTime;
-                if (timer <= 0f) {
+                // The map opened before its hint: straight on to it
+                if (timer <= 0f || Window_Map.IsVisible_Static()) {
                     Window_Tutorial.Hide(Window_Tutorial.State.VillageNode);
                     Window_Tutorial.Show(Window_Tutorial.State.VillageNode_OpenMap);
                     step = Step.OpenMap;
@@ -91,8 +100,8 @@ public static class GameState_TutorialVillage {
         return active;
     }
 
-    // The map stays open until the squad has been sent
+    // Once the map is open for the lesson, it stays open until the squad has been sent
     public static bool CanPlayerCloseMap() {
-        return step >= Step.CloseMap;
+        return step != Step.EnableCursor && step != Step.SendSquad;
     }
 }

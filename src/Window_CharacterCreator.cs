@@ -7,7 +7,7 @@ using UnityEngine.UI;
 // names the hero (through the on-screen keyboard) and picks the look: a full knight from the
 // game's settings, or helmet, armor, weapon and secondary from the friendly gear in use, head,
 // eyes, skin colour and gloves. OK hands the name and the skeleton to GameState.playerInfo and
-// gives the map back.
+// gives the map back; a new campaign then begins with the tutorial battle.
 public class Window_CharacterCreator : MonoBehaviour {
 
     // The rows of a character creator and the look they put together; Window_EditCharacterCreator
@@ -279,6 +279,8 @@ public class Window_CharacterCreator : MonoBehaviour {
 
         Hide_Instance();
         OvermapControls.isEnabled = true;
+        // A new campaign begins with the tutorial battle
+        if (GameState.ShouldForceAttackVillage()) GameState_Tutorial.Begin();
     }
 
     public static void Show() {

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: a campaign battle from the start: a new campaign on the host's map, soldiers from the
-// hideout, the village attacked, the battle fought and its results taken back to the overmap.
+// Issue 11: a campaign battle from the start: a new campaign on the host's map, its tutorial battle,
+// the village attacked, the battle fought and its results taken back to the overmap.
 public abstract class BattleTest : GameTest
 {
     // Keys: arrows move, Space dash (and select in menus), C and X the X and Y sword buttons, Z the
@@ -32,8 +32,9 @@ public abstract class BattleTest : GameTest
         Assert.True(Vector2.Distance(OvermapPlayerPosition, target) <= 1f);
     }
 
-    // A new campaign with defaults, the character creator closed, 40 soldiers taken from the
-    // hideout once its time has filled it, the hero at the village with its battle window open.
+    // A new campaign with defaults, the character creator closed, the tutorial done, soldierTens
+    // tens of soldiers kept (the rest left in the hideout), the hero at the village with its battle
+    // window open.
     protected void ToVillageBattleWindow(int soldierTens = 4)
     {
         // The same fight on every run: the battle's chances come from the engine's seeded Random.
@@ -51,17 +52,19 @@ public abstract class BattleTest : GameTest
         Frames(2);
         Press("UpArrow");
         Press("Space");
-        Frames(1);
+        CompleteTutorial();
 
-        OvermapNode hideout = Overmap.overmapNodePlayerHideout;
+        // The tutorial leaves the player 50 soldiers; the rest stay in the hideout.
+        Assert.Equal(50, GameState.playerInfo.GetArmy().soldierAmount);
         WalkTo(new Vector2(744.5f, 40f));
-        for (int i = 0; i < 100 && hideout.GetArmy().soldierAmount < 40; i++) Command("hold F 10");
         Press("Space");
-        for (int i = 0; i < soldierTens; i++) Press("C");
+        for (int i = soldierTens; i < 5; i++) Press("X");
         Press("Z");
         Assert.Equal(10 * soldierTens, GameState.playerInfo.GetArmy().soldierAmount);
 
         WalkTo(new Vector2(744.5f, 100f));
+        // The village's convoys set out past it: the map's time runs until none is by the hero.
+        for (int i = 0; i < 60 && Overmap.convoyList.Exists(c => Vector3.Distance(c.GetPosition(), OvermapPlayerPosition) < 25f); i++) Command("hold F 10");
         Press("Space");
         Frames(1);
         Assert.True(Find("OvermapWindow_Battle").activeSelf);
@@ -81,27 +84,6 @@ public abstract class BattleTest : GameTest
         }
     }
 
-    protected static ITargetable ClosestEnemy(bool withBuildings)
-    {
-        ITargetable closest = null;
-        float closestDistance = float.MaxValue;
-        List<ITargetable> targetList = new List<ITargetable>(Unit.enemyList.ToArray());
-        foreach (Hero hero in Hero.instanceList) if (hero.IsEnemy() && !hero.IsDead()) targetList.Add(hero);
-        if (withBuildings) foreach (Building building in Building.instanceList) if (building.IsEnemy() && !building.IsDead()) targetList.Add(building);
-        foreach (ITargetable target in targetList)
-        {
-            float distance = Vector3.Distance(target.GetPosition(), Player.instance.GetPosition());
-            if (distance < closestDistance) { closest = target; closestDistance = distance; }
-        }
-        return closest;
-    }
-
-    // The key of a sword button: C for X, X for Y.
-    protected static string Key(Player.GamepadButton button)
-    {
-        return button == Player.GamepadButton.Y ? "X" : "C";
-    }
-
     // Walks the player up to the target (within reach), striking nothing on the way.
     protected bool WalkToTarget(ITargetable target, float reach, int maxSteps)
     {
@@ -116,35 +98,6 @@ public abstract class BattleTest : GameTest
         return !target.IsDead() && Vector3.Distance(target.GetPosition(), Player.instance.GetPosition()) < reach;
     }
 
-    // One step of the fight: walk toward the target, or hit it with the key its first health
-    // button asks for.
-    protected void FightStep(ITargetable target)
-    {
-        if (Hero_Intro.IsActive()) { Frames(10); Press("Space"); return; }
-        float distance = Vector3.Distance(target.GetPosition(), Player.instance.GetPosition());
-        if (distance > (target is Building ? 25f : 20f))
-        {
-            Vector3 difference = target.GetPosition() - Player.instance.GetPosition();
-            if (Mathf.Abs(difference.x) > Mathf.Abs(difference.y)) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " 3");
-            else Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " 3");
-            return;
-        }
-        List<Player.GamepadButton> buttons = target.GetHealthButtonList();
-        Press(buttons == null || buttons.Count == 0 ? "C" : Key(buttons[0]));
-        Frames(2);
-    }
-
-    // Fights whatever enemy is closest until the condition holds.
-    protected bool FightUntil(System.Func<bool> condition, int maxSteps)
-    {
-        for (int i = 0; i < maxSteps && !condition(); i++)
-        {
-            ITargetable target = ClosestEnemy(true);
-            if (target == null) Frames(5);
-            else FightStep(target);
-        }
-        return condition();
-    }
 }
 
 public class BattleTests : BattleTest
@@ -290,7 +243,7 @@ public class BattleTests : BattleTest
         ToVillageBattle();
         int gold = GameState.GetGold();
         // With five enemy soldiers or fewer left, arrows point at the last of them.
-        Assert.True(FightUntil(() => MapResults.enemyDeaths > 0, 2000));
+        Assert.True(FightUntil(() => MapResults.enemyDeaths > 0 && Unit.enemyList.Count <= 5, 2000));
         Frames(1);
         Assert.True(Find("Window_ObjectiveArrow").GetComponentsInChildren<Window_ObjectiveArrow_Single>().Length > 0);
         CapturePoint point = CapturePoint.instanceList[0];

@@ -123,6 +123,85 @@ public abstract class GameTest : IDisposable
         Frames(2);
     }
 
+    // ---- battles ----
+
+    protected static ITargetable ClosestEnemy(bool withBuildings)
+    {
+        ITargetable closest = null;
+        float closestDistance = float.MaxValue;
+        List<ITargetable> targetList = new List<ITargetable>(Unit.enemyList.ToArray());
+        foreach (Hero hero in Hero.instanceList) if (hero.IsEnemy() && !hero.IsDead()) targetList.Add(hero);
+        if (withBuildings) foreach (Building building in Building.instanceList) if (building.IsEnemy() && !building.IsDead()) targetList.Add(building);
+        foreach (ITargetable target in targetList)
+        {
+            float distance = Vector3.Distance(target.GetPosition(), Player.instance.GetPosition());
+            if (distance < closestDistance) { closest = target; closestDistance = distance; }
+        }
+        return closest;
+    }
+
+    // The key of a sword button: C for X, X for Y.
+    protected static string Key(Player.GamepadButton button)
+    {
+        return button == Player.GamepadButton.Y ? "X" : "C";
+    }
+
+    // One step of the fight: walk toward the target, or hit it with the key its first health
+    // button asks for.
+    protected void FightStep(ITargetable target)
+    {
+        if (Hero_Intro.IsActive()) { Frames(10); Press("Space"); return; }
+        float distance = Vector3.Distance(target.GetPosition(), Player.instance.GetPosition());
+        if (distance > (target is Building ? 25f : 20f))
+        {
+            Vector3 difference = target.GetPosition() - Player.instance.GetPosition();
+            if (Mathf.Abs(difference.x) > Mathf.Abs(difference.y)) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " 3");
+            else Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " 3");
+            return;
+        }
+        List<Player.GamepadButton> buttons = target.GetHealthButtonList();
+        Press(buttons == null || buttons.Count == 0 ? "C" : Key(buttons[0]));
+        Frames(2);
+    }
+
+    // Fights whatever enemy is closest until the condition holds.
+    protected bool FightUntil(System.Func<bool> condition, int maxSteps)
+    {
+        for (int i = 0; i < maxSteps && !condition(); i++)
+        {
+            ITargetable target = ClosestEnemy(true);
+            if (target == null) Frames(5);
+            else FightStep(target);
+        }
+        return condition();
+    }
+
+    // The tutorial battle a new campaign begins with, once the character creator is closed: the
+    // sword until the first combo bar is full, then the Spike combo (four Y buttons); back on the
+    // overmap, its three messages.
+    protected void CompleteTutorial()
+    {
+        // The same tutorial fight on every run: its chances come from the engine's seeded Random.
+        UnityEngine.Random.InitState(2);
+        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
+        Frames(2);
+        for (int attempt = 0; attempt < 5 && ActiveScene == "GameScene"; attempt++)
+        {
+            Assert.True(FightUntil(() => Player.instance.GetSpecialsBars() > 0, 3000));
+            Press("F");
+            if (Window_Combo.IsActive()) for (int i = 0; i < 4; i++) Press("X");
+            RunUntil(() => ActiveScene == "Overmap", 120);
+        }
+        Assert.Equal("Overmap", ActiveScene);
+        Frames(5);
+        for (int i = 0; i < 3; i++)
+        {
+            Press("Space");
+            Frames(3);
+        }
+        Assert.True(OvermapControls.isEnabled);
+    }
+
     public virtual void Dispose()
     {
         EngineLoop.ResetAll();

@@ -38,11 +38,10 @@ public class KnightTests : GameTest
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
         Frames(2);
-        // The character creator's last row is OK.
+        // The character creator's last row is OK; the campaign's tutorial battle follows.
         Press("UpArrow");
         Press("Space");
-        Frames(1);
-        Assert.True(OvermapControls.isEnabled);
+        CompleteTutorial();
     }
 
     private static Vector3 PlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }

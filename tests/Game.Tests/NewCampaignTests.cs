@@ -303,8 +303,7 @@ public class NewCampaignTests : GameTest
         Press("UpArrow");
         Press("Space");
 
-        Assert.False(Find("Window_CharacterCreator").activeSelf);
-        Assert.True(OvermapControls.isEnabled);
+        // OK gives the name and look to the player, and the campaign's tutorial battle begins.
         Assert.Equal("Arthur", GameState.playerInfo.playerName);
         Assert.Equal(helmet, ((Skeleton)GameState.playerInfo.skeleton).GetSpriteName(GameSettings.SpriteType.Helmet_Down));
         Assert.Same(GameState.playerInfo.skeleton, GameState.playerInfo.overmapHero.skeleton);
@@ -349,12 +348,13 @@ public class NewCampaignTests : GameTest
         Assert.Equal(string.Empty, GameState.playerInfo.playerName);
     }
 
-    // OK in the creator (up from the name row), then the start button opens the pause menu.
+    // OK in the creator (up from the name row), the tutorial battle, then the start button opens
+    // the pause menu.
     private void CloseCreatorAndPause()
     {
         Press("UpArrow");
         Press("Space");
-        Assert.True(OvermapControls.isEnabled);
+        CompleteTutorial();
         Frames(1);
         Press("Escape");
         Frames(1);

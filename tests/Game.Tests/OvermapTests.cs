@@ -40,14 +40,13 @@ public class OvermapTests : GameTest
         Frames(2);
     }
 
-    // The character creator's last row is OK.
+    // The character creator's last row is OK; the campaign's tutorial battle follows.
     private void CloseCharacterCreator()
     {
         Assert.True(Find("Window_CharacterCreator").activeSelf);
         Press("UpArrow");
         Press("Space");
-        Frames(1);
-        Assert.False(Find("Window_CharacterCreator").activeSelf);
+        CompleteTutorial();
     }
 
     private static Vector3 PlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
@@ -165,10 +164,25 @@ public class OvermapTests : GameTest
         Assert.True(Shows("Window_NodeInfo/Type: Hideout"));
         Assert.False(OvermapControls.isEnabled);
 
+        // Give and take: ten soldiers at a time (the tutorial left the hero 50).
+        Army army = GameState.playerInfo.GetArmy();
+        Assert.Equal(50, army.soldierAmount);
+        int hideoutSoldiers = hideout.GetArmy().soldierAmount;
+        Press("X");
+        Assert.Equal(40, army.soldierAmount);
+        Press("X");
+        Press("X");
+        Assert.Equal(20, army.soldierAmount);
+        Assert.Equal(hideoutSoldiers + 30, hideout.GetArmy().soldierAmount);
+        Press("C");
+        Assert.Equal(30, army.soldierAmount);
+        Assert.Equal(hideoutSoldiers + 20, hideout.GetArmy().soldierAmount);
+        Assert.True(Shows("OvermapWindow_Info/Army: 30/50"));
+
         // Ten mercenaries cost 20 gold; with less the gold flashes and nothing is hired.
         int gold = GameState.GetGold();
         Assert.True(gold < 20);
-        int hideoutSoldiers = hideout.GetArmy().soldierAmount;
+        hideoutSoldiers = hideout.GetArmy().soldierAmount;
         Press("Space");
         Assert.Equal(hideoutSoldiers, hideout.GetArmy().soldierAmount);
         Assert.Equal(gold, GameState.GetGold());
@@ -177,29 +191,18 @@ public class OvermapTests : GameTest
         Assert.False(Find("Window_NodeInfo").activeSelf);
         Assert.True(OvermapControls.isEnabled);
 
-        // Time runs: the hideout fills with soldiers and earns gold.
-        RunTimeUntil(() => GameState.GetGold() >= 120 && hideout.GetArmy().soldierAmount >= 40, 900);
+        // Time runs: the hideout earns gold and fills with soldiers; taking ten makes room.
+        RunTimeUntil(() => GameState.GetGold() >= 120, 900);
         Press("Space");
-
-        // Take and give: ten soldiers at a time.
-        Army army = GameState.playerInfo.GetArmy();
+        Press("C");
+        Assert.Equal(40, army.soldierAmount);
         hideoutSoldiers = hideout.GetArmy().soldierAmount;
-        Press("C");
-        Assert.Equal(10, army.soldierAmount);
-        Press("C");
-        Press("C");
-        Assert.Equal(30, army.soldierAmount);
-        Assert.Equal(hideoutSoldiers - 30, hideout.GetArmy().soldierAmount);
-        Press("X");
-        Assert.Equal(20, army.soldierAmount);
-        Assert.Equal(hideoutSoldiers - 20, hideout.GetArmy().soldierAmount);
-        Assert.True(Shows("OvermapWindow_Info/Army: 20/50"));
 
         // With room in the hideout and the gold, the hire goes through.
         gold = GameState.GetGold();
         Press("Space");
         Assert.Equal(gold - 20, GameState.GetGold());
-        Assert.Equal(hideoutSoldiers - 10, hideout.GetArmy().soldierAmount);
+        Assert.Equal(hideoutSoldiers + 10, hideout.GetArmy().soldierAmount);
         Press("Z");
 
         // The village up the road, the player's (as when taken): its upgrade costs 100 gold and
@@ -413,12 +416,14 @@ public class OvermapTests : GameTest
     public void TakingTheLastEnemyRegionShowsVictoryAndUnlocksNewGamePlus()
     {
         if (RunFresh()) return;
-        int[] playerRegions = new int[32];
-        for (int i = 0; i < playerRegions.Length; i++) playerRegions[i] = i;
+        // Regions 1 to 31 start as the player's; region 0 is the tutorial's, taken after it.
+        int[] playerRegions = new int[31];
+        for (int i = 0; i < playerRegions.Length; i++) playerRegions[i] = i + 1;
         // Region 32's castle holds 4 soldiers.
         OvermapMap.EnemyCastleSoldiers = 4;
         StartCampaign(playerRegions);
         CloseCharacterCreator();
+        Overmap.regionList[0].CastleTakenOver(false);
         Assert.False(Find("Window_Victory").activeSelf);
         Assert.False(Options.IsNewGamePlusUnlocked());
 

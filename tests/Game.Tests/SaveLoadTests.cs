@@ -47,14 +47,13 @@ public class SaveLoadTests : GameTest
         Frames(1);
     }
 
-    // The character creator's last row is OK.
+    // The character creator's last row is OK; the campaign's tutorial battle follows.
     private void CloseCharacterCreator()
     {
         Assert.True(Find("Window_CharacterCreator").activeSelf);
         Press("UpArrow");
         Press("Space");
-        Frames(1);
-        Assert.True(OvermapControls.isEnabled);
+        CompleteTutorial();
     }
 
     // From the main menu, a campaign with every default sprite, on the overmap.
@@ -257,6 +256,7 @@ public class SaveLoadTests : GameTest
         int upgradePoints = playerInfo.upgradePoints;
         int hideoutSoldiers = hideout.GetArmy().soldierAmount;
         int castleSoldiers = castle.GetArmy().soldierAmount;
+        int army = playerInfo.GetArmy().soldierAmount;
         Vector3 position = PlayerPosition;
         int roamers = Overmap.roamerList.Count;
         List<int> convoySoldiersMax = Overmap.convoyList.ConvertAll(convoy => convoy.GetSoldierAmountMax());
@@ -270,7 +270,7 @@ public class SaveLoadTests : GameTest
         // Another campaign meanwhile, with every default, not saved.
         QuitToMainMenu();
         NewCampaign();
-        Assert.Equal(0, GameState.GetGold());
+        Assert.True(GameState.GetGold() < 20);
         Assert.Contains("d_Weapon_7_F", WeaponNames());
         QuitToMainMenu();
 
@@ -284,7 +284,7 @@ public class SaveLoadTests : GameTest
         playerInfo = GameState.playerInfo;
         Assert.Equal(level, playerInfo.level);
         Assert.Equal(upgradePoints, playerInfo.upgradePoints);
-        Assert.Equal(20, playerInfo.GetArmy().soldierAmount);
+        Assert.Equal(army, playerInfo.GetArmy().soldierAmount);
         Assert.Equal(position, PlayerPosition);
         Assert.Same(Overmap.overmapPlayer, playerInfo.overmapHero);
         Assert.Same(playerInfo.GetArmy(), Overmap.overmapPlayer.GetArmy());
@@ -311,13 +311,9 @@ public class SaveLoadTests : GameTest
         Assert.Same(castle.overmapNodeArmyHolder, Assert.Single(Overmap.rockList).target);
         Assert.Equal(7, GameState_Stats.GetStats(GameState_Stats.Type.TrebuchetOvermapKills));
 
-        // The campaign goes on: the hero takes ten more soldiers from the hideout.
-        WalkTo(new Vector2(744.5f, 45f));
-        Press("Space");
-        hideoutSoldiers = hideout.GetArmy().soldierAmount;
-        Press("C");
-        Assert.Equal(30, GameState.playerInfo.GetArmy().soldierAmount);
-        Assert.Equal(hideoutSoldiers - 10, hideout.GetArmy().soldierAmount);
+        // The campaign goes on: the map's time runs and the gold grows.
+        int goldBefore = GameState.GetGold();
+        RunTimeUntil(() => GameState.GetGold() > goldBefore, 300);
         NoExceptions();
     }
 

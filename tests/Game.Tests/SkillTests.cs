@@ -44,7 +44,10 @@ public class SkillTests : BattleTest
         if (RunFresh()) return;
         ToVillageBattle();
 
-        // With no bar filled the Spike is refused, and the bar message says what it needs.
+        // With no bar filled the Spike is refused, and the bar message says what it needs (the
+        // tutorial's Spike counted before).
+        int combosUsed = GameState_Stats.GetStats(GameState_Stats.Type.ComboUsedCount);
+        int spikes = GameState_Stats.GetStats(GameState_Stats.Type.Combo_Spike);
         Assert.Equal(0, Player.instance.GetSpecialsBars());
         SkipIntro();
         Press("F");
@@ -53,7 +56,7 @@ public class SkillTests : BattleTest
         for (int i = 0; i < 4; i++) Press("X");
         Assert.False(Window_Combo.IsActive());
         Assert.True(Shows("Window_HitCounter/InsufficientBarsText: REQUIRESXXBARS 1"));
-        Assert.Equal(0, GameState_Stats.GetStats(GameState_Stats.Type.ComboUsedCount));
+        Assert.Equal(combosUsed, GameState_Stats.GetStats(GameState_Stats.Type.ComboUsedCount));
         Assert.Equal(1f, Time.timeScale);
 
         // Twenty hits fill a bar: on the tents of the village's points (a player killed meanwhile
@@ -85,7 +88,7 @@ public class SkillTests : BattleTest
         for (int i = 0; i < 4; i++) Press("X");
         Assert.True(tent.GetHealthRatio() < health);
         Assert.Equal(0, Player.instance.GetSpecialsBars());
-        Assert.Equal(1, GameState_Stats.GetStats(GameState_Stats.Type.Combo_Spike));
+        Assert.Equal(spikes + 1, GameState_Stats.GetStats(GameState_Stats.Type.Combo_Spike));
         NoExceptions();
     }
 
@@ -93,7 +96,8 @@ public class SkillTests : BattleTest
     public void ParryTurnsBackAnEnemyArrowInReach()
     {
         if (RunFresh()) return;
-        ToVillageBattle();
+        // Few soldiers of the player's own, so the enemy's archers last a while.
+        ToVillageBattle(1);
         Object_Arrow arrow = null;
         Assert.True(FightUntil(() => !Hero_Intro.IsActive() && (arrow = Object_Arrow.instanceList.Find(a => a.IsFromEnemy() && a.CanBeCountered() && Vector3.Distance(a.GetPosition(), Player.instance.GetPosition()) < 36f)) != null, 3000));
         float angle = arrow.transform.localEulerAngles.z * Mathf.Deg2Rad;
@@ -168,6 +172,7 @@ public class SkillTests : BattleTest
         Frames(2);
         Press("UpArrow");
         Press("Space");
+        CompleteTutorial();
         Overmap.regionList[0].nodeList[0].ChangeTeamIsEnemy(true);
 
         // A knight hired at the castle, ordered to follow the player; soldiers from the hideout.

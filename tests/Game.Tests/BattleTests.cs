@@ -273,6 +273,28 @@ public class BattleTests : BattleTest
         Assert.True(GameState.GetGold() >= gold + MapResults.goldScavengedAmount);
         Assert.True(GameState.playerInfo.experience > 0 || GameState.playerInfo.level > 0);
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dataFolder, "Saves", "Autosave.sav")));
+
+        // The village taken, the campaign goes on (past its message): an enemy army met on the
+        // map is fought in the open field.
+        Press("Space");
+        Frames(2);
+        Assert.True(OvermapControls.isEnabled);
+        for (int i = 0; i < 400 && !Find("OvermapWindow_Battle").activeSelf; i++)
+        {
+            Overmap_Roamer roamer = Overmap.roamerList.Find(r => r.IsEnemy() && Vector3.Distance(r.GetPosition(), OvermapPlayerPosition) < 200f);
+            Assert.NotNull(roamer);
+            Vector3 difference = roamer.GetPosition() - OvermapPlayerPosition;
+            if (difference.magnitude < 15f) Press("Space");
+            else if (Mathf.Abs(difference.x) > Mathf.Abs(difference.y)) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " 3");
+            else Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " 3");
+        }
+        Assert.True(Shows("OvermapWindow_Battle/Type: Wilderness"));
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
+        Frames(3);
+        Assert.Equal(OvermapNode.Type.Wilderness, GameHandler.overmapNode.type);
+        Assert.Empty(CapturePoint.instanceList);
+        Assert.True(Unit.friendlyList.Count > 0 && Unit.enemyList.Count > 0);
         NoExceptions();
     }
 

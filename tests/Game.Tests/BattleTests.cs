@@ -10,28 +10,6 @@ public abstract class BattleTest : GameTest
     // counter (and back in menus), F the combo key (the map's cursor), Backspace the map, Escape
     // the pause menu.
 
-    protected readonly List<string> exceptions = new List<string>();
-
-    protected static Vector3 OvermapPlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
-
-    protected void NoExceptions()
-    {
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-    }
-
-    // Walks the overmap hero with the arrow keys, one axis at a time.
-    protected void WalkTo(Vector2 target)
-    {
-        for (int i = 0; i < 100 && Vector2.Distance(OvermapPlayerPosition, target) > 1f; i++)
-        {
-            Vector2 difference = target - (Vector2)OvermapPlayerPosition;
-            if (Mathf.Abs(difference.x) > .5f) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.x))));
-            difference = target - (Vector2)OvermapPlayerPosition;
-            if (Mathf.Abs(difference.y) > .5f) Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.y))));
-        }
-        Assert.True(Vector2.Distance(OvermapPlayerPosition, target) <= 1f);
-    }
-
     // A new campaign with defaults, the character creator closed, the tutorial done, soldierTens
     // tens of soldiers kept (the rest left in the hideout), the hero at the village with its battle
     // window open.
@@ -39,7 +17,7 @@ public abstract class BattleTest : GameTest
     {
         // The same fight on every run: the battle's chances come from the engine's seeded Random.
         Random.InitState(1);
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        ListenForExceptions();
         BootToMainMenu();
         Press("Space");
         Press("Space");

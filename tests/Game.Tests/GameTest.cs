@@ -202,6 +202,51 @@ public abstract class GameTest : IDisposable
         Assert.True(OvermapControls.isEnabled);
     }
 
+    // What the game threw on its frames (the engine logs it and goes on).
+    protected readonly List<string> exceptions = new List<string>();
+
+    protected void ListenForExceptions()
+    {
+        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+    }
+
+    protected void NoExceptions()
+    {
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    protected static Vector3 OvermapPlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
+
+    // Walks the overmap hero with the arrow keys, one axis at a time, until it is within a unit of
+    // the target (at 30 units a second, a unit a frame).
+    protected void WalkTo(Vector2 target)
+    {
+        for (int i = 0; i < 100 && Vector2.Distance(OvermapPlayerPosition, target) > 1f; i++)
+        {
+            Vector2 difference = target - (Vector2)OvermapPlayerPosition;
+            if (Mathf.Abs(difference.x) > .5f) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.x))));
+            difference = target - (Vector2)OvermapPlayerPosition;
+            if (Mathf.Abs(difference.y) > .5f) Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.y))));
+        }
+        Assert.True(Vector2.Distance(OvermapPlayerPosition, target) <= 1f);
+    }
+
+    // Holds the sim key until the condition holds: the map's time runs three times as fast.
+    protected void RunTimeUntil(Func<bool> condition, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !condition(); i += 10) Command("hold F 10");
+        Assert.True(condition());
+    }
+
+    // The character creator's last row is OK; the campaign's tutorial battle follows.
+    protected void CloseCharacterCreator()
+    {
+        Assert.True(Find("Window_CharacterCreator").activeSelf);
+        Press("UpArrow");
+        Press("Space");
+        CompleteTutorial();
+    }
+
     public virtual void Dispose()
     {
         EngineLoop.ResetAll();

@@ -16,16 +16,9 @@ public class KnightTests : GameTest
 
     private const int KNIGHT_COST = 40;
 
-    private readonly List<string> exceptions = new List<string>();
-
-    private void NoExceptions()
-    {
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-    }
-
     private void StartCampaign()
     {
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        ListenForExceptions();
         OvermapMap.PlayerRegions.UnionWith(new int[] { 1, 5, 6 });
         BootToMainMenu();
         Press("Space");
@@ -38,35 +31,10 @@ public class KnightTests : GameTest
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
         Frames(2);
-        // The character creator's last row is OK; the campaign's tutorial battle follows.
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
+        CloseCharacterCreator();
     }
-
-    private static Vector3 PlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
 
     private static OvermapNode Castle { get { return Overmap.regionList[5].castle; } }
-
-    // Walks the hero with the arrow keys, one axis at a time, to within a unit of the target.
-    private void WalkTo(Vector2 target)
-    {
-        for (int i = 0; i < 100 && Vector2.Distance(PlayerPosition, target) > 1f; i++)
-        {
-            Vector2 difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.y) > .5f) Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.y))));
-            difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.x) > .5f) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.x))));
-        }
-        Assert.True(Vector2.Distance(PlayerPosition, target) <= 1f);
-    }
-
-    // Holds the sim key (time three times as fast) until the condition holds.
-    private void RunTimeUntil(System.Func<bool> condition, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !condition(); i += 10) Command("hold F 10");
-        Assert.True(condition());
-    }
 
     // From the castle's side: its node window, then the next tab, the knights it offers.
     private void OpenRecruitWindow()

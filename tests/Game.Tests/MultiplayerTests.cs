@@ -204,18 +204,6 @@ public class MultiplayerTests : GameTest
 
     // The Defense match. Keys in battle: arrows move, C and X the X and Y sword buttons, Delete the chat menu.
 
-    private readonly List<string> exceptions = new List<string>();
-
-    private void CatchExceptions()
-    {
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-    }
-
-    private void NoExceptions()
-    {
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-    }
-
     private static Vector3 PlayerPosition { get { return Player.instance.GetPosition(); } }
 
     // The other game's player, as this game sees it.
@@ -289,7 +277,7 @@ public class MultiplayerTests : GameTest
     public void ASoloGameGoesFromBeginIntoTheDefenseMatchAndExitLeavesIt()
     {
         if (RunFresh()) return;
-        CatchExceptions();
+        ListenForExceptions();
         BootToMainMenu();
         Do(ToMultiplayer);
         Do(Create("alone", "secret", true));
@@ -319,7 +307,7 @@ public class MultiplayerTests : GameTest
     public void BothGamesPlayTheDefenseMatchAndRetryItTogether()
     {
         if (RunFresh()) return;
-        CatchExceptions();
+        ListenForExceptions();
         HostMatch();
         GameProcess.Live other = JoinOther();
         Send(other, "press Space", "frames 2");

@@ -14,17 +14,9 @@ public class OvermapTests : GameTest
     // Keys: Space select, Z back, C/X take/give, arrows move, F runs the map's time, Escape the
     // pause menu, Backspace the upgrades, Delete the buildings, PageDown the next tab.
 
-    // What the game threw on its frames (the engine logs it and goes on).
-    private readonly List<string> exceptions = new List<string>();
-
-    private void NoExceptions()
-    {
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-    }
-
     private void StartCampaign(params int[] playerRegions)
     {
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        ListenForExceptions();
         OvermapMap.PlayerRegions.UnionWith(playerRegions);
         BootToMainMenu();
         Press("Space");
@@ -40,38 +32,6 @@ public class OvermapTests : GameTest
         Frames(2);
     }
 
-    // The character creator's last row is OK; the campaign's tutorial battle follows.
-    private void CloseCharacterCreator()
-    {
-        Assert.True(Find("Window_CharacterCreator").activeSelf);
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
-    }
-
-    private static Vector3 PlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
-
-    // Walks the hero with the arrow keys, one axis at a time, until it is within a unit of the
-    // target (at 30 units a second, a unit a frame).
-    private void WalkTo(Vector2 target)
-    {
-        for (int i = 0; i < 100 && Vector2.Distance(PlayerPosition, target) > 1f; i++)
-        {
-            Vector2 difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.x) > .5f) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.x))));
-            difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.y) > .5f) Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.y))));
-        }
-        Assert.True(Vector2.Distance(PlayerPosition, target) <= 1f);
-    }
-
-    // Holds the sim key until the condition holds: the map's time runs three times as fast.
-    private void RunTimeUntil(System.Func<bool> condition, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !condition(); i += 10) Command("hold F 10");
-        Assert.True(condition());
-    }
-
     private float FlashAlpha(string path)
     {
         return Find(path).GetComponent<Image>().color.a;
@@ -84,7 +44,7 @@ public class OvermapTests : GameTest
         StartCampaign();
         Assert.False(Find("Window_LoadFailed").activeSelf);
         CloseCharacterCreator();
-        Assert.Same(Overmap.regionList[0], Region.GetRegionWithPosition(PlayerPosition));
+        Assert.Same(Overmap.regionList[0], Region.GetRegionWithPosition(OvermapPlayerPosition));
         Command("hold F 30");
         Assert.True(GameState.overmapTimer > 2f);
         NoExceptions();
@@ -99,7 +59,7 @@ public class OvermapTests : GameTest
         CloseCharacterCreator();
         Assert.True(OvermapControls.isEnabled);
 
-        Assert.Equal(new Vector3(744.5f, 55f), PlayerPosition);
+        Assert.Equal(new Vector3(744.5f, 55f), OvermapPlayerPosition);
         OvermapNode hideout = Overmap.overmapNodePlayerHideout;
         Assert.Equal(OvermapNode.Type.Hideout, hideout.type);
         Assert.Equal(new Vector3(744.5f, 32.8f), hideout.GetPosition());
@@ -130,22 +90,22 @@ public class OvermapTests : GameTest
         // Walking: 30 units a second (the overmap speed upgrade's first level), and time runs as
         // the hero walks.
         Command("hold RightArrow 30");
-        Assert.Equal(774.5f, PlayerPosition.x, 0);
-        Assert.Equal(55f, PlayerPosition.y, 3);
+        Assert.Equal(774.5f, OvermapPlayerPosition.x, 0);
+        Assert.Equal(55f, OvermapPlayerPosition.y, 3);
         Assert.Equal(time + 1f, GameState.overmapTimer, 1);
 
         // The region ends at y 0; the grid's cells stop there, and so does the hero.
         Command("hold DownArrow 90");
-        Assert.InRange(PlayerPosition.y, 0f, 2f);
-        Assert.Equal(774.5f, PlayerPosition.x, 3);
+        Assert.InRange(OvermapPlayerPosition.y, 0f, 2f);
+        Assert.Equal(774.5f, OvermapPlayerPosition.x, 3);
 
         // The sim key runs time three times as fast, the hero standing.
-        Vector3 position = PlayerPosition;
+        Vector3 position = OvermapPlayerPosition;
         time = GameState.overmapTimer;
         Command("hold F 30");
         Assert.Equal(OvermapSceneHandler.OvermapSimState.Fast, OvermapControls.overmapSimState);
         Assert.Equal(time + 3f, GameState.overmapTimer, 0);
-        Assert.Equal(position, PlayerPosition);
+        Assert.Equal(position, OvermapPlayerPosition);
         NoExceptions();
     }
 
@@ -305,7 +265,7 @@ public class OvermapTests : GameTest
         Assert.Equal(gold - 100, GameState.GetGold());
         Overmap_Building trebuchet = Assert.Single(Overmap.buildingList);
         Assert.Equal(Overmap_Building.Type.Trebuchet, trebuchet.type);
-        Assert.Equal(PlayerPosition, trebuchet.GetPosition());
+        Assert.Equal(OvermapPlayerPosition, trebuchet.GetPosition());
         Assert.False(trebuchet.IsBuilt());
 
         // A second one within its range is refused.

@@ -14,18 +14,6 @@ public class SaveLoadTests : GameTest
     // Keys: Space select, Z back, C take soldiers, arrows move, F runs the map's time, Escape the
     // pause menu, Delete the buildings.
 
-    private readonly List<string> exceptions = new List<string>();
-
-    private void NoExceptions()
-    {
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-    }
-
-    private void ListenForExceptions()
-    {
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-    }
-
     // Main menu (after "press to begin" on the first visit) -> Play.
     private void ToPlayWindow()
     {
@@ -45,15 +33,6 @@ public class SaveLoadTests : GameTest
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
         Frames(1);
-    }
-
-    // The character creator's last row is OK; the campaign's tutorial battle follows.
-    private void CloseCharacterCreator()
-    {
-        Assert.True(Find("Window_CharacterCreator").activeSelf);
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
     }
 
     // From the main menu, a campaign with every default sprite, on the overmap.
@@ -127,27 +106,6 @@ public class SaveLoadTests : GameTest
         Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
         Frames(2);
-    }
-
-    private static Vector3 PlayerPosition { get { return Overmap.overmapPlayer.GetPosition(); } }
-
-    // As the overmap tests walk: one axis at a time, to within a unit of the target.
-    private void WalkTo(Vector2 target)
-    {
-        for (int i = 0; i < 100 && Vector2.Distance(PlayerPosition, target) > 1f; i++)
-        {
-            Vector2 difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.x) > .5f) Command("hold " + (difference.x > 0 ? "RightArrow" : "LeftArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.x))));
-            difference = target - (Vector2)PlayerPosition;
-            if (Mathf.Abs(difference.y) > .5f) Command("hold " + (difference.y > 0 ? "UpArrow" : "DownArrow") + " " + Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(difference.y))));
-        }
-        Assert.True(Vector2.Distance(PlayerPosition, target) <= 1f);
-    }
-
-    private void RunTimeUntil(System.Func<bool> condition, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !condition(); i += 10) Command("hold F 10");
-        Assert.True(condition());
     }
 
     private static string[] SaveFiles()
@@ -257,7 +215,7 @@ public class SaveLoadTests : GameTest
         int hideoutSoldiers = hideout.GetArmy().soldierAmount;
         int castleSoldiers = castle.GetArmy().soldierAmount;
         int army = playerInfo.GetArmy().soldierAmount;
-        Vector3 position = PlayerPosition;
+        Vector3 position = OvermapPlayerPosition;
         int roamers = Overmap.roamerList.Count;
         List<int> convoySoldiersMax = Overmap.convoyList.ConvertAll(convoy => convoy.GetSoldierAmountMax());
         List<string> weapons = WeaponNames();
@@ -285,7 +243,7 @@ public class SaveLoadTests : GameTest
         Assert.Equal(level, playerInfo.level);
         Assert.Equal(upgradePoints, playerInfo.upgradePoints);
         Assert.Equal(army, playerInfo.GetArmy().soldierAmount);
-        Assert.Equal(position, PlayerPosition);
+        Assert.Equal(position, OvermapPlayerPosition);
         Assert.Same(Overmap.overmapPlayer, playerInfo.overmapHero);
         Assert.Same(playerInfo.GetArmy(), Overmap.overmapPlayer.GetArmy());
         hideout = Overmap.overmapNodePlayerHideout;

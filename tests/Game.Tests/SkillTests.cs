@@ -162,7 +162,7 @@ public class SkillTests : BattleTest
         // keeps up a faster pace in battle. The village is the enemy's, as a new campaign has it.
         Host.OvermapMap.PlayerRegions.UnionWith(new int[] { 0, 5 });
         Random.InitState(1);
-        Debug.MessageLogged += (message, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        ListenForExceptions();
         BootToMainMenu();
         for (int i = 0; i < 4; i++) Press("Space");
         Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));

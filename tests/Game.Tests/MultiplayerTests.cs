@@ -294,13 +294,13 @@ public class MultiplayerTests : GameTest
         Assert.True(RunUntil(() => Shows("MessageText: FIGHT"), 100));
         Assert.True(RunUntil(() => Unit.enemyList.Count > 0, 10));
 
-        // The enemies burn the tent: the results, then Exit (Chat, down) to the main menu. (The match's end reaches
-        // the server in the menu, where its teardown asks for loading messages the menu has not: logged, as in the game.)
+        // The enemies burn the tent: the results, then Exit (Chat, down) to the main menu.
         UntilGameOver(null);
         Assert.True(Shows("GameOver/PlayerStats_P1/Player_0: " + Multiplayer_Match.GetPlayerMe().name));
-        NoExceptions();
         Do("press DownArrow", "press Space");
         Assert.True(RunUntil(() => ActiveScene == "MainMenu" && !Multiplayer.IsActive(), 10));
+        Frames(10);
+        NoExceptions();
     }
 
     [Fact]

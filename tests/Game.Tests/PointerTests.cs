@@ -5,7 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 18: the host's pointer on the main menu's newsletter form and carousel, and capitals typed with Shift.
+// Issues 18 and 22: the host's pointer on the main menu's newsletter form (Backspace mends the address) and carousel,
+// and capitals typed with Shift.
 public class PointerTests : GameTest
 {
     private readonly List<string> logged = new List<string>();
@@ -42,6 +43,20 @@ public class PointerTests : GameTest
         Assert.True(Shows("EndlessNewsletter/Result/Label: Error!"));
         Command("click EndlessNewsletter/Result/CloseBtn");
         Assert.False(Active("EndlessNewsletter/Result"));
+    }
+
+    [Fact]
+    public void BackspaceMendsASlipInTheAddressBeforeItIsSent()
+    {
+        if (RunFresh()) return;
+        BootToMainMenu();
+        Command("click EndlessNewsletter/TxtEmail");
+        Command("type sir@example.ogr");
+        Command("press Backspace");
+        Command("press Backspace");
+        Command("type rg");
+        Command("click EndlessNewsletter/SubmitBtn");
+        Assert.Contains("Newsletter_Submit: sir@example.org", logged);
     }
 
     [Fact]

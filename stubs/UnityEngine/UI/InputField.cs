@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField: clicked, it is selected and, while selected, takes typed characters through its validation callback and shows them in its Text child.
+// Stand-in for UnityEngine.UI.InputField: clicked, it is selected and, while selected, takes typed characters through its validation callback (Backspace deletes the last) and shows them in its Text child.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -24,10 +24,16 @@ namespace UnityEngine.UI
         private void OnGUI()
         {
             Event e = Event.current;
-            if (EventSystem.current.m_Selected != gameObject || e.type != EventType.KeyDown || e.character == '\0') return;
-            char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, e.character) : e.character;
-            if (c == '\0') return;
-            m_Text += c;
+            if (EventSystem.current.m_Selected != gameObject || e.type != EventType.KeyDown) return;
+            // Backspace deletes the character before the caret, which stays at the end.
+            if (e.keyCode == KeyCode.Backspace) m_Text = m_Text.Substring(0, System.Math.Max(0, m_Text.Length - 1));
+            else
+            {
+                if (e.character == '\0') return;
+                char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, e.character) : e.character;
+                if (c == '\0') return;
+                m_Text += c;
+            }
             // The field shows its text through its Text child, as Unity's default field does.
             Transform shown = transform.Find("Text");
             if (shown != null && shown.GetComponent<Text>() != null) shown.GetComponent<Text>().text = m_Text;

@@ -30,6 +30,8 @@ namespace Host
             { "TestAddGrassSprites", new Type[] { typeof(TestAddGrassSprites) } },
             { "TestAddGrassIsometricTiles", new Type[] { typeof(TestAddGrassIsometricTiles) } },
             { "AzureBlobTest", new Type[] { typeof(Dont_Destroy_Creator), typeof(Window_DebugMessages) } },
+            { "NRVOCoreSimulator", new Type[] { typeof(NRVOCoreSimulator) } },
+            { "SRVOCoreSimulator", new Type[] { typeof(SRVOCoreSimulator) } },
         };
 
         // What a scene holds beyond its scripts: CameraSaveFrames' inspector time (one second of frames), AzureBlobTest,
@@ -38,12 +40,53 @@ namespace Host
         {
             { "CameraSaveFrames", () => UnityEngine.Object.FindObjectOfType<CameraSaveFrames>().timerMax = 1f },
             { "AzureBlobTest", () => new AzureBlobTest() },
+            // The RVO experiments: the simulator's inspector values, and four controllers whose paths cross.
+            { "NRVOCoreSimulator", () => {
+                UnityEngine.Object.FindObjectOfType<NRVOCoreSimulator>().desiredFrameRate = 20;
+                foreach (NRVOController controller in Crossing<NRVOController>())
+                {
+                    controller.radius = 1;
+                    controller.neighbourDistance = 10;
+                    controller.agentTimeHorizon = 2;
+                }
+            } },
+            { "SRVOCoreSimulator", () => {
+                SRVOCoreSimulator simulator = UnityEngine.Object.FindObjectOfType<SRVOCoreSimulator>();
+                simulator.desiredFrameRate = 20;
+                simulator.textureWidth = 100;
+                simulator.textureSize = 20;
+                simulator.densityWidth = 20;
+                simulator.densitySize = 20;
+                simulator.densityScale = 1;
+                simulator.mat = new Material(Shader.Find("Unlit/Texture"));
+                foreach (SRVOController controller in Crossing<SRVOController>())
+                {
+                    controller.radius = 1;
+                    controller.neighbourDistance = 10;
+                    controller.agentTimeHorizon = 2;
+                }
+            } },
             // The challenges' medal countdowns: one panel per challenge, found by its object's name.
             { "GameScene", () => {
                 foreach (string challenge in new string[] { "ArcherSurround", "Bleeding", "ProvideSupport" })
                     new GameObject("Window_Challenge_" + challenge + "_MedalCountdown", false, true).AddComponent<Window_Challenge_MedalCountdown>();
             } },
         };
+
+        // Four objects around (10, 10), 8 units out, each facing across it a little off its centre. They are plain
+        // objects, not scene blanks, so that GetComponent finds no RVOController on them and the agents move them.
+        private static List<T> Crossing<T>() where T : MonoBehaviour
+        {
+            List<T> controllers = new List<T>();
+            foreach (Vector3 direction in new Vector3[] { Vector3.right, Vector3.forward, -Vector3.right, -Vector3.forward })
+            {
+                GameObject go = new GameObject(typeof(T).Name);
+                go.transform.position = new Vector3(10, 0, 10) - direction * 8 + Vector3.Cross(Vector3.up, direction) * 0.3f;
+                go.transform.rotation = Quaternion.LookRotation(direction);
+                controllers.Add(go.AddComponent<T>());
+            }
+            return controllers;
+        }
 
         // Scripts that the code places under a parent: UICanvas finds the UI camera as its sibling.
         private static readonly Dictionary<Type, string> parents = new Dictionary<Type, string>

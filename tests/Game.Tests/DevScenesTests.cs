@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Host;
 using UnityEngine;
@@ -50,5 +51,36 @@ public class DevScenesTests : GameTest
         Start("AzureBlobTest");
         Assert.True(Shows("Window_DebugMessages/Text: AzureBlobTest"));
         Assert.True(RunUntil(() => { Thread.Sleep(10); return Shows("Could not contact Azure"); }, 1500));
+    }
+
+    // Issue 23: in each RVO experiment four agents cross (10, 10) from four sides; each keeps clear of the others
+    // (their radius is 1) and goes on past the centre.
+    [Fact]
+    public void TheRvoExperimentsStepTheirAgentsPastOneAnother()
+    {
+        if (RunFresh()) return;
+        ListenForExceptions();
+        foreach (string scene in new[] { "NRVOCoreSimulator", "SRVOCoreSimulator" })
+        {
+            Start(scene);
+            Frames(1);
+            List<Transform> agents = Object.FindObjectsOfType<MonoBehaviour>().Where(c => c is NRVOController || c is SRVOController).Select(c => c.transform).ToList();
+            List<Vector3> starts = agents.Select(t => t.position).ToList();
+            float closest = float.MaxValue;
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Frames(1);
+                foreach (Transform a in agents)
+                    foreach (Transform b in agents)
+                        if (a != b) closest = Mathf.Min(closest, Vector2.Distance(new Vector2(a.position.x, a.position.z), new Vector2(b.position.x, b.position.z)));
+            }
+            Assert.True(closest > 1.8f, scene + " " + closest);
+            for (int i = 0; i < agents.Count; i++)
+            {
+                Vector3 centre = new Vector3(10, 0, 10);
+                Assert.True(Vector3.Dot(agents[i].position - centre, centre - starts[i]) > 20f, scene + " " + agents[i].position);
+            }
+        }
+        NoExceptions();
     }
 }

@@ -19,15 +19,7 @@ public abstract class BattleTest : GameTest
         Random.InitState(1);
         ListenForExceptions();
         BootToMainMenu();
-        Press("Space");
-        Press("Space");
-        Press("Space");
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
-        Frames(1);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
-        Frames(2);
+        NewCampaignWithDefaults();
         Press("UpArrow");
         Press("Space");
         CompleteTutorial();

@@ -239,6 +239,17 @@ public abstract class GameTest : IDisposable
     }
 
     // The character creator's last row is OK; the campaign's tutorial battle follows.
+    // From the main menu: Play, New Game, campaign, the settings' defaults, and the new campaign's overmap.
+    protected void NewCampaignWithDefaults()
+    {
+        for (int i = 0; i < 4; i++) Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
+        Frames(1);
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
+        Frames(2);
+    }
+
     protected void CloseCharacterCreator()
     {
         Assert.True(Find("Window_CharacterCreator").activeSelf);

@@ -21,16 +21,7 @@ public class KnightTests : GameTest
         ListenForExceptions();
         OvermapMap.PlayerRegions.UnionWith(new int[] { 1, 5, 6 });
         BootToMainMenu();
-        Press("Space");
-        Press("Space");
-        Press("Space");
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
-        Frames(1);
-        // Use defaults
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
-        Frames(2);
+        NewCampaignWithDefaults();
         CloseCharacterCreator();
     }
 

@@ -19,17 +19,7 @@ public class OvermapTests : GameTest
         ListenForExceptions();
         OvermapMap.PlayerRegions.UnionWith(playerRegions);
         BootToMainMenu();
-        Press("Space");
-        Press("Space");
-        Press("Space");
-        Assert.True(Find("Window_GameMode").activeSelf);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
-        Frames(1);
-        // Use defaults
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
-        Frames(2);
+        NewCampaignWithDefaults();
     }
 
     private float FlashAlpha(string path)

@@ -164,12 +164,7 @@ public class SkillTests : BattleTest
         Random.InitState(1);
         ListenForExceptions();
         BootToMainMenu();
-        for (int i = 0; i < 4; i++) Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "NewGameSettings", 5));
-        Frames(1);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
-        Frames(2);
+        NewCampaignWithDefaults();
         Press("UpArrow");
         Press("Space");
         CompleteTutorial();

@@ -20,9 +20,7 @@ public abstract class BattleTest : GameTest
         ListenForExceptions();
         BootToMainMenu();
         NewCampaignWithDefaults();
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
+        CloseCharacterCreator();
 
         // The tutorial leaves the player 50 soldiers; the rest stay in the hideout.
         Assert.Equal(50, GameState.playerInfo.GetArmy().soldierAmount);

@@ -352,9 +352,7 @@ public class NewCampaignTests : GameTest
     // the pause menu.
     private void CloseCreatorAndPause()
     {
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
+        CloseCharacterCreator();
         Frames(1);
         Press("Escape");
         Frames(1);

@@ -38,6 +38,17 @@ public class SkillTests : BattleTest
         return Building.instanceList.Find(b => b is Building_OutpostTent && b.IsEnemy() && !b.IsDead());
     }
 
+    // The hero walks onto the village, beside the hideout, and starts its battle.
+    private void IntoTheVillageBattle()
+    {
+        WalkTo(new Vector2(744.5f, 100f));
+        Press("Space");
+        Frames(1);
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
+        Frames(2);
+    }
+
     [Fact]
     public void ComboWindowTakesAKnownComboThatTheBarsPayFor()
     {
@@ -165,9 +176,7 @@ public class SkillTests : BattleTest
         ListenForExceptions();
         BootToMainMenu();
         NewCampaignWithDefaults();
-        Press("UpArrow");
-        Press("Space");
-        CompleteTutorial();
+        CloseCharacterCreator();
         Overmap.regionList[0].nodeList[0].ChangeTeamIsEnemy(true);
 
         // A knight hired at the castle, ordered to follow the player; soldiers from the hideout.
@@ -188,12 +197,7 @@ public class SkillTests : BattleTest
         Press("Space");
         for (int i = 0; i < 4; i++) Press("C");
         Press("Z");
-        WalkTo(new Vector2(744.5f, 100f));
-        Press("Space");
-        Frames(1);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
-        Frames(2);
+        IntoTheVillageBattle();
         // The squad holds back at the bottom of the map (the map's cursor sends it), so the
         // battle goes on.
         Press("Backspace");
@@ -251,12 +255,7 @@ public class SkillTests : BattleTest
         Frames(1);
         Press("Z");
 
-        WalkTo(new Vector2(744.5f, 100f));
-        Press("Space");
-        Frames(1);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
-        Frames(2);
+        IntoTheVillageBattle();
         Assert.NotNull(GameScene_Trebuchet.instance);
         // Every 11 seconds a rock flies in from behind the player's lines at the enemies around
         // the player.

@@ -15,6 +15,7 @@ public class CalneVelWidget : MonoBehaviour
     private static bool alreadyDownloaded = false;
     private static List<CalneVelWidget_Game> CalneVelWidget_Games = null;
     public static bool carouselActive = false;
+    private MyUtils.DelVoid DelCalneVelWidget_Label;
 
     private class CalneVelWidget_Game {
         public string name;
@@ -34,7 +35,7 @@ public class CalneVelWidget : MonoBehaviour
 
     void Start()
     {
-        MyUtils.DelVoid DelCalneVelWidget_Label = delegate
+        DelCalneVelWidget_Label = delegate
         {
             transform.Find("Label_MoreGames").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_MoreGames").GetComponent<Text>().text = Localization.GetString(Localization.Key.MoreCalneVelStudiosGames);
@@ -45,6 +46,14 @@ public class CalneVelWidget : MonoBehaviour
         Localization.onChangeLanguage += DelCalneVelWidget_Label;
 
         Setup();
+    }
+
+    void OnDestroy()
+    {
+        if (DelCalneVelWidget_Label != null)
+        {
+            Localization.onChangeLanguage -= DelCalneVelWidget_Label;
+        }
     }
 
     void Update () {

@@ -22,7 +22,7 @@ public class ChallengeLeaderboardPlayer {
 
     private ChallengeLeaderboardPlayer(string id) {
         this.id = id;
-        this.name = "unknown";
+        this.name = null;
     }
 
     // Get current player
@@ -47,9 +47,8 @@ public class ChallengeLeaderboardPlayer {
     }
 
     public void GetName(MyUtils.DelVoid_String OnGetName) {
-        this.OnGetName += OnGetName;
-
         if (name == null || name == string.Empty) {
+            this.OnGetName += OnGetName;
             // Name not defined
             if (!alreadyDownloadingBlob) {
                 alreadyDownloadingBlob = true;
@@ -62,9 +61,8 @@ public class ChallengeLeaderboardPlayer {
     }
 
     public void GetAvatar(MyUtils.DelVoid_Texture2D OnGetAvatar) {
-        this.OnGetAvatar += OnGetAvatar;
-
         if (avatar == null) {
+            this.OnGetAvatar += OnGetAvatar;
             // Texture not defined
             if (!alreadyDownloadingBlob) {
                 alreadyDownloadingBlob = true;
@@ -87,6 +85,8 @@ public class ChallengeLeaderboardPlayer {
         Debug.Log(OnGetAvatar);
         if (OnGetAvatar != null) OnGetAvatar.Invoke(avatar);
         if (OnGetName != null) OnGetName.Invoke(name);
+        OnGetAvatar = null;
+        OnGetName = null;
     }
 
     // Upload Player Bytes Blob
@@ -154,6 +154,8 @@ public class ChallengeLeaderboardPlayer {
 
         if (OnGetAvatar != null) OnGetAvatar(avatar);
         if (OnGetName != null) OnGetName(name);
+        OnGetAvatar = null;
+        OnGetName = null;
 
         alreadyDownloadingBlob = false;
     }

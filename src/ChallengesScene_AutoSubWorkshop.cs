@@ -10,12 +10,13 @@ public class ChallengesScene_AutoSubWorkshop : MonoBehaviour {
 
     private CursorMenu cursorMenu;
     private MyUtils.DelVoid funcBack;
+    private MyUtils.DelVoid onChangeLanguage;
 
     private void Awake() {
         Setup();
 
         // Fonts are set before text so the new strings render in the font of the new language.
-        MyUtils.DelVoid onChangeLanguage = () => {
+        onChangeLanguage = () => {
             transform.Find("Label_WantToSubscribe").Find("Label").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("BtnYes").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("BtnNo").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -25,9 +26,12 @@ public class ChallengesScene_AutoSubWorkshop : MonoBehaviour {
             transform.Find("BtnNo").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.No).ToUpper();
         };
         onChangeLanguage();
-        // The handler is subscribed and never removed, so it keeps running for as long as
-        // Localization holds it.
+        // The handler is subscribed here and removed in OnDestroy.
         Localization.onChangeLanguage += onChangeLanguage;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= onChangeLanguage;
     }
 
     private void Update() {

@@ -29,6 +29,7 @@ public class Challenges_Legacy : MonoBehaviour {
     private Transform containerChallenge;
 
     private ChallengesMode.Challenge activeChallenge;
+    private MyUtils.DelVoid refreshLabelsHandler;
 
     private void Awake() {
         // Returns before any container or cursor menu is set up; this object then waits for the
@@ -78,6 +79,7 @@ public class Challenges_Legacy : MonoBehaviour {
         refreshLabels();
         // Fonts and texts are set once now and again on every language change.
         Localization.onChangeLanguage += refreshLabels;
+        refreshLabelsHandler = refreshLabels;
 
         this.containerMain = transform.Find("Container_Main");
         this.containerChallenge = transform.Find("Container_Challenge");
@@ -123,6 +125,12 @@ public class Challenges_Legacy : MonoBehaviour {
 
     private void OnChangeInput() {
         
+    }
+
+    private void OnDestroy() {
+        if (refreshLabelsHandler != null) {
+            Localization.onChangeLanguage -= refreshLabelsHandler;
+        }
     }
 
     private void Start() {

@@ -100,6 +100,11 @@ public class ChooseLanguageScene : MonoBehaviour
         // null when there is none and this line then throws.
         transform.Find("Button").GetComponent<Image>().sprite = InputHandler.GetSprite(InputHandler.ButtonAction.Menu_Select);
     }
+    private void OnDestroy()
+    {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     void SetLanguage(Localization.Language language)
     {
         // The choice is stored before the scene load, since loading is the last step and leaves

@@ -12,9 +12,9 @@ public class Clock : UnityEngine.MonoBehaviour {
 	const float _10fps = .1f;
 	static float currentTime5fpsUnscaled;
 	/// <summary>
-	/// This is 0.05s, the same as _50ms, so the "5fps" events actually fire 20 times per second.
+	/// Interval in seconds, not a rate: 0.2s, so the "5fps" events fire 5 times per second.
 	/// </summary>
-	const float _5fps = 0.05f;
+	const float _5fps = 0.2f;
 	static float currentTime1fpsUnscaled;
 	static float currentTime60fpsUnscaled;
 	const float _60fps = 0.0166666f;
@@ -172,9 +172,9 @@ public class Clock : UnityEngine.MonoBehaviour {
 	}
 
 	public static float GetSecondsAgoMultiplayerTick(ushort testTick) {
-		// Subtraction is done in int after promoting both ushorts, so a wrapped counter gives a
-		// negative result rather than wrapping again.
-		int difference = tickMultiplayer - testTick;
+		// Subtraction is taken modulo 2^16 as a signed short, so a wrapped counter still gives the
+		// small elapsed difference.
+		int difference = (short)(tickMultiplayer - testTick);
 		return difference / 60f;
 	}
 

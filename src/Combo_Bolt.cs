@@ -68,7 +68,7 @@ public class Combo_Bolt {
 
         transform = GameObject.Instantiate(SpriteHolder.instance.t_pfCombo_Bolt).transform;
         // Spawns 10 units ahead of the caster along the direction.
-        transform.position = from.GetPosition() + dir * 10f;
+        transform.position = from.GetPosition() + this.dir * 10f;
 
         // Rotates the sprite to face the direction of travel.
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;

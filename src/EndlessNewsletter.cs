@@ -84,9 +84,9 @@ public class EndlessNewsletter : MonoBehaviour
                         break;
                 }
             };
-            // Reads the displayed Text child of the input field. The upload returns before a reply
+            // Reads the full text of the input field. The upload returns before a reply
             // arrives, and the callback later hides the spinner shown below.
-            Newsletter_Submit(Newsletter.Find("TxtEmail").Find("Text").GetComponent<Text>().text, delGetString);
+            Newsletter_Submit(Newsletter.Find("TxtEmail").GetComponent<InputField>().text, delGetString);
             Newsletter.Find("Loading").gameObject.SetActive(true);
         };
         InputField txtEmail = Newsletter.Find("TxtEmail").GetComponent<InputField>();

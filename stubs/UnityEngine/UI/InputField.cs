@@ -12,6 +12,8 @@ namespace UnityEngine.UI
         private OnValidateInput m_OnValidateInput;
         private string m_Text = "";
 
+        public string text { get { return m_Text; } }
+
         public OnValidateInput onValidateInput
         {
             get { return m_OnValidateInput; }

@@ -1292,7 +1292,7 @@ public class GameHandlerLogic_Multiplayer_Defense : IGameHandlerLogic {
 	private static void SyncTriggerUpgrade(int playerIndex, Upgrade upgrade) {
 		if ( playerIndex < 0 || playerIndex >= playerUpgrades.Count ) return;
 		if ( !System.Enum.IsDefined(typeof(Upgrade), upgrade) ) return;
-		Multiplayer_Player otherPlayer = Multiplayer_Match.GetPlayerOther();
+		Multiplayer_Player otherPlayer = Multiplayer_Match.GetPlayerList()[playerIndex];
 		switch ( upgrade ) {
 			case Upgrade.Speed: otherPlayer.playerInfo.UpgradeMovementSpeed(); break;
 			case Upgrade.DashRecharge: otherPlayer.playerInfo.UpgradeDashRecharge(); break;

@@ -56,6 +56,8 @@ public static class GameHandler_Twitch {
         TwitchIrc_Single.onVoteHelp -= OnVoteHelp_MeteorShower;
         TwitchIrc_Single.onVoteHurt -= OnVoteHurt_MeteorShower;
         Dont_Destroy_Creator.updateFunc -= Twitch_MeteorShower_Update;
+        twitchReinforcements_Active = false;
+        twitchMeteorShower_Active = false;
     }
 
     private static bool IsAnotherTwitchEventActive() {
@@ -80,6 +82,8 @@ public static class GameHandler_Twitch {
         TwitchIrc_Single.onVoteHurt -= OnVoteHurt_MeteorShower;
         Dont_Destroy_Creator.updateFunc -= Twitch_MeteorShower_Update;
         Window_TwitchVotes.Hide();
+        twitchReinforcements_Active = false;
+        twitchMeteorShower_Active = false;
     }
 
     private static void Twitch_SetupReinforcements() {

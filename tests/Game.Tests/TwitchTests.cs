@@ -305,6 +305,40 @@ public class TwitchTests : BattleTest
         NoExceptions();
     }
 
+    // A vote still open when the battle is given up leaves the next battle its votes.
+    [Fact]
+    public void AVoteOpenWhenTheBattleEndsLeavesTheNextBattleItsVotes()
+    {
+        if (RunFresh()) return;
+        ToVillageBattleWithTwitch();
+        UntilShown("Window_TwitchVotes");
+        // Retreat, then back to the overmap for soldiers from the hideout and the village again.
+        Press("DownArrow");
+        Press("DownArrow");
+        Press("Space");
+        Assert.True(RunUntil(() => MapResults.IsMapOver(), 30));
+        Command("hold Z 20");
+        Assert.True(RunUntil(() => ActiveScene == "Overmap", 5));
+        Frames(2);
+        // The defeat's message first.
+        Press("Space");
+        WalkTo(new Vector2(744.5f, 40f));
+        Press("Space");
+        Press("C");
+        Press("Z");
+        WalkTo(new Vector2(744.5f, 100f));
+        for (int i = 0; i < 60 && Overmap.convoyList.Exists(c => Vector3.Distance(c.GetPosition(), OvermapPlayerPosition) < 25f); i++) Command("hold F 10");
+        Press("Space");
+        Frames(1);
+        Press("Space");
+        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
+        RunUntil(() => Hero_Intro.IsActive(), 30);
+        if (Hero_Intro.IsActive()) Press("Space");
+        Press("Escape");
+        UntilShown("Window_TwitchVotes");
+        NoExceptions();
+    }
+
     private void StopServer()
     {
         if (server == null) return;

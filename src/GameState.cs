@@ -494,7 +494,7 @@ public static class GameState {
 											// Ninja Event
 											int regionIndex = 25;
 											if (!Overmap.regionList[25].IsEnemy()) { regionIndex = 32; }
-											if (!Overmap.regionList[32].IsEnemy()) { regionIndex = 18; }
+											if (regionIndex == 32 && !Overmap.regionList[32].IsEnemy()) { regionIndex = 18; }
 											
 											Overmap.regionList[regionIndex].castle.SpawnRoamer(new Vector3(683, 355), Overmap.regionList[3].roamerAreas, 200);
 											Overmap.regionList[regionIndex].castle.SpawnRoamer(new Vector3(733, 322), Overmap.regionList[3].roamerAreas, 200);

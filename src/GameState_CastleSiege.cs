@@ -351,7 +351,7 @@ public static class GameState_CastleSiege {
         int maxOuterCityUnits = Mathf.RoundToInt(totalMaxUnits * GetPercentageDefenders(Location.OuterCity));
         
         int differenceCourtyardUnits = maxCourtyardUnits - courtyardDefenderList.Count;
-        int differenceInnerCityUnits = maxInnerCityUnits - innerCityDefenderList.Count;
+        int differenceInnerCityUnits = NodeMapHasStateInside() ? maxInnerCityUnits - innerCityDefenderList.Count : int.MinValue;
         int differenceOuterCityUnits = maxOuterCityUnits - outerCityDefenderList.Count;
         
         // The location furthest below its target gets the spawn. Ties go to the outer city first,
@@ -446,8 +446,8 @@ public static class GameState_CastleSiege {
             case State.Init:
                 switch (defenderLocation) {
                 default:                 return 0.75f;
-                // The small maps have no inner city, so its target stays 0 and spawns never choose
-                // it, since 0 minus a count of 0 is never greater than the outer city difference.
+                // The small maps have no inner city, so its target stays 0 and GetDefenderSpawnInfo
+                // never chooses it there.
                 case Location.InnerCity:  return 0f;
                 case Location.Courtyard:  return 0.25f;
                 case Location.ThroneRoom: return 0f;

@@ -86,7 +86,7 @@ public class Headquarters_Campaign : IHeadquarters {
                     int degree = 360 / howMany;
                     for(int i = 0; i < howMany; i++) {
                         Vector3 rotated = MyUtils.ApplyRotationToVector(basePosition, degree * i);
-                        Vector3 spawnPos = position + rotated * 450;
+                        Vector3 spawnPos = rotated * 450;
                         spawnPositionList.Add(spawnPos);
                     }
                 } else {

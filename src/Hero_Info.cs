@@ -174,7 +174,9 @@ public class Hero_Info {
 
         // Recomputes stats from the loaded levels, overwriting the health, speed and timer values
         // just parsed.
+        int loadedSquadMaxUnitAmount = squadMaxUnitAmount;
         SetupAll();
+        squadMaxUnitAmount = loadedSquadMaxUnitAmount;
 
         SaveLoad.LinkReferences += () => {
             if (content[11] != "-1") {

@@ -20,6 +20,8 @@ public class MultiplayerScene_Menu_CreateGame : MonoBehaviour
     private Multiplayer.GameMode gameMode;
     private Multiplayer.PlayerCount playerCount;
 
+    private MyUtils.DelVoid onChangeLanguageFunc;
+
     private void Awake()
     {
         // Setup builds the cursor menu and calls Refresh before the fields below are set, so the
@@ -43,9 +45,10 @@ public class MultiplayerScene_Menu_CreateGame : MonoBehaviour
             transform.Find("BtnCreate").Find("Text").GetComponent<Text>().text  = Localization.GetString(Localization.Key.Create).ToUpper();
             transform.Find("BtnBack").Find("Text").GetComponent<Text>().text    = Localization.GetString(Localization.Key.Back).ToUpper();
         };
-        // Apply labels and fonts now, then again on every language change. This handler is never
-        // removed, so a destroyed screen would still be called.
+        // Apply labels and fonts now, then again on every language change. This handler is
+        // removed in OnDestroy.
         delFunc();
+        onChangeLanguageFunc = delFunc;
         Localization.onChangeLanguage += delFunc;
 
         // Setup
@@ -58,6 +61,15 @@ public class MultiplayerScene_Menu_CreateGame : MonoBehaviour
     private void Update()
     {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy()
+    {
+        if (onChangeLanguageFunc != null)
+        {
+            Localization.onChangeLanguage -= onChangeLanguageFunc;
+            onChangeLanguageFunc = null;
+        }
     }
 
     public void Hide()

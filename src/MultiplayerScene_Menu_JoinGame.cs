@@ -17,12 +17,13 @@ public class MultiplayerScene_Menu_JoinGame : MonoBehaviour
 
     private string gameName;
     private string password;
+    private MyUtils.DelVoid languageChangeHandler;
 
     private void Awake()
     {
         Setup();
 
-        // The labels are localized now and again on language change. The handler is never removed.
+        // The labels are localized now and again on language change. The handler is removed on destroy.
         MyUtils.DelVoid delFunc = delegate ()
         {
             transform.Find("Label_GameName").GetComponent<Text>().font = Localization.GetFont();
@@ -39,6 +40,7 @@ public class MultiplayerScene_Menu_JoinGame : MonoBehaviour
         // The fields are set after Setup's Refresh, so the buttons show null text until Show
         // refreshes them.
         Localization.onChangeLanguage += delFunc;
+        languageChangeHandler = delFunc;
 
         // Setup
         gameName = string.Empty;
@@ -48,6 +50,11 @@ public class MultiplayerScene_Menu_JoinGame : MonoBehaviour
     private void Update()
     {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy()
+    {
+        Localization.onChangeLanguage -= languageChangeHandler;
     }
 
     public void Hide()

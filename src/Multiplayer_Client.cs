@@ -248,12 +248,11 @@ public static class Multiplayer_Client {
 						case 5: //Chat Message Receive
 							string chatText = System.Text.Encoding.UTF8.GetString(data);
 							string[] chatSplit = MyUtils.SplitString(chatText, ":");
-							// Chat format is "playerId:text". Only the first two split parts are
-							// used, so text after a second ':' is dropped. An unparsable id
-							// becomes -1.
+							// Chat format is "playerId:text". Everything after the first ':' is
+							// the text. An unparsable id becomes -1.
 							if (chatSplit == null || chatSplit.Length < 2) {break;}
 							int fromPlayerId = MyUtils.Parse_Int(chatSplit[0], -1);
-							Multiplayer.AddChat(Multiplayer_Match.GetPlayer(fromPlayerId), chatSplit[1]);
+							Multiplayer.AddChat(Multiplayer_Match.GetPlayer(fromPlayerId), chatText.Substring(chatText.IndexOf(':') + 1));
 							break;
 						case 6: //Ready State
 							if (data.Length < 2) {break;}

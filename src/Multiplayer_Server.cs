@@ -410,7 +410,7 @@ public static class Multiplayer_Server {
         switch (typeByte) {
             case 5:
                 string text = System.Text.Encoding.UTF8.GetString(byteArrNoType);
-                string[] textArr = MyUtils.SplitString(text, ":");
+                string[] textArr = text.Split(new char[] { ':' }, 2);
                 int id = MyUtils.Parse_Int(textArr[0], -1);
                 Multiplayer.AddChat(Multiplayer_Match.GetPlayer(id), textArr[1]);
                 break;

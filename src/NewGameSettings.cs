@@ -46,6 +46,7 @@ public class NewGameSettings : MonoBehaviour {
 
     private Menu activeMenu = Menu.IntroMessage;
     private bool actionMenuActive = false;
+    private MyUtils.DelVoid refreshTextHandler;
 
 
     private struct SpriteStructTransform {
@@ -162,8 +163,9 @@ public class NewGameSettings : MonoBehaviour {
             transform.Find("ActionMenu").Find("Controls_IncreaseDecrease").Find("Label_Back").GetComponent<Text>().text = Localization.GetString(Localization.Key.Back).ToUpper();
         };
         RefreshText();
-        // The handler is added on every Awake and never removed here.
-        Localization.onChangeLanguage += RefreshText;
+        // The handler is added on every Awake and removed in OnDestroy.
+        refreshTextHandler = RefreshText;
+        Localization.onChangeLanguage += refreshTextHandler;
 
         // The settings arrays must exist before the labels and containers below read them.
         GameSettings.Init();
@@ -417,6 +419,13 @@ public class NewGameSettings : MonoBehaviour {
     void Start() {
         InputHandler.onChangeInput += OnChangeInput;
         OnChangeInput();
+    }
+
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        if (refreshTextHandler != null) {
+            Localization.onChangeLanguage -= refreshTextHandler;
+        }
     }
 
 

@@ -252,9 +252,8 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
                     // Check enemy Player
                     if (from.IsEnemy() && Player.instance.CanBeTargeted()) {
                         float distanceToPlayer = Vector3.Distance(transform.position, Player.instance.GetPosition());
-                        // A hit destroys the object but the checks below still run this frame,
-                        // since Destroy takes effect at frame end; a later check can damage a
-                        // second target in the same frame.
+                        // A hit destroys the object and returns at once, since Destroy takes
+                        // effect only at frame end and later checks would otherwise still run.
                         if (distanceToPlayer < 5f && Player.instance.CanBeDamagedBy(this)) {
                             // Hit Player
                             Sound_Manager.PlaySound(Sound.Arrow_Hit, GetPosition());
@@ -265,6 +264,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
+                            return;
                         }
                         transform.Find("Counterable").gameObject.SetActive(distanceToPlayer < GetMaxCounterDistance());
                     }
@@ -285,7 +285,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
-                            break;
+                            return;
                         }
                     }
 
@@ -304,7 +304,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
-                            break;
+                            return;
                         }
                     }
 
@@ -327,7 +327,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
-                            break;
+                            return;
                         }
                     }
 
@@ -357,7 +357,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
-                            break;
+                            return;
                         }
                     }
                 }

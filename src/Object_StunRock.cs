@@ -97,6 +97,7 @@ public class Object_StunRock : MonoBehaviour, ICounterable, ITargetableObject {
                         Player.instance.Damage(this, damageInfo);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
+                        return;
                     }
                     transform.Find("Counterable").gameObject.SetActive(distToPlayer < GetMaxCounterDistance());
                 }
@@ -112,7 +113,7 @@ public class Object_StunRock : MonoBehaviour, ICounterable, ITargetableObject {
                         unitTarget.Damage(this, damageInfo);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
-                        break;
+                        return;
                     }
                 }
                 List<Unit> units;
@@ -131,7 +132,7 @@ public class Object_StunRock : MonoBehaviour, ICounterable, ITargetableObject {
                         unitTarget.Damage(this, from.damageInfo);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
-                        break;
+                        return;
                     }
                 }
                 List<Hero> heroList = Hero.instanceList;
@@ -148,7 +149,7 @@ public class Object_StunRock : MonoBehaviour, ICounterable, ITargetableObject {
                         hero.Damage(this, 1);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
-                        break;
+                        return;
                     }
                 }
                 List<Building> buildingList = Building.instanceList;
@@ -162,7 +163,7 @@ public class Object_StunRock : MonoBehaviour, ICounterable, ITargetableObject {
                         building.Damage(this, from.damageInfo);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
-                        break;
+                        return;
                     }
                 }
             }

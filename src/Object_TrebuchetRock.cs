@@ -57,7 +57,7 @@ public class Object_TrebuchetRock : MonoBehaviour, ITargetableObject {
     }
 
     void Update() {
-        float moveAmount = speed * Time.deltaTime;
+        float moveAmount = Mathf.Min(speed * Time.deltaTime, Vector3.Distance(GetPosition(), targetPos));
         flyingEuler.z += 1440f * Time.deltaTime;
         transform.localEulerAngles = flyingEuler;
         transform.position += aimVector * moveAmount;
@@ -65,7 +65,7 @@ public class Object_TrebuchetRock : MonoBehaviour, ITargetableObject {
         localScale.y += sizeChanger * Time.deltaTime;
         transform.localScale = localScale;
         // Impact triggers within 10 units, because a 500-per-second rock can step past the exact
-        // point. If a frame's step jumps the whole 10-unit window, the rock never lands.
+        // point. The step is capped at the remaining distance, so a long frame still lands.
         if (Vector3.Distance(GetPosition(), targetPos) < 10f) {
             float aoeSize = 35f;
             List<ITargetable> units = Unit.GetUnitsInsideAoeArea(GetPosition(), aoeSize, damageIsEnemy);

@@ -105,6 +105,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
 
 							DestroySelf();
 							GameHandler.counterList.Remove(this);
+							return;
 						}
 						// The counter hint is shown only while the player is within 40 units
 						// (GetMaxCounterDistance).
@@ -128,7 +129,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
 
 						GameHandler.counterList.Remove(this);
 
-						break;
+						return;
 					}
 				}
 
@@ -147,7 +148,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
 
 						GameHandler.counterList.Remove(this);
 
-						break;
+						return;
 					}
 				}
 
@@ -171,7 +172,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
 
 						GameHandler.counterList.Remove(this);
 
-						break;
+						return;
 					}
 				}
 			}

@@ -63,7 +63,7 @@ public class Object_Twitch_MeteorShower_Rock : MonoBehaviour, ITargetableObject 
 	}
 
 	private void Update() {
-		float moveAmount = speed * Time.deltaTime;
+		float moveAmount = Mathf.Min(speed * Time.deltaTime, Vector3.Distance(GetPosition(), targetPos));
 		// Four full turns per second.
 		flyingEuler.z += 360 * 4 * Time.deltaTime;
 		transform.localEulerAngles = flyingEuler;

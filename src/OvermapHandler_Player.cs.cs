@@ -38,6 +38,10 @@ public class OvermapHandler_Player : MonoBehaviour {
         OnChangeInput();
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void OnChangeInput() {
         buttonSpriteRenderer.sprite = InputHandler.GetSprite(InputHandler.ButtonAction.Menu_Select);
     }

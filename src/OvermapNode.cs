@@ -472,7 +472,6 @@ public class OvermapNode {
     }
     public void UpgradeRecruitSpeed(float newSoldierSpawnTimerMax) {
         soldierSpawnTimerMax = newSoldierSpawnTimerMax;
-        soldierSpawnTimerMax = 0.1f; // fast speed
     }
     public void UpgradeGoldGenerateSpeed(float newGoldGenerateSpeed) {
         goldGenerateTimerMax = newGoldGenerateSpeed;

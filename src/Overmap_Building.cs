@@ -33,8 +33,8 @@ public class Overmap_Building : IArmyHolder, IOvermapBattleable
         this.type = type;
         progress = 0;
         this.upgradeLevel = 0;
-        // Starts with a garrison of 20 soldiers, while GetSoldierAmountMax reports 10.
-        army = new Army(this, Army.Type.Convoy, 20);
+        // Starts with a full garrison, as reported by GetSoldierAmountMax.
+        army = new Army(this, Army.Type.Convoy, GetSoldierAmountMax());
     }
 
     /// <summary>

@@ -22,6 +22,8 @@ public class PushAway : MonoBehaviour
         transform.position += -(col.transform.position - transform.position).normalized * 10;
         // Only one of the pair moves, because the other skips its own enter event until its next
         // Update clears the flag.
-        col.transform.GetComponent<PushAway>().ignoreNext = true;
+        PushAway other = col.transform.GetComponent<PushAway>();
+        if (other != null)
+            other.ignoreNext = true;
     }
 }

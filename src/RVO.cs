@@ -306,6 +306,7 @@ public class NRVOAgent
 			float lastScaling = 0;
 
 			bool foundValidScaling = false;
+			Vector2 bestSolution = Vector2.zero;
 
 			int steps = 0;
 			while (maximum - minimum > 0.01F)
@@ -331,6 +332,7 @@ public class NRVOAgent
 					
 				if (valid) {
 					foundValidScaling = true;
+					bestSolution = solution;
 					maximum = scaling;
 				} else {
 					minimum = scaling;
@@ -338,6 +340,7 @@ public class NRVOAgent
 				lastScaling = scaling;
 			}
 			if (foundValidScaling) {
+				solution = bestSolution;
 				if (debug) {
 					DrawCross (solution, Color.cyan, 1.0f);
 				}

@@ -9,7 +9,7 @@ public class Test_MoveBackground : MonoBehaviour {
 
 	void Update() {
         transform.position += new Vector3(-1, 0) * 60f * Time.deltaTime;
-		if (transform.position.y <= -200f) {
+		if (transform.position.x <= -200f) {
             transform.position = new Vector3(100, -151);
 		}
 	}

@@ -15,6 +15,7 @@ public class Window_BuildingInfo : MonoBehaviour {
 
     private Overmap_Building overmapBuilding;
     private bool isBuilding;
+    private MyUtils.DelVoid changeLanguageHandler;
 
     private void Awake() {
         // If the main menu has not initialised yet, instance stays unset and the static Show/Hide
@@ -34,8 +35,9 @@ public class Window_BuildingInfo : MonoBehaviour {
             transform.Find("BuildBar").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Building).ToUpper();
         };
         changeLanguage();
-        // The handler is subscribed and never removed, so it keeps a reference to this panel after
-        // the panel is destroyed.
+        // The handler is subscribed here and removed in OnDestroy, so it does not keep this panel
+        // referenced.
+        changeLanguageHandler = changeLanguage;
         Localization.onChangeLanguage += changeLanguage;
 
         // The panel hides itself only after the labels are set. Awake still runs for an inactive
@@ -55,6 +57,11 @@ public class Window_BuildingInfo : MonoBehaviour {
 
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= changeLanguageHandler;
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     private void Event_Callback(Event_Trigger trigger, object obj) {

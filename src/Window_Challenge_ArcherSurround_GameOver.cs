@@ -117,9 +117,10 @@ public class Window_Challenge_ArcherSurround_GameOver : MonoBehaviour {
         transform.Find("Medal").GetComponent<Image>().sprite = medalSprite;
         if (medalSprite == null) {
             // With no medal, the image is made fully transparent instead of showing an empty
-            // sprite. The alpha is never set back to 1, so a later show with a medal stays
-            // invisible unless the colour is reset elsewhere.
+            // sprite. The alpha is set back to 1 when a medal is shown.
             transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        } else {
+            transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 1);
         }
 
         // Total Stats

@@ -24,9 +24,10 @@ public class Window_Challenge_ArcherSurround_Info : MonoBehaviour
     private void Show_Instance(int personalBestScore, bool showSilverTimer, bool showGoldTimer) {
         gameObject.SetActive(true);
 
-        // With no earlier score the PersonalBest text is hidden. It is never switched back on
-        // here, so a later Show with a score keeps it hidden.
+        // With no earlier score the PersonalBest text is hidden. A later Show with a score
+        // switches it back on.
         if (personalBestScore > 0) {
+            transform.Find("PersonalBest").gameObject.SetActive(true);
             transform.Find("PersonalBest").GetComponent<Text>().text = Localization.GetString(Localization.Key.PersonalBest, "" + personalBestScore);
         } else {
             transform.Find("PersonalBest").gameObject.SetActive(false);

@@ -114,10 +114,12 @@ public class Window_Challenge_Bleeding_GameOver : MonoBehaviour
         transform.Find("UpgradeTokenText").GetComponent<Text>().text = "+" + addUpgradeTokens;
 
         transform.Find("Medal").GetComponent<Image>().sprite = medalSprite;
-        // A null sprite means no medal. Alpha is set to 0 to hide the empty image, but it is never
-        // set back to opaque, so a later Show with a medal stays invisible.
+        // A null sprite means no medal. Alpha is set to 0 to hide the empty image, and set back to
+        // opaque when a medal is shown.
         if (medalSprite == null) {
             transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        } else {
+            transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 1);
         }
 
         Transform totalStats = transform.Find("TotalStats");

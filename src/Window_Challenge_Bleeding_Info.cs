@@ -25,6 +25,7 @@ public class Window_Challenge_Bleeding_Info : MonoBehaviour {
         gameObject.SetActive(true);
 
         if (personalBestScore > 0) {
+            transform.Find("PersonalBest").gameObject.SetActive(true);
             transform.Find("PersonalBest").GetComponent<Text>().text = Localization.GetString(Localization.Key.PersonalBest, "" + personalBestScore);
         } else {
             transform.Find("PersonalBest").gameObject.SetActive(false);

@@ -104,9 +104,11 @@ public class Window_Challenge_ProvideSupport_GameOver : MonoBehaviour {
 		transform.Find("UpgradeTokenText").GetComponent<Text>().text = "+" + addUpgradeTokens;
 		transform.Find("Medal").GetComponent<Image>().sprite = medalSprite;
 		// A null sprite would draw a white box, so the image is made fully transparent instead.
-		// The alpha is never reset here, so a later show with a medal stays invisible.
+		// The alpha is restored when a medal is given, since the panel may be reused.
 		if (medalSprite == null) {
 			transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 0);
+		} else {
+			transform.Find("Medal").GetComponent<Image>().color = new Color(1, 1, 1, 1);
 		}
 
 		Transform statsTransform = transform.Find("TotalStats");

@@ -22,10 +22,10 @@ public class Window_Challenge_ProvideSupport_Info : MonoBehaviour {
 
 		// Zero or less means no personal best yet, so the label is hidden rather than showing 0.
 		if (personalBestScore > 0) {
+			transform.Find("PersonalBest").gameObject.SetActive(true);
 			transform.Find("PersonalBest").GetComponent<Text>().text = Localization.GetString(Localization.Key.PersonalBest, new string[] { "" + personalBestScore });
 		} else {
-			// Once hidden the label is never reactivated here, even if a later show has a best
-			// score.
+			// Hidden until a later show has a best score.
 			transform.Find("PersonalBest").gameObject.SetActive(false);
 		}
 

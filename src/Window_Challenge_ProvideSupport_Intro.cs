@@ -31,6 +31,10 @@ public class Window_Challenge_ProvideSupport_Intro : MonoBehaviour {
 		OnChangeInput();
 	}
 
+	private void OnDestroy() {
+		InputHandler.onChangeInput -= OnChangeInput;
+	}
+
 	private void Update() {
 		if (InputHandler.GetButton(InputHandler.ButtonAction.Dash)) {
 			// Fills at 2 per second, so holding Dash for 0.5s completes the bar.

@@ -50,6 +50,10 @@ public class Window_Challenge_SuperSelf_Intro : MonoBehaviour {
         OnChangeInput();
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
 
     /*
 	 * Update

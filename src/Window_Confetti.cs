@@ -55,8 +55,8 @@ public class Window_Confetti : MonoBehaviour {
 
     public void Show_Instance () {
         transform.gameObject.SetActive(true);
-        // A new list each show; pieces from an earlier show stay as children but are no longer
-        // updated.
+        // A new list each show; pieces from an earlier show are destroyed first.
+        MyUtils.DestroyChildren(container);
         confettiList = new System.Collections.Generic.List<Confetti>();
 
         // An initial burst of 100 so the screen isn't empty at first.

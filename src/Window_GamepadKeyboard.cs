@@ -32,6 +32,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
     private bool b_AutoTrim;
 
     private KeyInfo[,] keyInfoArr;
+    private MyUtils.DelVoid setFontsHandler;
 
     private void Awake() {
         // Awake runs while the object is still active, which registers the instance and the
@@ -49,9 +50,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
             transform.Find("Delete").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Delete);
         };
         SetFonts();
-        // The handler is never removed, so the delegate keeps this object referenced after it is
-        // destroyed.
-        Localization.onChangeLanguage += SetFonts;
+        // The handler is removed in OnDestroy so the delegate does not keep this object referenced
+        // after it is destroyed.
+        setFontsHandler = SetFonts;
+        Localization.onChangeLanguage += setFontsHandler;
 
         buttons = transform.Find("Buttons");
         cursorMenu = new CursorMenu();
@@ -62,6 +64,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
         cursorMenu.SelectFirstAction();
 
         Hide_Instance();
+    }
+
+    private void OnDestroy() {
+        if (setFontsHandler != null) Localization.onChangeLanguage -= setFontsHandler;
     }
 
     /// <summary>

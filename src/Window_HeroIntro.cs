@@ -11,6 +11,8 @@ public class Window_HeroIntro : MonoBehaviour {
 
     public Transform pfWindow_HeroIntro_SkillItem;
 
+    private MyUtils.DelVoid setFontsHandler;
+
     private void Awake() {
         instance = this;
 
@@ -22,6 +24,7 @@ public class Window_HeroIntro : MonoBehaviour {
         };
         SetFonts();
         Localization.onChangeLanguage += SetFonts;
+        setFontsHandler = SetFonts;
 
         // Hidden at the end of Awake, so the language hook is already registered before the window
         // starts inactive.
@@ -36,6 +39,11 @@ public class Window_HeroIntro : MonoBehaviour {
         // Subscribed in Start, which runs only after the object is first enabled. Show_Instance
         // calls OnChangeInput directly so the icon is always current when shown.
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= setFontsHandler;
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     public static void Hide() {
@@ -75,6 +83,7 @@ public class Window_HeroIntro : MonoBehaviour {
             // Text
             skillTransform.Find("Name").GetComponent<Text>().font = Localization.GetFont();
             skillTransform.Find("Name").GetComponent<Text>().text = Hero_ActionInfo.GetName(actionInfo.type);
+            skillTransform.Find("Description").GetComponent<Text>().font = Localization.GetFont();
             skillTransform.Find("Description").GetComponent<Text>().text = Hero_ActionInfo.GetDescription(actionInfo.type);
 
             skillNumber++;

@@ -508,6 +508,7 @@ public class Window_HeroOrders : MonoBehaviour {
     }
     private void DeleteHeroRegionLines() {
         foreach (GameObject o in heroRegionLinesList) {
+            if (o != null) o.transform.SetParent(null, false);
             Destroy(o);
         }
         heroRegionLinesList.Clear();

@@ -25,10 +25,12 @@ public class Window_Info : MonoBehaviour {
     private Text liveFriendlyCounterText;
     private Text liveEnemyCounterText;
 
+    private MyUtils.DelVoid localizationFunction;
+
     private void Awake() {
         instance = this;
 
-        MyUtils.DelVoid localizationFunction = () => {
+        localizationFunction = () => {
             transform.Find("MessageText").GetComponent<Text>().font = Localization.GetFont(Localization.Key.KnightJoinedEnemies);
             transform.Find("Units").Find("LiveCounters").Find("Label_LiveUnits").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_Respawn").GetComponent<Text>().font = Localization.GetFont();
@@ -37,8 +39,8 @@ public class Window_Info : MonoBehaviour {
             transform.Find("Label_Respawn").GetComponent<Text>().text = Localization.GetString(Localization.Key.Respawn).ToUpper();
         };
         localizationFunction();
-        // Re-applies fonts and label text whenever the language changes. The handler is never
-        // removed, so it still points at this object after it is destroyed.
+        // Re-applies fonts and label text whenever the language changes. The handler is
+        // removed in OnDestroy.
         Localization.onChangeLanguage += localizationFunction;
 
         unitsContainer = transform.Find("Units");
@@ -57,6 +59,10 @@ public class Window_Info : MonoBehaviour {
         HideLiveCounters();
 
         Event_Speaker.Add_Listener(Event_Callback, "Window_Info");
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= localizationFunction;
     }
 
     void Start() {

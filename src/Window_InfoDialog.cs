@@ -11,6 +11,7 @@ public class Window_InfoDialog : MonoBehaviour {
 
     private CursorMenu cursorMenu;
     private MyUtils.DelVoid clickFunc;
+    private MyUtils.DelVoid localizationFunc;
 
     private Text uiText;
 
@@ -19,7 +20,7 @@ public class Window_InfoDialog : MonoBehaviour {
 
         GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        MyUtils.DelVoid localizationFunc = () => {
+        localizationFunc = () => {
             transform.Find("Ok").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Ok").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Ok).ToUpper();
         };
@@ -57,6 +58,12 @@ public class Window_InfoDialog : MonoBehaviour {
 
     private void Update() {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy() {
+        if (localizationFunc != null) {
+            Localization.onChangeLanguage -= localizationFunc;
+        }
     }
 
     private void Show_Instance(string text, MyUtils.DelVoid clickFunc) {

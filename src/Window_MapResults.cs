@@ -36,6 +36,8 @@ public class Window_MapResults : MonoBehaviour {
     private int twitchGold, twitchExperience;
     private List<string> twitchGold_UsernameList, twitchExperience_UsernameList;
 
+    private MyUtils.DelVoid updateTextHandler;
+
     private void Awake() {
         
         // Skipped until the overmap has initialised, so instance stays unset and Show or IsVisible
@@ -63,9 +65,10 @@ public class Window_MapResults : MonoBehaviour {
             transform.Find("Info")             .Find("GoldScavenged")  .Find("Label") .GetComponent<Text>().text = Localization.GetString(Localization.Key.Gold          ).ToUpper() + ":";
         };
         UpdateText();
-        // Re-runs the label refresh whenever the language changes; it is never unsubscribed here,
-        // so the handler outlives a destroyed window.
+        // Re-runs the label refresh whenever the language changes; it is unsubscribed in
+        // OnDestroy.
         Localization.onChangeLanguage += UpdateText;
+        updateTextHandler = UpdateText;
         instance = this;
         transform.localPosition = Vector3.zero;
 
@@ -470,11 +473,13 @@ public class Window_MapResults : MonoBehaviour {
     }
 
     /// <summary>
-    /// Detaches from the static chat events so they do not keep calling into a destroyed window.
+    /// Detaches from the static events so they do not keep calling into a destroyed window.
     /// </summary>
     private void OnDestroy() {
         TwitchIrc_Single.onGoldDrop -= OnGoldDrop;
         TwitchIrc_Single.onExperienceDrop -= OnExperienceDrop;
+        InputHandler.onChangeInput -= OnChangeInput;
+        if (updateTextHandler != null) Localization.onChangeLanguage -= updateTextHandler;
     }
 
 

@@ -35,6 +35,10 @@ public class Window_Message : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Update() {
         if (autoClickFunc == null) {
             if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) {

@@ -35,6 +35,9 @@ public class Window_MultipleActions : MonoBehaviour {
 	private void Start() {
 		InputHandler.onChangeInput += OnChangeInput;
 	}
+	private void OnDestroy() {
+		InputHandler.onChangeInput -= OnChangeInput;
+	}
 
 	private MyUtils.DelVoid SetBackgroundVisibility( Transform transform, bool visibility ) {
 		return delegate() {

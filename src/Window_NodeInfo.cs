@@ -17,6 +17,7 @@ public class Window_NodeInfo : MonoBehaviour {
     private Text goldText;
     private Text defenseText;
     private Image upgradeImage;
+    private MyUtils.DelVoid updateText;
 
     /// <summary>
     /// Awake caches the child lookups and hides the panel, so it starts inactive until Show is
@@ -28,7 +29,7 @@ public class Window_NodeInfo : MonoBehaviour {
 
         // Button captions are set from a handler so a language change can rewrite both font and
         // text without reopening the panel.
-        MyUtils.DelVoid updateText = () => {
+        updateText = () => {
             transform.Find("RecruitKnightsBtn").Find("RBText").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("ButtonBack").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("ButtonGiveUnits").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -42,7 +43,7 @@ public class Window_NodeInfo : MonoBehaviour {
 
         updateText();
 
-        // The handler is added here and never removed in this class.
+        // The handler is added here and removed in OnDestroy.
         Localization.onChangeLanguage += updateText;
 
         upgradeImage = transform.Find("UpgradeIcon").GetComponent<Image>();
@@ -71,6 +72,11 @@ public class Window_NodeInfo : MonoBehaviour {
 
     void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= updateText;
     }
 
     /// <summary>
@@ -153,7 +159,7 @@ public class Window_NodeInfo : MonoBehaviour {
             Hide_Instance();
         }
 
-        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Next)) {
+        if (overmapNode.type == OvermapNode.Type.Castle && InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Next)) {
             // Recruit hero
             Window_RecruitHero.Show(overmapNode);
             Hide_Instance();

@@ -113,6 +113,10 @@ public class OvermapTests : GameTest
         Assert.True(Find("Window_NodeInfo").activeSelf);
         Assert.True(Shows("Window_NodeInfo/Type: Hideout"));
         Assert.False(OvermapControls.isEnabled);
+        // Knights are hired at castles only: here the next tab stays shut.
+        Press("PageDown");
+        Assert.True(Find("Window_NodeInfo").activeSelf);
+        Assert.False(Find("Window_RecruitHero").activeSelf);
 
         // Give and take: ten soldiers at a time (the tutorial left the hero 50).
         Army army = GameState.playerInfo.GetArmy();

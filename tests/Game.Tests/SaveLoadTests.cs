@@ -167,6 +167,7 @@ public class SaveLoadTests : GameTest
     public void ContinueLoadsTheNewestSaveWithTheSameState()
     {
         if (RunFresh()) return;
+        OvermapMap.PlayerRegions.Add(5);
         Boot();
         NewCampaignWithoutFriendlyWeapon8();
 
@@ -178,20 +179,25 @@ public class SaveLoadTests : GameTest
         Assert.True(GameState.overmapUpgrades.TryUpgradeSquads());
         Assert.True(GameState.overmapUpgrades.TryUpgradeMaxArmy());
         OvermapNode hideout = Overmap.overmapNodePlayerHideout;
-        // Two knights to hire at the hideout (it has none of its own).
-        hideout.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 1, 0, 0, 0, 0, 20, .5f));
-        hideout.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 2, 1, 0, 0, 0, 20, .5f));
+        // Two knights to hire at a castle of the player's, in place of its own.
+        OvermapNode ownCastle = Overmap.regionList[5].castle;
+        ownCastle.heroRecruitInfoList.Clear();
+        ownCastle.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 1, 0, 0, 0, 0, 20, .5f));
+        ownCastle.heroRecruitInfoList.Add(new Hero_Recruit_Info(false, 2, 1, 0, 0, 0, 20, .5f));
         WalkTo(new Vector2(744.5f, 45f));
         RunTimeUntil(() => GameState.GetGold() >= 300 && hideout.GetArmy().soldierAmount >= 30, 1500);
         Press("Space");
         Press("C");
         Press("C");
-        // Next: the knights for hire; the first one is hired.
+        Press("Z");
+        // At the castle, the next tab: the knights for hire; the first one is hired.
+        WalkTo((Vector2)ownCastle.GetPosition() + new Vector2(10f, 0f));
+        Press("Space");
         Press("PageDown");
         Assert.True(Find("Window_RecruitHero").activeSelf);
         Press("Space");
         Overmap_Hero knight = Assert.Single(Overmap.heroList.FindAll(hero => !hero.IsPlayer()));
-        Assert.Single(hideout.heroRecruitInfoList);
+        Assert.Single(ownCastle.heroRecruitInfoList);
         // The village, the player's (as when taken), upgraded.
         OvermapNode village = Overmap.regionList[0].nodeList[0];
         village.ChangeTeamIsEnemy(false);
@@ -262,7 +268,7 @@ public class SaveLoadTests : GameTest
         Assert.Equal(knight.GetMaxSoldierAmount(), loadedKnight.GetMaxSoldierAmount());
         Assert.Equal(knight.heroInfo.actionInfoList.ConvertAll(action => action.type), loadedKnight.heroInfo.actionInfoList.ConvertAll(action => action.type));
         Assert.IsType<Hero_ActionInfo_FovAttack>(loadedKnight.heroInfo.actionInfoList[0]);
-        Assert.Equal(2, Assert.Single(hideout.heroRecruitInfoList).heroInfo.level);
+        Assert.Equal(2, Assert.Single(Overmap.regionList[5].castle.heroRecruitInfoList).heroInfo.level);
         Assert.Equal(Overmap_Building.Type.Trebuchet, Assert.Single(Overmap.buildingList).type);
         Assert.Equal(convoySoldiersMax, Overmap.convoyList.ConvertAll(convoy => convoy.GetSoldierAmountMax()));
         Assert.Contains(Overmap.convoyList, convoy => convoy.from == Overmap.regionList[1].castle && convoy.to == hideout && convoy.GetSoldierAmountMax() == 40);

@@ -18,6 +18,8 @@ public class Window_OvermapBuilding : MonoBehaviour {
 
 	private Dir activeDir;
 
+	private MyUtils.DelVoid localizeFunc;
+
 	private void Awake () {
 		// Before the main menu has initialised, Awake returns early: no instance is registered and
 		// the window is neither localized nor hidden.
@@ -29,7 +31,7 @@ public class Window_OvermapBuilding : MonoBehaviour {
 		transform.GetComponent<RectTransform> ().anchoredPosition = Vector2.zero;
 
 		//Localize:
-		MyUtils.DelVoid localizeFunc = delegate() {
+		localizeFunc = delegate() {
 			transform.Find ("BtnUp").Find ("Text").GetComponent<Text> ().font = Localization.GetFont ();
 			transform.Find ("BtnLeft").Find ("Text").GetComponent<Text> ().font = Localization.GetFont ();
 			transform.Find ("BtnRight").Find ("Text").GetComponent<Text> ().font = Localization.GetFont ();
@@ -39,8 +41,7 @@ public class Window_OvermapBuilding : MonoBehaviour {
 			transform.Find ("BtnRight").Find ("Text").GetComponent<Text> ().text = Localization.GetString (Localization.Key.Building_Mine).ToUpper ();
 		};
 		localizeFunc ();
-		// The handler is added and never removed, so each Awake that gets this far adds one more
-		// subscriber.
+		// The handler is added here and removed again in OnDestroy.
 		Localization.onChangeLanguage += localizeFunc;
 
 		//Init:
@@ -61,6 +62,13 @@ public class Window_OvermapBuilding : MonoBehaviour {
 
 	private void Start () {
 		InputHandler.onChangeInput += OnChangeInput;
+	}
+
+	private void OnDestroy () {
+		if (localizeFunc != null) {
+			Localization.onChangeLanguage -= localizeFunc;
+		}
+		InputHandler.onChangeInput -= OnChangeInput;
 	}
 
 	private void Update () {

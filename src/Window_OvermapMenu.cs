@@ -13,6 +13,8 @@ public class Window_OvermapMenu : MonoBehaviour {
 
 	private CursorMenu cursorMenu;
 
+	private MyUtils.DelVoid localizeFunc;
+
 	private void Awake () {
 		if (!MainMenuHandler.alreadyInit) {
 			return;
@@ -22,7 +24,7 @@ public class Window_OvermapMenu : MonoBehaviour {
 		transform.GetComponent<RectTransform> ().anchoredPosition = Vector2.zero;
 
 		//Localize:
-		MyUtils.DelVoid localizeFunc = delegate() {
+		localizeFunc = delegate() {
 			transform.Find ("Label_Menu").GetComponent<Text> ().font = Localization.GetFont ();
 			transform.Find ("Resume").Find ("Text").GetComponent<Text> ().font = Localization.GetFont ();
 			transform.Find ("Save").Find ("Text").GetComponent<Text> ().font = Localization.GetFont ();
@@ -123,6 +125,12 @@ public class Window_OvermapMenu : MonoBehaviour {
 		FogOfWarRenderTextureSave.Save();
 		Hide_Instance ();
 		window_Options.Show ();
+	}
+
+	private void OnDestroy () {
+		if (localizeFunc != null) {
+			Localization.onChangeLanguage -= localizeFunc;
+		}
 	}
 
 	private void Update () {

@@ -5,13 +5,14 @@ using UnityEngine.UI;
 public class Window_Play : MonoBehaviour, IMainMenuWindow
 {
 	private CursorMenu cursorMenu;
+	private MyUtils.DelVoid localizeFunc;
 
 	private void Awake()
 	{
 		transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
 		//Localize:
-		MyUtils.DelVoid localizeFunc = delegate () {
+		localizeFunc = delegate () {
 			transform.Find("Continue").Find("Text").GetComponent<Text>().font = Localization.GetFont();
 			transform.Find("NewGame").Find("Text").GetComponent<Text>().font = Localization.GetFont();
 			transform.Find("NewGame").Find("Text2").GetComponent<Text>().font = Localization.GetFont();
@@ -51,6 +52,11 @@ public class Window_Play : MonoBehaviour, IMainMenuWindow
 
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
+	}
+
+	private void OnDestroy()
+	{
+		Localization.onChangeLanguage -= localizeFunc;
 	}
 
 	private void Start()

@@ -51,6 +51,10 @@ public class Window_PlayerUpgrades : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {
         return () => transform.Find(transformName).Find("Background").gameObject.SetActive(visibility);
     }

@@ -32,6 +32,7 @@ public class Window_PressAnyButton : MonoBehaviour, IMainMenuWindow {
         };
         func();
         //Keep track of when the language is changed and update accordingly
+        changeLanguageFunc = func;
         Localization.onChangeLanguage += func;
 
         //Blink scale animation
@@ -104,6 +105,14 @@ public class Window_PressAnyButton : MonoBehaviour, IMainMenuWindow {
         widget.anchoredPosition = Vector2.zero;
     }
 
+    private void OnDestroy() {
+        if(changeLanguageFunc != null) {
+            Localization.onChangeLanguage -= changeLanguageFunc;
+        }
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     public RectTransform widget;
     private static bool skipToMainMenu = false;
+    private MyUtils.DelVoid changeLanguageFunc;
 }

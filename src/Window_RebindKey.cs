@@ -7,6 +7,8 @@ using Rewired;
  * */
 public class Window_RebindKey : MonoBehaviour, IMainMenuWindow {
 
+    private MyUtils.DelVoid func;
+
     /*
      * Function called at setup
      * */
@@ -16,7 +18,7 @@ public class Window_RebindKey : MonoBehaviour, IMainMenuWindow {
         transform.GetComponent<RectTransform>().offsetMin = Vector2.zero;
         transform.GetComponent<RectTransform>().offsetMax = Vector2.zero;
 
-        MyUtils.DelVoid func = delegate () {
+        func = delegate () {
             transform.Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.PressKeyToBind).ToUpper();
         };
@@ -33,6 +35,10 @@ public class Window_RebindKey : MonoBehaviour, IMainMenuWindow {
      * Update is called once per frame
      * */
     void Update() {
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= func;
     }
 
     public void Show() {

@@ -41,13 +41,20 @@ public class Window_Reinforcements : MonoBehaviour {
     /// while visible.
     /// </summary>
     private bool bAlreadyFlashedReinforcements = false;
+
+    private MyUtils.DelVoid refreshLanguage;
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage-=refreshLanguage;
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
     
     private void Awake() {
         instance = this;
         
-        // Kept as a delegate so a language change can rerun it; it stays subscribed and is never
-        // removed.
-        MyUtils.DelVoid refreshLanguage=delegate () {
+        // Kept as a delegate so a language change can rerun it; it stays subscribed until the
+        // window is destroyed.
+        refreshLanguage=delegate () {
             transform.Find("PressToRequestReinforcements").GetComponent<Text>().font=Localization.GetFont();
             transform.Find("PressToRequestReinforcements").GetComponent<Text>().text=Localization.GetString(Localization.Key.Reinforcements).ToUpper();
         };

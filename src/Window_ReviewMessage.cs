@@ -8,10 +8,11 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
 
     private CursorMenu cursorMenu;
     public GameObject worldLogo;
+    private MyUtils.DelVoid refreshLanguage;
 
     private void Awake () {
         GetComponent<RectTransform>().anchoredPosition=Vector2.zero;
-        MyUtils.DelVoid refreshLanguage=delegate () {
+        refreshLanguage=delegate () {
             transform.Find("OpenSteamPage").Find("Text").GetComponent<Text>().font=Localization.GetFont();
             transform.Find("Quit").Find("Text").GetComponent<Text>().font=Localization.GetFont();
             transform.Find("ReviewTextRelease").GetComponent<Text>().font=Localization.GetFont();
@@ -52,6 +53,10 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
 
     private void Update () {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy () {
+        Localization.onChangeLanguage-=refreshLanguage;
     }
 
     private void Click_OpenSteamPage () {

@@ -14,11 +14,12 @@ public class Window_SecondChance : MonoBehaviour {
     private Transform barIn;
     private Vector3 barScale;
     private Text messageText;
+    private MyUtils.DelVoid refreshLanguage;
 
     private void Awake () {
         instance=this;
         transform.localPosition=Vector3.zero;
-        MyUtils.DelVoid refreshLanguage=delegate () {
+        refreshLanguage=delegate () {
             transform.Find("Bar").Find("Text").GetComponent<Text>().font=Localization.GetFont();
             transform.Find("SecondChanceText").GetComponent<Text>().font=Localization.GetFont();
             transform.Find("Bar").Find("Text").GetComponent<Text>().text=Localization.GetString(Localization.Key.FightForYourLife).ToUpper();
@@ -36,6 +37,10 @@ public class Window_SecondChance : MonoBehaviour {
         Hide_Instance ();
     }
     
+    private void OnDestroy () {
+        Localization.onChangeLanguage-=refreshLanguage;
+    }
+
     public static void SetMessage (string text, Color color) {
         instance.messageText.font=Localization.GetFont();
         instance.messageText.text=text;

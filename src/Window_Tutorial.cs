@@ -38,6 +38,7 @@ public class Window_Tutorial : MonoBehaviour {
     }
 
     private State state;
+    private MyUtils.DelVoid update;
 
 
 
@@ -60,7 +61,7 @@ public class Window_Tutorial : MonoBehaviour {
 
         // Reapplies fonts and texts for the current language, and runs again each time it is
         // invoked by the two events subscribed below.
-        MyUtils.DelVoid update = delegate () {
+        update = delegate () {
 
             transform.Find("MinionDamage").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Controls").Find("Text_Attack").GetComponent<Text>().font = Localization.GetFont();
@@ -157,6 +158,14 @@ public class Window_Tutorial : MonoBehaviour {
     /// </summary>
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        if (update != null) {
+            Dont_Destroy_Creator.mainThreadCaller -= update;
+            Localization.onChangeLanguage -= update;
+        }
     }
 
     private void Update() {

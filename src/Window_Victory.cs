@@ -12,6 +12,8 @@ public class Window_Victory : MonoBehaviour {
 
     private CursorMenu cursorMenu;
 
+    private MyUtils.DelVoid languageUpdate;
+
     private void Awake() {
         // Skipped until the main menu handler has initialised, so instance stays unset and the
         // static Show, Hide and IsVisible_Static calls would throw on a null instance.
@@ -32,7 +34,7 @@ public class Window_Victory : MonoBehaviour {
 
         // Fonts are set before texts so a language that needs a different font never renders with
         // the old one; the delegate runs once now and again on each language change.
-        MyUtils.DelVoid languageUpdate = delegate () {
+        languageUpdate = delegate () {
             transform.Find("Label_Victory").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("TheEndBtn").Find("Text").GetComponent<Text>().font = Localization.GetFont();
 
@@ -82,6 +84,12 @@ public class Window_Victory : MonoBehaviour {
 
     private void Update() {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy() {
+        if (languageUpdate != null) {
+            Localization.onChangeLanguage -= languageUpdate;
+        }
     }
 
     private void Show_Instance() {

@@ -22,11 +22,12 @@ public class Window_WorkshopShowcase : MonoBehaviour {
     public Transform pfWindow_WorkshopShowcase_Single;
 
     private Transform container;
+    private MyUtils.DelVoid languageUpdate;
 
     private void Awake() {
         instance = this;
 
-        MyUtils.DelVoid languageUpdate = delegate () {
+        languageUpdate = delegate () {
             transform.Find("Label").GetComponent<Text>().text = Localization.GetString(Localization.Key.BrowseWorkshop).ToUpper();
         };
         languageUpdate();
@@ -54,6 +55,11 @@ public class Window_WorkshopShowcase : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= languageUpdate;
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void PrintThumbnails() {
         MyUtils.DestroyChildren(container);
         // Each item takes 108 units of width; with 10 thumbnails the strip is 1080 wide.
@@ -72,6 +78,9 @@ public class Window_WorkshopShowcase : MonoBehaviour {
             // Each item scrolls left at 100 units per second; once past -430 it jumps right by the
             // whole strip width, so items cycle in a continuous loop.
             FunctionUpdater.NewFunc(delegate () {
+                if (rectTransform == null) {
+                    return true;
+                }
                 pos = pos + new Vector2(-100f, 0) * Time.deltaTime;
                 if (pos.x < -430f) {
                     pos += new Vector2(totalWidth, 0);

@@ -266,7 +266,8 @@ public static class Workshop {
 		// the first one loaded, i.e. the subscribed copy.
 		ClearDuplicates();
 		
-		// Callbacks and call results are created again on every call, replacing the earlier ones.
+		// Callbacks and call results are created on the first call only and kept afterwards.
+		if(m_ItemInstalled == null){
 		m_ItemInstalled = Callback < ItemInstalled_t >.Create(OnItemInstalled);
 		m_RemoteStoragePublishedFileSubscribed = Callback < RemoteStoragePublishedFileSubscribed_t >.Create(OnRemoteStoragePublishedFileSubscribed);
 		
@@ -276,6 +277,7 @@ public static class Workshop {
 		OnSubmitItemUpdateResultCallResult = CallResult < SubmitItemUpdateResult_t >.Create(OnSubmitItemUpdateResult);
 		OnRemoteStorageSubscribePublishedFileResultCallResult = CallResult < RemoteStorageSubscribePublishedFileResult_t >.Create(OnRemoteStorageSubscribePublishedFileResult);
 		OnRemoteStorageUnsubscribePublishedFileResultCallResult = CallResult < RemoteStorageUnsubscribePublishedFileResult_t >.Create(OnRemoteStorageUnsubscribePublishedFileResult);
+		}
 		
 		// Workshop_Downloaded_Check itself ends with LoadAll(false), so the flag is what stops the
 		// two from recursing forever.

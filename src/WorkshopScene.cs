@@ -55,6 +55,7 @@ public class WorkshopScene : MonoBehaviour {
     private Transform uploadWorkshop_ThumbnailFileTransform;
     private string uploadWorkshop_ThumbnailFile;
     private List<UploadWorkshopObjectTransform> uploadWorkshopObjectTransformList;
+    private MyUtils.DelVoid setTranslationTextDelegate;
 
     private void Awake() {
         instance = this;
@@ -109,6 +110,7 @@ public class WorkshopScene : MonoBehaviour {
         };
         SetTranslationText();
         Localization.onChangeLanguage += SetTranslationText;
+        setTranslationTextDelegate = SetTranslationText;
 
         transform.Find("WorkshopLoc").GetComponent<Text>().text = Workshop.WORKSHOP_LOC;
 
@@ -194,6 +196,13 @@ public class WorkshopScene : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
         OnChangeInput();
 	}
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        if (setTranslationTextDelegate != null) {
+            Localization.onChangeLanguage -= setTranslationTextDelegate;
+        }
+    }
 
     /// <summary>
     /// All four containers are hidden first, so exactly one is visible after the switch below.
@@ -301,11 +310,11 @@ public class WorkshopScene : MonoBehaviour {
         Transform container = container_UploadWorkshop.Find("LoadedObjects_Mask").Find("Container");
         MyUtils.DestroyChildren(container);
         CursorMenu.Single firstCursorMenuSingle = null;
-        // This is indexed [col, row]. With two rows, the first dimension of 100 caps the grid at
-        // 200 items, and a further item would go out of range.
-        CursorMenu.Single[,] singleArray = new CursorMenu.Single[100, 2];
-
         List<Workshop_Base> workshopBaseList = Workshop.GetAllList_SortDateModified();
+        // This is indexed [col, row]. With two rows, the first dimension holds every column plus
+        // one spare, and is at least 100.
+        CursorMenu.Single[,] singleArray = new CursorMenu.Single[Mathf.Max(100, (workshopBaseList.Count + 1) / 2 + 1), 2];
+
         foreach (Workshop_Base workshopBase in workshopBaseList) {
             Transform singleTransform;
             // Any entry that is not a knight is cast to Workshop_IndividualSprite here.

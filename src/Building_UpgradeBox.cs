@@ -268,9 +268,13 @@ public class Building_UpgradeBox : Building {
 
 
         hideHighlights();
-        // Subscribed here and never removed in the code shown; the null checks in the delegates
+        // Subscribed here and removed in OnDestroy; the null checks in the delegates
         // handle objects that are gone.
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     private void OnChangeInput() {

@@ -19,6 +19,7 @@ public class ChallengesScene : MonoBehaviour {
 
     private CursorMenu cursorMenu;
     private Transform containerMain;
+    private MyUtils.DelVoid refreshLabels;
 
     public static void ShowDLCNotOwned() {
         Transform dlcNotOwned = instance.transform.Find("DLCNotOwned");
@@ -49,7 +50,7 @@ public class ChallengesScene : MonoBehaviour {
         containerMain = transform.Find("Container_Main");
         transform.Find("DLCNotOwned").gameObject.SetActive(false);
 
-        MyUtils.DelVoid refreshLabels = () => {
+        refreshLabels = () => {
             transform.Find("Label_Title").GetComponent<Text>().font = Localization.GetFont();
             containerMain.Find("BtnBack").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             containerMain.Find("BtnSuperSelf").Find("Label").GetComponent<Text>().font = Localization.GetFont();
@@ -97,6 +98,10 @@ public class ChallengesScene : MonoBehaviour {
         } else {
             ShowMain();
         }
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= refreshLabels;
     }
 
     private void Update() {

@@ -20,6 +20,7 @@ public class ChallengesScene_Challenge : MonoBehaviour {
     private ChallengesMode.Challenge activeChallenge;
     private MyUtils.DelVoid funcBack;
     private MyUtils.DelVoid onUpgradeTokensChanged;
+    private MyUtils.DelVoid onChangeLanguage;
 
     public Transform pfChallenges_Upgrade_Single;
 
@@ -41,7 +42,7 @@ public class ChallengesScene_Challenge : MonoBehaviour {
     private void Awake() {
         Setup();
 
-        MyUtils.DelVoid onChangeLanguage = () => {
+        onChangeLanguage = () => {
             transform.Find("BtnBegin").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("BtnBack").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("BtnUpgrades").Find("Label_Upgrades").GetComponent<Text>().font = Localization.GetFont();
@@ -52,6 +53,10 @@ public class ChallengesScene_Challenge : MonoBehaviour {
         };
         onChangeLanguage();
         Localization.onChangeLanguage += onChangeLanguage;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= onChangeLanguage;
     }
 
     private void Update() {

@@ -131,6 +131,7 @@ public class Challenges_Legacy : MonoBehaviour {
         if (refreshLabelsHandler != null) {
             Localization.onChangeLanguage -= refreshLabelsHandler;
         }
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     private void Start() {

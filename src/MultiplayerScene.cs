@@ -22,12 +22,13 @@ public class MultiplayerScene : MonoBehaviour {
 
     private Sub activeSub;
     private CursorMenu cursorMenu;
+    private MyUtils.DelVoid SetTranslationText;
 
     private void Awake() {
         instance = this;
         Multiplayer.Init();
 
-        MyUtils.DelVoid SetTranslationText = delegate () {
+        SetTranslationText = delegate () {
             transform.Find("Main").Find("BtnCreate").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Main").Find("BtnJoin").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Main").Find("BtnBack").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -46,6 +47,10 @@ public class MultiplayerScene : MonoBehaviour {
         cursorMenu.AddCursorAction(2, 1, -1, -1, -1, SetBackgroundVisibility("BtnBack", false), SetBackgroundVisibility("BtnBack", true), Click_Back);
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= SetTranslationText;
     }
 
     private void Start() {

@@ -14,13 +14,14 @@ public class OvermapWindow_Battle : MonoBehaviour {
     private List<Army> rightArmyList;
     private Region region;
     private bool isAttackedByHero;
+    private MyUtils.DelVoid localizeFunc;
 
     private void Awake() {
         if (!MainMenuHandler.alreadyInit) return;
         instance = this;
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        MyUtils.DelVoid localizeFunc = delegate () {
+        localizeFunc = delegate () {
             transform.Find("ButtonFight").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("ButtonBack").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("ButtonFight").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Fight).ToUpper();
@@ -30,6 +31,10 @@ public class OvermapWindow_Battle : MonoBehaviour {
         Localization.onChangeLanguage += localizeFunc;
 
         Hide_Instance();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= localizeFunc;
     }
 
     private void Update() {

@@ -41,6 +41,10 @@ public class Window_Challenge_ArcherSurround_GameOver : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     // Update is called once per frame
     private void Update() {
         cursorMenu.Update();

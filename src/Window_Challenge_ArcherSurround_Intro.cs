@@ -38,6 +38,10 @@ public class Window_Challenge_ArcherSurround_Intro : MonoBehaviour
         OnChangeInput();
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     void Update() {
         if (InputHandler.GetButton( InputHandler.ButtonAction.Dash) ) {
             // Fill rate of 2 per second, so the bar fills after about 0.5 s of unbroken holding.

@@ -44,6 +44,10 @@ public class Window_Challenge_Bleeding_GameOver : MonoBehaviour
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     void Update() {
         cursorMenu.Update();
     }

@@ -34,6 +34,10 @@ public class Window_Challenge_Bleeding_Intro : MonoBehaviour
         OnChangeInput();
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     void Update() {
         if (InputHandler.GetButton( InputHandler.ButtonAction.Dash) ) {
             // Fills at 2 per second, so a full hold takes about 0.5 s.

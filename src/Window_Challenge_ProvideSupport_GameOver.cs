@@ -37,6 +37,10 @@ public class Window_Challenge_ProvideSupport_GameOver : MonoBehaviour {
 		InputHandler.onChangeInput += OnChangeInput;
 	}
 
+	private void OnDestroy() {
+		InputHandler.onChangeInput -= OnChangeInput;
+	}
+
 	private void Update() {
 		cursorMenu.Update();
 	}

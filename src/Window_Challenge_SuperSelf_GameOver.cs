@@ -72,6 +72,10 @@ public class Window_Challenge_SuperSelf_GameOver : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     /*
 	 * Update
 	 * */

@@ -207,10 +207,14 @@ public class Window_CharacterCreator : MonoBehaviour {
         lookMenu.AddRow("Ok", () => Localization.GetString(Localization.Key.Ok), () => string.Empty, null, Click_Ok);
         lookMenu.SetupCursor();
 
-        // The handler is added on every Awake and never removed, as the other windows do.
+        // The handler is added on every Awake and removed in OnDestroy.
         Localization.onChangeLanguage += Refresh;
 
         Hide_Instance();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= Refresh;
     }
 
     private void Show_Instance() {

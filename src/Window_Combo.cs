@@ -20,6 +20,8 @@ public class Window_Combo : MonoBehaviour {
     private Transform directionArrow;
     private GameObject knownCombos;
     private MyUtils.DelVoid singleOnChangeInput;
+    private MyUtils.DelVoid onChangeLanguage;
+    private MyUtils.DelVoid comboTextsOnChangeLanguage;
     private BitmapFontLabel bitmapFontLabelComboName;
     public Transform pfWindow_Combo_Item;
 
@@ -37,7 +39,7 @@ public class Window_Combo : MonoBehaviour {
         transform.localPosition = Vector3.zero;
         // Rebuilt on every language change so the header font and text follow the current
         // localization.
-        MyUtils.DelVoid onChangeLanguage = () => {
+        onChangeLanguage = () => {
             transform.Find("KnownCombos").Find("_0").Find("Label").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("KnownCombos").Find("_0").Find("Label").GetComponent<Text>().text = Localization.GetString(Localization.Key.KnownCombos);  // Known Combos
         };
@@ -83,6 +85,8 @@ public class Window_Combo : MonoBehaviour {
         // Resetting drops the sprite handlers of destroyed rows so input changes only touch the
         // new rows.
         singleOnChangeInput = null;
+        Localization.onChangeLanguage -= comboTextsOnChangeLanguage;
+        comboTextsOnChangeLanguage = null;
         Transform container = transform.Find("KnownCombos").Find("Container");
         MyUtils.DestroyChildren(container);
 
@@ -99,9 +103,9 @@ public class Window_Combo : MonoBehaviour {
             comboTransform.Find("Text").GetComponent<Text>().font = Localization.GetFont();
             comboTransform.Find("Text").GetComponent<Text>().text = ComboInfo.GetComboText(combo);
             var comboText = comboTransform.Find("Text").GetComponent<Text>();
-            // This handler is never removed, so after a rebuild the null check skips texts whose
+            // This handler is removed on rebuild and in OnDestroy; the null check skips texts whose
             // rows were destroyed.
-            Localization.onChangeLanguage += delegate () {
+            comboTextsOnChangeLanguage += delegate () {
                 if(comboText != null) {
                     comboText.font = Localization.GetFont();
                     comboText.text = ComboInfo.GetComboText(combo);
@@ -142,6 +146,7 @@ public class Window_Combo : MonoBehaviour {
 
             index++;
         }
+        Localization.onChangeLanguage += comboTextsOnChangeLanguage;
 
         // Background height fits the rows: 4 rows gives 30 + 80 = 110.
         transform.Find("KnownCombos").Find("Background").GetComponent<RectTransform>().sizeDelta = new Vector2(220, 30 + 20 * index);
@@ -171,6 +176,14 @@ public class Window_Combo : MonoBehaviour {
      * */
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= onChangeLanguage;
+        Localization.onChangeLanguage -= comboTextsOnChangeLanguage;
     }
 
 

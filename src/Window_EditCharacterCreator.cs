@@ -33,10 +33,14 @@ public class Window_EditCharacterCreator : MonoBehaviour {
         lookMenu.AddRow("Back", () => Localization.GetString(Localization.Key.Back), () => string.Empty, null, Click_Back);
         lookMenu.SetupCursor();
 
-        // The handler is added on every Awake and never removed, as the other windows do.
+        // The handler is added on every Awake and removed in OnDestroy.
         Localization.onChangeLanguage += Refresh;
 
         Hide_Instance();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= Refresh;
     }
 
     private void Show_Instance(string playerName, ISkeleton skeleton, System.Action<ISkeleton> onSave) {

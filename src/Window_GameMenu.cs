@@ -13,6 +13,7 @@ public class Window_GameMenu : MonoBehaviour {
     private CursorMenu cursorMenu;
     private bool paused;
     private float timeScaleBeforePause;
+    private MyUtils.DelVoid localizeFunc;
 
     private void Awake() {
         if (!MainMenuHandler.alreadyInit) {
@@ -22,7 +23,7 @@ public class Window_GameMenu : MonoBehaviour {
         instance = this;
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        MyUtils.DelVoid localizeFunc = delegate () {
+        localizeFunc = delegate () {
             transform.Find("Label_Menu").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Resume").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Options").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -64,6 +65,10 @@ public class Window_GameMenu : MonoBehaviour {
         });
 
         gameObject.SetActive(false);
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= localizeFunc;
     }
 
     private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

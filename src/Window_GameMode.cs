@@ -8,11 +8,12 @@ using UnityEngine.UI;
 public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
 
     private CursorMenu cursorMenu;
+    private MyUtils.DelVoid localizeFunc;
 
     private void Awake() {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        MyUtils.DelVoid localizeFunc = delegate () {
+        localizeFunc = delegate () {
             transform.Find("Campaign").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("NewGamePlus").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Challenges").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -38,6 +39,10 @@ public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
         }
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= localizeFunc;
     }
 
     private void Update() {

@@ -36,6 +36,10 @@ public class Window_HeroInfoList : MonoBehaviour {
         OnChangeInput();
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     public static void Hide() {
         instance.gameObject.SetActive(false);
     }

@@ -40,6 +40,7 @@ public class Window_HeroOrders : MonoBehaviour {
     }
 
     private CursorMenu cursorMenu;
+    private MyUtils.DelVoid OnChangeLanguage;
 
     private void Awake() {
         // Exits early before the main menu has initialised. In that case instance is left unset,
@@ -50,8 +51,8 @@ public class Window_HeroOrders : MonoBehaviour {
 
         GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         // Registered on the language change event, so the labels are refreshed every time the
-        // language changes. The handler is never removed.
-        MyUtils.DelVoid OnChangeLanguage = () => {
+        // language changes. The handler is removed in OnDestroy.
+        OnChangeLanguage = () => {
             transform.Find("Label_NoKnights").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_KnightList").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("RBText").GetComponent<Text>().font = Localization.GetFont();
@@ -101,6 +102,12 @@ public class Window_HeroOrders : MonoBehaviour {
     void Start()
     {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy()
+    {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= OnChangeLanguage;
     }
 
     private void Event_Callback(myNameSpace.Event_Trigger trigger, object obj) {

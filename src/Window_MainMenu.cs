@@ -10,6 +10,7 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow
 {
     public GameObject window_KeyboardDefaultsChanged;
     private CursorMenu cursorMenu;
+    private MyUtils.DelVoid SetFontText;
 
     private void Awake()
     {
@@ -18,7 +19,7 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         // Re-run on every language change, because the font and the upper-cased labels both depend
         // on the current language.
-        MyUtils.DelVoid SetFontText = () =>
+        SetFontText = () =>
         {
             transform.Find("Play").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Options").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -83,6 +84,11 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow
                 window_KeyboardDefaultsChanged.SetActive(true);
             }
         }
+    }
+
+    private void OnDestroy()
+    {
+        Localization.onChangeLanguage -= SetFontText;
     }
 
     private void Update()

@@ -27,6 +27,7 @@ public class Window_Map : MonoBehaviour
     private Text friendlyReinforcementsText;
 
     private MyUtils.DelVoid singleOnChangeInput;
+    private MyUtils.DelVoid SetFontText;
 
     private void Awake()
     {
@@ -39,7 +40,7 @@ public class Window_Map : MonoBehaviour
 
         instance = this;
 
-        MyUtils.DelVoid SetFontText = () =>
+        SetFontText = () =>
         {
             transform.Find("Map").Find("Controls").Find("Squad_X").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Map").Find("Controls").Find("Squad_Y").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -122,6 +123,12 @@ public class Window_Map : MonoBehaviour
     private void Start()
     {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy()
+    {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= SetFontText;
     }
 
     private void Event_Callback(Event trigger, object obj)

@@ -57,6 +57,10 @@ public class Window_Multiplayer_Defense_GameOver : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     // Update is called once per frame
     private void Update() {
         cursorMenu.Update();

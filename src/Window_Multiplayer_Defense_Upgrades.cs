@@ -35,6 +35,10 @@ public class Window_Multiplayer_Defense_Upgrades : MonoBehaviour {
 		InputHandler.onChangeInput += OnChangeInput;
 	}
 
+	private void OnDestroy() {
+		InputHandler.onChangeInput -= OnChangeInput;
+	}
+
 	private void Show_Instance() {
 		// Runs before the delegate is reset and the icons rebuilt, so it only refreshes icons that
 		// are about to be destroyed.

@@ -100,6 +100,10 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
         Hide();
     }
 
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= RefreshAll;
+    }
+
     private void AddRow(string name, DelValue value, DelChange change, MyUtils.DelVoid click) {
         Row row = new Row();
         row.name = name;

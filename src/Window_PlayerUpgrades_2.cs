@@ -45,6 +45,7 @@ public class Window_PlayerUpgrades_2 : MonoBehaviour {
 
     private CursorMenu cursorMenu;
     private MyUtils.DelVoid onChangeInput_ComboButtons;
+    private MyUtils.DelVoid OnChangeLanguage;
 
     public Transform pfWindow_PlayerUpgrades_2_Single;
     public Transform pfWindow_PlayerUpgrades_2_AttributeSingle;
@@ -64,7 +65,7 @@ public class Window_PlayerUpgrades_2 : MonoBehaviour {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         // Fonts and labels are refreshed on every language change through this handler, and
         // applied once immediately below.
-        MyUtils.DelVoid OnChangeLanguage = delegate {
+        OnChangeLanguage = delegate {
             transform.Find("RBText").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_UpgradePoints").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_ComboPoints").GetComponent<Text>().font = Localization.GetFont();
@@ -99,6 +100,11 @@ public class Window_PlayerUpgrades_2 : MonoBehaviour {
         // Subscribed in Start rather than Awake, so it is active only after the object has
         // started.
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= OnChangeLanguage;
     }
 
     /// <summary>

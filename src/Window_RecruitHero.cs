@@ -68,6 +68,7 @@ public class Window_RecruitHero : MonoBehaviour {
     /// Current/Last selected Overmap Node
     /// </summary>
     private OvermapNode overmapNode;
+    private MyUtils.DelVoid func;
 
     /*
      * Function called at setup
@@ -84,7 +85,7 @@ public class Window_RecruitHero : MonoBehaviour {
 
 
         //Set Text
-        MyUtils.DelVoid func = delegate () {
+        func = delegate () {
             transform.Find("Label_NoKnights").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Back").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Cursor").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -131,6 +132,11 @@ public class Window_RecruitHero : MonoBehaviour {
     void Start() {
         //Subscribe to input methods delegates
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Localization.onChangeLanguage -= func;
     }
 
 

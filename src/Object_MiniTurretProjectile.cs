@@ -88,9 +88,8 @@ public class Object_MiniTurretProjectile : MonoBehaviour, ICounterable, ITargeta
                     Player.instance.GetStunned();
                     DestroySelf();
                     GameHandler.counterList.Remove(this);
+                    return;
                 }
-                // This can still run after DestroySelf in the same frame, because Destroy takes
-                // effect at the end of the frame.
                 transform.Find("Counterable").gameObject.SetActive(distToPlayer < GetMaxCounterDistance());
             }
             List<Unit> units;
@@ -99,8 +98,6 @@ public class Object_MiniTurretProjectile : MonoBehaviour, ICounterable, ITargeta
             } else {
                 units = Unit.enemyList;
             }
-            // The shot can hit the player and then a unit in the same frame, since nothing returns
-            // after the player hit.
             foreach (ITargetable unitTarget in units) {
                 if (!unitTarget.CanBeDamagedBy(this)) continue;
                 if (Vector3.Distance(transform.position, unitTarget.GetPosition()) < 5f) {

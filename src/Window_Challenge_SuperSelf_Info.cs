@@ -69,11 +69,11 @@ public class Window_Challenge_SuperSelf_Info : MonoBehaviour {
 
         //Assign personalBest Text
         if (personalBestScore > 0f) {
+            this.transform.Find("PersonalBest").gameObject.SetActive(true);
             this.transform.Find("PersonalBest").GetComponent<Text>().text = Localization.GetString(Localization.Key.PersonalBest, new string[] { MyUtils.GetTimeHMS(personalBestScore) });
         }
         else {
-            // This label is hidden but never turned back on, so once it has been hidden, a later
-            // show with a personal best keeps it hidden.
+            // Hidden until a later show has a personal best.
             this.transform.Find("PersonalBest").gameObject.SetActive(false);
         }
 

@@ -198,11 +198,12 @@ public class Window_Challenge_SuperSelf_GameOver : MonoBehaviour {
         Image img_completeMedal = this.transform.Find("Medal").GetComponent<Image>();
         /*Assign sprite (or empty)*/
         img_completeMedal.sprite = medalSprite;
-        // The colour is only set to transparent here and never set back, so once a run ends
-        // without a medal, later medals stay invisible until something else resets the alpha.
+        // The colour is set to transparent without a medal and back to opaque with one.
         if (medalSprite == null) {
             /*Hide sprite (multiply alpha by 0)*/
             img_completeMedal.color = new Color(1, 1, 1, 0);
+        } else {
+            img_completeMedal.color = new Color(1, 1, 1, 1);
         }
 
         //Assign Stats

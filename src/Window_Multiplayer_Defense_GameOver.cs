@@ -269,11 +269,10 @@ public class Window_Multiplayer_Defense_GameOver : MonoBehaviour {
         Transform totalStatsT = transform.Find("TotalStats");
         totalStatsT.Find("WavesSurvived").GetComponent<Text>().text = "" + wavesSurvived;
 
-        string hours, minutes, seconds, m1, m2, s1, s2, ms1, ms2;
-        MyUtils.GetTimeCharacterStrings(time, out hours, out minutes, out seconds, out m1, out m2, out s1, out s2, out ms1, out ms2);
-        // The format string is seconds + m1 + ":" + m2 + s1, built from the parts
-        // GetTimeCharacterStrings returns.
-        totalStatsT.Find("Time").GetComponent<Text>().text = seconds + m1 + ":" + m2 + s1;
+        string hours10, hours, minutes10, minutes, seconds10, seconds, milliseconds100, milliseconds10, milliseconds;
+        MyUtils.GetTimeCharacterStrings(time, out hours10, out hours, out minutes10, out minutes, out seconds10, out seconds, out milliseconds100, out milliseconds10, out milliseconds);
+        // Minutes and seconds, two digits each, from the digits GetTimeCharacterStrings returns.
+        totalStatsT.Find("Time").GetComponent<Text>().text = minutes10 + minutes + ":" + seconds10 + seconds;
 
         totalStatsT.Find("HighestHitCounter").GetComponent<Text>().text = "" + highestHitCounterTotal;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: a campaign battle from the start: a new campaign on the host's map, its tutorial battle,
+// A campaign battle from the start: a new campaign on the host's map, its tutorial battle,
 // the village attacked, the battle fought and its results taken back to the overmap.
 public abstract class BattleTest : GameTest
 {
@@ -100,7 +100,7 @@ public class BattleTests : BattleTest
         NoExceptions();
     }
 
-    // Issue 17, job 2: the map's walls go into one mesh, a quad a wall, and lose their sprites.
+    // The map's walls go into one mesh, a quad a wall, and lose their sprites.
     [Fact]
     public void TheBattlesWallsAreBuiltIntoOneMesh()
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 13: the Challenges scene from the main menu, the DLC gate before a challenge, the four
+// The Challenges scene from the main menu, the DLC gate before a challenge, the four
 // challenge battles behind it (a test marks the DLC bought), their scores, medals and tokens, and
 // the upgrades, all kept in challenges.chb.
 public class ChallengeTests : BattleTest

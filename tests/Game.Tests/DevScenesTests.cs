@@ -6,7 +6,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Issue 17: the development scenes, each started by its name, run their scripts.
+// The development scenes, each started by its name, run their scripts.
 public class DevScenesTests : GameTest
 {
     [Fact]
@@ -53,7 +53,7 @@ public class DevScenesTests : GameTest
         Assert.True(RunUntil(() => { Thread.Sleep(10); return Shows("Could not contact Azure"); }, 1500));
     }
 
-    // Issue 23: in each RVO experiment four agents cross (10, 10) from four sides; each keeps clear of the others
+    // In each RVO experiment four agents cross (10, 10) from four sides; each keeps clear of the others
     // (their radius is 1) and goes on past the centre.
     [Fact]
     public void TheRvoExperimentsStepTheirAgentsPastOneAnother()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6, job 5: knights. From the start (boot, main menu, Play, New Game, campaign, Use defaults,
+// Knights. From the start (boot, main menu, Play, New Game, campaign, Use defaults,
 // the character creator) on the host's map (OvermapMap), with regions 1, 5 and 6 the player's.
 // The castle of region 5, up the road from the start, offers three knights, as each castle of the
 // map does: level 1, no stat bonus, 20 soldiers, at a cost modifier of .5 (40 gold each).

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: boot, main menu, options and the shared dialogs, from the start.
+// Boot, main menu, options and the shared dialogs, from the start.
 public class MainMenuTests : GameTest
 {
     private bool Selected(string path) { return Find(path + "/Background").activeSelf; }

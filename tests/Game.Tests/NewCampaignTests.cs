@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6, jobs 1 and 2 (the character) and the character editor and Customize of job 3: the new
+// The character, the character editor and Customize: the new
 // campaign's gear settings, the character creator on the way to the overmap, and both again from
 // the overmap's pause menu. From the start: boot, main menu, Play, New Game, campaign.
 public class NewCampaignTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6, jobs 2 to 7: the overmap of a new campaign, from the start (boot, main menu, Play, New
+// The overmap of a new campaign, from the start (boot, main menu, Play, New
 // Game, campaign, Use defaults, the character creator), on the host's map (stubs/Host/OvermapMap.cs:
 // 33 square regions with a castle and roam points each; region 0, x 600-900 and y 0-200, holds the
 // hideout, the start and a village). A new campaign starts with every region the enemy's; most tests

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7, jobs 1 to 6: save from the pause menu, Continue, Load Game, the autosave, a save that
+// Save from the pause menu, Continue, Load Game, the autosave, a save that
 // cannot be read and one of an older version, the main menu's key migration; from the start (boot,
 // main menu, Play, New Game, campaign, the character creator), on the host's map (OvermapMap), with
 // region 1 the player's.

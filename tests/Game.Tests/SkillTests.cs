@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the battle skills from the start, in the campaign's battles on the host's maps: the
+// The battle skills from the start, in the campaign's battles on the host's maps: the
 // combo window (F) and the combos, parry (Z), the second chance, knights' actions and joins, the
 // castle siege and the trebuchet.
 public class SkillTests : BattleTest

@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: Twitch chat, with the stand-in chat server (stubs/TwitchChatServer) that each test starts on a free port.
+// Twitch chat, with the stand-in chat server (stubs/TwitchChatServer) that each test starts on a free port.
 public class TwitchTests : BattleTest
 {
     private Process server;
@@ -186,7 +186,7 @@ public class TwitchTests : BattleTest
         Assert.Equal(new[] { "help Alice True", "hurt Bob False", "gold bob", "experience bob", "screamer carol" }, events);
     }
 
-    // Job 1's reminder: the next time on the overmap, Twitch used before and not connected now.
+    // The reminder: the next time on the overmap, Twitch used before and not connected now.
     [Fact]
     public void TheOvermapRemindsOfTwitchUsedBeforeAndNotConnected()
     {
@@ -212,7 +212,7 @@ public class TwitchTests : BattleTest
         Assert.False(Find("OvermapWindow_TwitchUsed").activeSelf);
     }
 
-    // Job 2: both votes of a battle, in their turn while the battle stands paused; a subscriber's vote counts
+    // Both votes of a battle, in their turn while the battle stands paused; a subscriber's vote counts
     // twice, and !hurt wins: the enemy gets reinforcements and the meteor shower falls on the player's side.
     [Fact]
     public void TheBattlesVotesCountTheChatAndHelpOrHurt()
@@ -254,7 +254,7 @@ public class TwitchTests : BattleTest
         NoExceptions();
     }
 
-    // Job 3: the screamer's number shows; the first chatter to type it sends a screamer with their name across.
+    // The screamer's number shows; the first chatter to type it sends a screamer with their name across.
     [Fact]
     public void TheFirstChatterToTypeTheScreamersNumberSendsAScreamer()
     {
@@ -283,7 +283,7 @@ public class TwitchTests : BattleTest
         NoExceptions();
     }
 
-    // Job 5: on the results, each chatter's first !gold or !exp gives gold or experience (twice for a subscriber).
+    // On the results, each chatter's first !gold or !exp gives gold or experience (twice for a subscriber).
     [Fact]
     public void TheResultsDropGoldAndExperienceFromChat()
     {

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 16: the game's web services, against the web stand-in (stubs/WebServer) that each test starts on a free port.
+// The game's web services, against the web stand-in (stubs/WebServer) that each test starts on a free port.
 public class WebServicesTests : GameTest
 {
     private Process server;

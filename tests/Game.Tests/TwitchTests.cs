@@ -98,6 +98,12 @@ public class TwitchTests : BattleTest
         TypeChannel("mychannel");
         Press("Z");
         Press("Z");
+        IntoThePausedBattle();
+    }
+
+    // From the battle window: into the battle, past the hero's intro, and paused.
+    private void IntoThePausedBattle()
+    {
         Press("Space");
         Frames(1);
         Press("Space");
@@ -328,13 +334,7 @@ public class TwitchTests : BattleTest
         Press("Z");
         WalkTo(new Vector2(744.5f, 100f));
         for (int i = 0; i < 60 && Overmap.convoyList.Exists(c => Vector3.Distance(c.GetPosition(), OvermapPlayerPosition) < 25f); i++) Command("hold F 10");
-        Press("Space");
-        Frames(1);
-        Press("Space");
-        Assert.True(RunUntil(() => ActiveScene == "GameScene", 5));
-        RunUntil(() => Hero_Intro.IsActive(), 30);
-        if (Hero_Intro.IsActive()) Press("Space");
-        Press("Escape");
+        IntoThePausedBattle();
         UntilShown("Window_TwitchVotes");
         NoExceptions();
     }

@@ -68,9 +68,13 @@ public class Combo_SuperSelf {
         return instance != null;
     }
 
+    /// <summary>
+    /// The effect speeds the player up through unscaled time (Player.Update), and timerMax is its
+    /// duration, so the dash recharge itself is not scaled.
+    /// </summary>
     public static float GetDashRechargeModifier() {
         if (IsActive()) {
-            return instance.timerMax;
+            return 1f;
         } else {
             return 1f;
         }

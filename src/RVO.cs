@@ -349,7 +349,7 @@ public class NRVOAgent
 				solution = Vector2.zero;
 			}
 		}
-		velocity = solution;
+		velocity = Vector2.ClampMagnitude(solution, maxSpeed);
 	}
 
 	/// <summary>

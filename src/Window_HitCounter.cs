@@ -98,9 +98,9 @@ public class Window_HitCounter : MonoBehaviour {
             barWidth = (200f - (barOffset * offsetCount)) / barCount;
         }
 
-        // New bars are added without clearing the container, so each rebuild leaves the earlier
-        // bar objects under it.
+        // A rebuild clears the earlier bars from the container first.
         Transform barsContainerTransform = transform.Find("SpecialsBarsContainer");
+        MyUtils.DestroyChildren(barsContainerTransform);
         specialsBars = new Transform[barCount];
         for (int i = 0; i < barCount; i++)
         {

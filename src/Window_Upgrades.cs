@@ -146,10 +146,11 @@ public class Window_Upgrades : MonoBehaviour {
 
     /// <summary>
     /// Sets the lock even when no neighbour exists, so a blocked push still needs a release.
-    /// cursorAction must be set before the first move or this throws.
+    /// Until a cursorAction is selected there is nothing to move from.
     /// </summary>
     private void MoveCursor(Dir dir) {
         ignoreNextMovement = true;
+        if (cursorAction == null) return;
         switch (dir) {
         case Dir.Left:
         if (cursorAction.left != null) {

@@ -81,6 +81,15 @@ public class DevScenesTests : GameTest
                 Assert.True(Vector3.Dot(agents[i].position - centre, centre - starts[i]) > 20f, scene + " " + agents[i].position);
             }
         }
+
+        // Set below their wanted speed of 2, the controllers' maximum speed holds each agent's velocity.
+        Start("NRVOCoreSimulator");
+        foreach (NRVOController controller in Object.FindObjectsOfType<NRVOController>()) controller.maxSpeed = 1;
+        for (int frame = 0; frame < 100; frame++)
+        {
+            Frames(1);
+            foreach (NRVOAgent agent in Object.FindObjectOfType<NRVOCoreSimulator>().agents) Assert.True(agent.velocity.magnitude <= 1.001f, "" + agent.velocity);
+        }
         NoExceptions();
     }
 }
